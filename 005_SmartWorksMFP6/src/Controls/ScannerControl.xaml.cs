@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using TELSALIA.Logic;
+using TELSALIA.Logic.ScanSettings;
+using System.Diagnostics.Eventing.Reader;
+using System.Windows.Documents.DocumentStructures;
+using System.Security.Policy;
+using GS.Packets.ClientToServer.DataLoad;
+using GS.CtxRegistryInfo;
+namespace SmartWorks_MFP6.Controls
+{
+    /// <summary>
+    /// Interaction logic for ScannerControl.xaml
+    /// </summary>
+    public partial class ScannerControl : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the go button and its grid come entirely from markup.
+        /// </summary>
+        public ScannerControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace SellaVan.Views
+{
+    ///<Summary>
+    /// INTERACTION LOGIC FOR BLANKMENUVIEW
+    ///</Summary>
+    public partial class BlankMenuView : UserControl
+    {
+        /// <summary>
+        /// Placeholder view with an empty grid and no logic of its own.
+        /// </summary>
+        public BlankMenuView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,454 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices.AccountManagement;
+using System.Linq;
+using System.Windows;
+
+namespace SmartWorks_MFP6
+{
+	public class Users
+	{
+		public Users()
+		{
+
+		}
+
+		public void AddUser(User user)
+		{
+			usersList.Add(user);
+		}
+
+		public void RemoveUserFromList(User u)
+		{
+			usersList.Remove(u);
+		}
+
+		public bool CheckForAdministrator()
+		{
+			if (usersList.Count > 0)
+			{
+				for (int i = 0; i < usersList.Count; i++)
+				{
+					if (!(usersList[i].name == "Default") && usersList[i].userLevel == UserLevel.Administrator)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+			return false;
+		}
+
+		public User GetUserInfo(string userName)
+		{
+			if (userName == null)
+			{
+				return null;
+			}
+			if (usersList.Count > 0)
+			{
+				for (int i = 0; i < usersList.Count; i++)
+				{
+					bool flag = true;
+					if (userName != null && usersList[i].name != userName)
+					{
+						flag = false;
+					}
+					if (flag)
+					{
+						return usersList[i];
+					}
+				}
+				return null;
+			}
+			return null;
+		}
+
+		public bool IsUserActiveDirectory(string userName)
+		{
+			User userInfo = GetUserInfo(userName);
+			return userInfo != null && userInfo.userType == UserType.ActiveDirectoryUserType;
+		}
+
+		internal User UsersGetAdmin()
+		{
+			if (usersList.Count > 0)
+			{
+				foreach (User user in usersList)
+				{
+					if (user.userLevel == UserLevel.Administrator)
+					{
+						return user;
+					}
+				}
+				return null;
+			}
+			return null;
+		}
+		public User GetUserInfo(string userName, string pass)
+		{
+			if (userName == null && pass == null)
+			{
+				return null;
+			}
+			if (usersList.Count > 0)
+			{
+				for (int i = 0; i < usersList.Count; i++)
+				{
+					bool flag = true;
+					if (userName != null && usersList[i].name != userName)
+					{
+						flag = false;
+					}
+					if (flag && pass != null && usersList[i].pin != pass)
+					{
+						flag = false;
+					}
+					if (flag)
+					{
+						return usersList[i];
+					}
+				}
+				return null;
+			}
+			return null;
+		}
+
+		public bool CheckUser(ref string userName, ref string pass)
+		{
+			App app = (App)Application.Current;
+			bool result = false;
+			User userInfo = GetUserInfo(userName);
+			if (userInfo == null && !app.appSettings.UseActiveDirectory)
+			{
+				return false;
+			}
+			Hash hash = new Hash();
+			if (CheckForLocalAdmin(ref userName))
+			{
+				result = hash.CheckHashPassword(pass, userInfo.sPass, userInfo.pass);
+				if (result && SecString.Decrypt(userInfo.adminSecString) != pass)
+				{
+					string str = SecString.Encrypt(pass);
+					userInfo.adminSecString = str;
+					app.SaveUser(userInfo, true);
+				}
+				return result;
+			}
+			if (app.appSettings.UseActiveDirectory)
+			{
+				result = CheckUserActiveDirectory(ref userName, ref pass, app.appSettings.directoryServicesType);
+			}
+			else
+			{
+				result = hash.CheckHashPassword(pass, userInfo.sPass, userInfo.pass);
+				if (result && SecString.Decrypt(userInfo.adminSecString) != pass)
+				{
+					string str = SecString.Encrypt(pass);
+					userInfo.adminSecString = str;
+					app.SaveUser(userInfo, true);
+				}
+				if (result && app.IsEmbeddedSystem() && userInfo.userAllowedSharing && string.IsNullOrWhiteSpace(userInfo.userSecDesSecString))
+				{
+					List<string> localUserList = LocalWindowsUser.GetLocalUserList();
+					if (localUserList.Contains(userInfo.name))
+					{
+						string secIdString = LocalWindowsUser.GetSecIdString("", userInfo.name);
+						userInfo.userSecDesSecString = SecString.Encrypt(secIdString);
+						app.SaveUser(userInfo, true);
+					}
+					else
+					{
+						userInfo.modified = true;
+						app.SaveUser(userInfo, true, true);
+						string secIdString = LocalWindowsUser.GetSecIdString("", userInfo.name);
+						userInfo.userSecDesSecString = SecString.Encrypt(secIdString);
+					}
+				}
+			}
+			return result;
+		}
+
+		public bool CheckUserActiveDirectory(ref string userName, ref string pass, DirecoryServicesType dst)
+		{
+			bool result = false;
+			if (dst == DirecoryServicesType.ActiveDirectory)
+			{
+				result = CheckUserActiveDirectory(ref userName, ref pass);
+			}
+			else if (dst == DirecoryServicesType.LDAP)
+			{
+				result = CheckUserLDAP(userName, pass);
+			}
+			return result;
+		}
+
+		private bool CheckUserLDAP(string userName, string pass)
+		{
+			bool result;
+			try
+			{
+				App app = (App)Application.Current;
+				LDAP ldap = new LDAP(app.appSettings.ldapServer, app.appSettings.ldapPort, app.appSettings.ldapdomain, app.appSettings.ldapUseSSL);
+				ldap.SetUserField(app.appSettings.ldapUserFieldString);
+				if (!string.IsNullOrEmpty(app.appSettings.ldapUserSearchFieldsString))
+				{
+					ldap.SetOUSearch(app.appSettings.ldapUserSearchFieldsString);
+				}
+				if (!string.IsNullOrWhiteSpace(app.appSettings.ldapEmailFieldString) || !string.IsNullOrWhiteSpace(app.appSettings.ldapHomeDirectoryField))
+				{
+					if (!string.IsNullOrWhiteSpace(app.appSettings.ldapEmailFieldString))
+					{
+						ldap.SetEmailAttribute(app.appSettings.ldapEmailFieldString);
+					}
+					if (!string.IsNullOrWhiteSpace(app.appSettings.ldapHomeDirectoryField))
+					{
+						ldap.SetHomeDirectoryAttribute(app.appSettings.ldapHomeDirectoryField);
+					}
+					if (!string.IsNullOrEmpty(app.appSettings.ldapUserClassString))
+					{
+						ldap.SetUserClass(app.appSettings.ldapUserClassString);
+					}
+				}
+				ldap.Connect(userName, pass, true);
+				if (ldap.connectionOk)
+				{
+					string text = null;
+					if (!CheckUserLocal(ref userName, ref text, false))
+					{
+						User user = new User();
+						user.name = userName;
+						user.pin = pass;
+						user.userType = UserType.ActiveDirectoryUserType;
+						user.userLevel = UserLevel.User;
+						if (!string.IsNullOrEmpty(ldap.email))
+						{
+							user.useMyEmail = true;
+							user.userEmailAddress = ldap.email;
+						}
+						if (!string.IsNullOrEmpty(ldap.homeDirectory))
+						{
+							user.activeDirectoryUseHomeDirectory = true;
+							user.useScanFolderInfo = true;
+							user.useNetworkFolder = true;
+							user.userfoldershareType = folderShareType.Windows_share;
+							user.userCredentialsDomain = app.appSettings.ldapdomain;
+							user.userCredenatialsName = userName;
+							user.userCredentialsPasswordSec = SecString.Encrypt(pass);
+							user.baseNetworkFolder = (user.networkScanFolder = ldap.homeDirectory);
+						}
+						else
+						{
+							user.activeDirectoryUseHomeDirectory = false;
+						}
+						app.users.AddUser(user);
+						app.SaveUser(user, true);
+					}
+					else
+					{
+						User userInfo = GetUserInfo(userName);
+						if (userInfo != null && userInfo.activeDirectoryUseHomeDirectory)
+						{
+							userInfo.userCredentialsPasswordSec = SecString.Encrypt(pass);
+							if (!string.IsNullOrWhiteSpace(ldap.homeDirectory))
+							{
+								userInfo.baseNetworkFolder = (userInfo.networkScanFolder = ldap.homeDirectory);
+							}
+						}
+					}
+					return ldap.connectionOk;
+				}
+				result = false;
+			}
+			catch
+			{
+				result = false;
+			}
+			return result;
+		}
+
+		public bool CheckUserActiveDirectory(ref string userName, ref string pass)
+		{
+			App app = (App)Application.Current;
+			string text;
+			if (!app.GetDomainName(out text))
+			{
+				return false;
+			}
+			bool result;
+			try
+			{
+				bool flag;
+				using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, text))
+				{
+					flag = principalContext.ValidateCredentials(userName, pass);
+					if (flag)
+					{
+						string text2 = null;
+						if (!CheckUserLocal(ref userName, ref text2, false))
+						{
+							User user = new User();
+							user.name = userName;
+							user.pin = pass;
+							user.userType = UserType.ActiveDirectoryUserType;
+							user.userLevel = UserLevel.User;
+							using (PrincipalContext principalContext2 = new PrincipalContext(ContextType.Domain, text, userName, pass))
+							{
+								UserPrincipal byIdentity = UserPrincipal.FindByIdentity(principalContext2, userName);
+								if (byIdentity != null)
+								{
+									if (!string.IsNullOrEmpty(byIdentity.EmailAddress))
+									{
+										user.useMyEmail = true;
+										user.userEmailAddress = byIdentity.EmailAddress;
+									}
+									if (byIdentity.HomeDirectory != null)
+									{
+										user.activeDirectoryUseHomeDirectory = true;
+										user.useScanFolderInfo = true;
+										user.useNetworkFolder = true;
+										user.userfoldershareType = folderShareType.Windows_share;
+										user.userCredentialsDomain = text;
+										user.userCredenatialsName = userName;
+										user.userCredentialsPasswordSec = SecString.Encrypt(pass);
+										user.baseNetworkFolder = (user.networkScanFolder = byIdentity.HomeDirectory);
+									}
+									else
+									{
+										user.activeDirectoryUseHomeDirectory = false;
+									}
+								}
+								app.users.AddUser(user);
+								app.SaveUser(user, true);
+							}
+						}
+						else
+						{
+							User userInfo = GetUserInfo(userName);
+							if (userInfo != null && userInfo.activeDirectoryUseHomeDirectory)
+							{
+								using (PrincipalContext principalContext3 = new PrincipalContext(ContextType.Domain, text, userName, pass))
+								{
+									UserPrincipal byIdentity2 = UserPrincipal.FindByIdentity(principalContext3, userName);
+									if (byIdentity2 != null)
+									{
+										userInfo.userCredentialsPasswordSec = SecString.Encrypt(pass);
+										userInfo.baseNetworkFolder = (userInfo.networkScanFolder = byIdentity2.HomeDirectory);
+									}
+								}
+							}
+						}
+					}
+					result = flag;
+				}
+			}
+			catch (Exception ex)
+			{
+				SmartWorks_MFP6.Controls.BaseMessageDialog.ShowDialog(ex.Message, false, true);
+				result = false;
+			}
+			return result;
+		}
+
+		private string CreateNewDummyPinforADUser()
+		{
+			bool flag = false;
+			int num = 1;
+			string text = "AD" + num.ToString();
+			bool flag2 = false;
+			do
+			{
+				flag2 = false;
+				text = "AD" + num.ToString();
+				for (int i = 0; i < usersList.Count(); i++)
+				{
+					if (text == usersList[i].pin)
+					{
+						num++;
+						flag2 = true;
+						break;
+					}
+				}
+				if (!flag2)
+				{
+					flag = true;
+				}
+			}
+			while (!flag);
+			return text;
+		}
+
+		private bool CheckForLocalAdmin(ref string userName)
+		{
+			bool flag = false;
+			if (userName == null)
+			{
+				return false;
+			}
+			if (usersList.Count > 0)
+			{
+				for (int i = 0; i < usersList.Count; i++)
+				{
+					flag = true;
+					if (usersList[i].userLevel != UserLevel.Administrator)
+					{
+						flag = false;
+					}
+					if (flag && userName != null && usersList[i].name != userName)
+					{
+						flag = false;
+					}
+					if (flag)
+					{
+						break;
+					}
+				}
+			}
+			return flag;
+		}
+
+		public bool CheckUserLocal(ref string userName, ref string pass, bool localOnly = false)
+		{
+			if (userName == null && pass == null)
+			{
+				return false;
+			}
+			if (usersList.Count > 0)
+			{
+				for (int i = 0; i < usersList.Count; i++)
+				{
+					bool flag = true;
+					if (userName != null && usersList[i].name != userName)
+					{
+						flag = false;
+					}
+					if (flag && pass != null && usersList[i].pin != pass)
+					{
+						flag = false;
+					}
+					if (localOnly && usersList[i].userType != UserType.LocalUserType)
+					{
+						flag = false;
+					}
+					if (flag)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+
+		public int GetNumberOfUsers()
+		{
+			int result = 0;
+			if (usersList != null)
+			{
+				result = usersList.Count;
+			}
+			return result;
+		}
+
+		public List<User> usersList = new List<User>();
+	}
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SmartWorks_MFP6.Views
+{
+    public partial class DateTimeDialogxaml : BaseDia
+    {
+        readonly App pApp = (App)System.Windows.Application.Current;
+        public DateTimeDialogxaml() : base()
+        {
+            this.InitializeComponent();
+            // Only OK gets a handler here, and OK applies the date and time that are picked in
+            // dtMenu before the dialog closes.
+            okStack.okButton.hitButton.Click += new RoutedEventHandler(OnOkButton);
+            okStack.okButton.title.Text = Properties.Resources.OkString;
+            okStack.cancelButton.title.Text = Properties.Resources.CancelString;
+        }
+        void OnOkButton(object sender, RoutedEventArgs e)
+        {
+            dtMenu.SetSystemTimeDate();
+            Close();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+
+            // The dialog is centred horizontally on the primary screen once its size is known.
+            Left = System.Windows.SystemParameters.PrimaryScreenWidth / 2 - Width / 2;
+        }
+    }
+}
