@@ -158,11 +158,9 @@ namespace MFP6NetworkSys
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a WMI failure before ret is set, returns ret, which
-                // stays 0 in that case.
-                return (int)ret;
+                return ret != 0 ? (int)ret : ex.HResult;
             }
 
             return 0;
