@@ -4,11 +4,7 @@ namespace SmartWorks_MFP6
     using TELSALIA.Logic.TaskWrapper;
     using MFPAdminInterface;
     using SmartWorks_MFP6.Controls;
-    using SmartWorks_MFP6.Event_Args;
     using SmartWorks_MFP6.GSProxyScanModule;
-    using SmartWorks_MFP6.Models;
-    using SmartWorks_MFP6.Utilities;
-    using SmartWorks_MFP6.ViewModels;
     using SmartWorks_MFP6.Views;
     using System;
     using System.Collections.Generic;
@@ -267,7 +263,7 @@ namespace SmartWorks_MFP6
         public bool IsGSAutoSizeActive()
         {
             bool gsAutoSizeActive = false;
-            if (this.currentPreset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO && !this.appSettings.useScannerAutoSize)
+            if (this.currentPreset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_SIZE && !this.appSettings.useScannerAutoSize)
             {
                 gsAutoSizeActive = true;
                 //multi-page file types are not supported
@@ -306,7 +302,7 @@ namespace SmartWorks_MFP6
             printScale = 1.0;
             printRotation = 0;
             if (preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_FULL_WIDTH ||
-                preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO ||
+                preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_SIZE ||
                 preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH)
             {
                 return false;

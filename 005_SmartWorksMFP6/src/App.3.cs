@@ -3,11 +3,8 @@ using System.IO;
 using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using CtxRegistry;
-using CtxErrors;
 using Microsoft.Win32;
 using System.Diagnostics;
-using SmartWorks_MFP6.UserManager;
 using System.Windows.Controls;
 using System.Reflection;
 using TELSALIA.GUI.Viewer;
@@ -16,12 +13,10 @@ using System.Windows.Markup;
 using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using SmartWorks_MFP6.SessionLog;
 using TELSALIA.Logic.TaskWrapper;
 using MFPAdminInterface;
 using System.Windows.Media.Imaging;
 using Microsoft.Web.WebView2.Core;
-using SmartWorks_MFP6.Cloud;
 using System.Windows.Media;
 using static SmartWorks_MFP6.WPFCustomMessageBox;
 using System.Security.Cryptography.X509Certificates;
@@ -64,7 +59,7 @@ namespace SmartWorks_MFP6
                 data += "\t\t\t<filters>\n";
                 // RGB and greyscale write the filter values. Every other colour mode writes only
                 // the mono threshold values.
-                if (currentPreset.colourMode == ColourMode.RGB || currentPreset.colourMode == ColourMode.Greyscale)
+                if (currentPreset.colourMode == ColourMode.Colour || currentPreset.colourMode == ColourMode.Greyscale)
                 {
                     data += "\t\t\t\t<whitePoint>" + currentPreset.filterWhitePoint.ToString() + "</whitePoint>\n";
                     data += "\t\t\t\t<blackPoint>" + currentPreset.filterBlackPoint.ToString() + "</blackPoint>\n";
@@ -226,7 +221,7 @@ namespace SmartWorks_MFP6
         {
             //
             // first check if we are are a basic scan and PDF ocr (PDF OCR saves it to a temp local folder first and then it is moved to the final folder) or PDF encryption set is On
-            if ((currentPreset.type == PresetType.BASIC_PRESET) && appSettings.setsOn == true)
+            if ((currentPreset.type == PresetType.SCAN_PRESET) && appSettings.setsOn == true)
                 return true;
 
             if (currentPreset.type == PresetType.SCAN_PRESET || currentPreset.type == PresetType.COPY_AND_ARCHIVE_PRESET)
@@ -237,7 +232,7 @@ namespace SmartWorks_MFP6
             }
 
             // A basic preset with GS auto-size active also goes through the temp local folder.
-            if (currentPreset.type == PresetType.BASIC_PRESET && IsGSAutoSizeActive())
+            if (currentPreset.type == PresetType.SCAN_PRESET && IsGSAutoSizeActive())
                 return true;
 
             bool bIsNet = false;

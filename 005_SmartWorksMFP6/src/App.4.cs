@@ -2,8 +2,6 @@
 
 using TELSALIA.Logic.TaskWrapper.File;
 using TELSALIA.Logic.TaskWrapper.ImageTransfer;
-using TELSALIA.Logic.TaskWrapper.DeviceConfig;
-using TELSALIA.Logic.TaskWrapper.MFE;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Views;
 
@@ -18,22 +16,17 @@ using System.Drawing;
 using System.Net.Mail;
 using System.ServiceModel;
 using System.DirectoryServices;
-using SmartWorks_MFP6.Screens;
 using SmartWorks_MFP6.Properties;
 using System.ServiceProcess;
 
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using System.Security.AccessControl;
-using MFPAdmin;
 
 using System.Windows.Automation.Provider;
 using System.Windows.Automation.Peers;
 using System.DirectoryServices.Protocols;
 using System.DirectoryServices.AccountManagement;
-using Smart_MFP6;
-using Smart_MFP6.Classes;
-using Smart_MFP6.Screens;
 using Microsoft.Win32;
 
 #endregion // Using Directives
@@ -363,7 +356,7 @@ namespace SmartWorks_MFP6
                                         // With localUsersOnly, only StandardUserType users are
                                         // kept, so directory users cannot count as the
                                         // administrator or be exported.
-                                        if (user.userType == UserType.StandardUserType)
+                                        if (user.userType == UserType.LocalUserType)
                                             theUsers.AddUser(user);
                                     }
                                     else
@@ -542,7 +535,7 @@ namespace SmartWorks_MFP6
         {
             // current user network shared folder
             if ((currentUser!=null) && (currentUser.useScanFolderInfo == true) && (currentUser.useNetworkFolder == true)
-                && (currentUser.userfoldershareType == UserFolderShareType.NormalUserShare))
+                && (currentUser.userfoldershareType == folderShareType.Windows_share))
             {
                 string serverStr = GetServerPath(currentUser.networkServer, currentUser.networkScanFolder);
                 try
@@ -718,7 +711,7 @@ namespace SmartWorks_MFP6
                 using (FileStream stream = File.Open(Path.Combine(usersFolder, user.name + ".xml"), FileMode.Create))
                 {
                     // If Password hashing not found hash the password
-                    if ((user.userType == UserType.StandardUserType) && (user.name != "Default") && (user.sPass == null))
+                    if ((user.userType == UserType.LocalUserType) && (user.name != "Default") && (user.sPass == null))
                         HashUserPass(user);
 
                     // Directory users keep no local password hash; their stored share password is
@@ -1171,7 +1164,7 @@ namespace SmartWorks_MFP6
             {
                 try
                 {
-                    if ((appSettings.UseActiveDirectory == true) && (appSettings.directoryServicesType == DirectoryServicesType.ActiveDirectoryType) && GetDomainName(out string domain))
+                    if ((appSettings.UseActiveDirectory == true) && (appSettings.directoryServicesType == DirecoryServicesType.AD) && GetDomainName(out string domain))
                     {
                         // The lookup binds with the current user's stored directory credentials.
                         PrincipalContext context = new PrincipalContext(ContextType.Domain, domain, currentUser.userCredenatialsName, SecString.Decrypt(currentUser.userCredentialsPasswordSec));
@@ -1256,7 +1249,7 @@ namespace SmartWorks_MFP6
             try
             {
                 if ((cloudServiceName == CloudServiceName.CSN_DROPBOX) ||
-                    (cloudServiceName == CloudServiceName.CSN_ONEDRIVE))
+                    (cloudServiceName == CloudServiceName.CSN_BOX))
                 {
                     if (IsCloudServiceAvailable(cloudServiceName, CloudServiceFunction.CSF_DOWNLOAD))
                     {

@@ -11,7 +11,6 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using TELSALIA.Logic.TaskWrapper.File;
-using TELSALIA.GUI.Controls.FileFolderListingControl;
 using System.Diagnostics;
 using System.DirectoryServices.Protocols;
 using Microsoft.Win32;
@@ -150,7 +149,7 @@ namespace SmartWorks_MFP6
                         // as FTP here.
                         if (folderInfo.isNetworkFolder)
                         {
-                            if (folderInfo.userfoldershareType == folderShareType.SMB_share)
+                            if (folderInfo.userfoldershareType == folderShareType.Windows_share)
                             {
                                 // The stored password is decrypted only when the credentials are
                                 // built for this one connection.
@@ -214,7 +213,7 @@ namespace SmartWorks_MFP6
                     {
                         if (currentUser.useNetworkFolder)
                         {
-                            if (currentUser.userfoldershareType == folderShareType.SMB_share)
+                            if (currentUser.userfoldershareType == folderShareType.Windows_share)
                             {
                                 bool result = SelectedAndCopyFileFromServer(out filename, GetServerPath(currentUser.networkServer, currentUser.baseNetworkFolder), MakeNetworkCredentials(currentUser.userCredenatialsName, SecString.Decrypt(currentUser.userCredentialsPasswordSec), currentUser.userCredentialsDomain));
                                 TimersStart();
@@ -285,7 +284,7 @@ namespace SmartWorks_MFP6
                         {
                             // Only SMB and the two FTP share types are handled; any other default
                             // share type returns false.
-                            if (appSettings.defaultFoldershareType == folderShareType.SMB_share)
+                            if (appSettings.defaultFoldershareType == folderShareType.Windows_share)
                             {
                                 string selectedServeerPath = GetServerPath(appSettings.defaultNetworkServer, appSettings.defaultNetworkScanFolder);
                                 bool result = SelectedAndCopyFileFromServer(out filename, selectedServeerPath, MakeNetworkCredentials(appSettings.defaultUserCredenatialsName, SecString.Decrypt(appSettings.defaultUserCredentialsPasswordSec), appSettings.defaultUserCredentialsDomain));

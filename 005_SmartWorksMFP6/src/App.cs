@@ -328,7 +328,7 @@ namespace SmartWorks_MFP6
 
 
 
-                            if(currentPreset.paperSize== PAPER_SIZE_REF.PAPER_SIZE_AUTO_FIT || currentPreset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH )
+                            if(currentPreset.paperSize== PAPER_SIZE_REF.PAPER_SIZE_AUTO_SIZE || currentPreset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH )
                             {
                                 if(!appSettings.useScannerAutoSize)
                                 {
@@ -885,7 +885,7 @@ namespace SmartWorks_MFP6
 
                     endSequence = OnEndMultiPDF();
                 }
-                else if (appSettings.setsOn && currentPreset.type== PresetType.PRESET_CATEGORYSTART )
+                else if (appSettings.setsOn && currentPreset.type== PresetType.COPY_PRESET )
                 {
                     endSequence = OnEndSets();
                     
@@ -1060,7 +1060,7 @@ namespace SmartWorks_MFP6
                     multiPdfActive = false;
 
 
-                    if (!appSettings.previewOn && currentPreset.type == PresetType.PRESET_CATEGORYSTART && appSettings.setsOn == false)
+                    if (!appSettings.previewOn && currentPreset.type == PresetType.COPY_PRESET && appSettings.setsOn == false)
                     {
                         // check to see about printing while copying
 
@@ -1137,7 +1137,7 @@ namespace SmartWorks_MFP6
             bool postScanPrint = false;
 
 
-            if (preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_FIT || preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_FULL_WIDTH || preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH)
+            if (preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_SIZE || preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_FULL_WIDTH || preset.paperSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH)
             {
                 if (preset.printAutoRotate || preset.printFitToRoll)
                 {
@@ -1431,7 +1431,7 @@ namespace SmartWorks_MFP6
             }
             else if (appSettings.UsersActive)
             {
-                if (currentUser.useScanFolderInfo && currentUser.useNetworkFolder && currentPreset.type == PresetType.PRESET_CATEGORYSTART)
+                if (currentUser.useScanFolderInfo && currentUser.useNetworkFolder && currentPreset.type == PresetType.COPY_PRESET)
                 {
 
                     path1 = Path.Combine(new string[] { settingsFolder + @"\temp\" });
@@ -1445,13 +1445,13 @@ namespace SmartWorks_MFP6
 
                     return path1;
 
-                }else if(currentUser.useScanFolderInfo && currentUser.useNetworkFolder && currentPreset.type > PresetType.PRESET_CATEGORYSTART)
+                }else if(currentUser.useScanFolderInfo && currentUser.useNetworkFolder && currentPreset.type > PresetType.COPY_PRESET)
                 {
                     lastFolderCheckStr = pathFolder;
 
                     return pathFolder;
                 }
-                else if(currentUser.useScanFolderInfo == false && appSettings.isDefaultScanFolderNetwork && currentPreset.type == PresetType.PRESET_CATEGORYSTART)
+                else if(currentUser.useScanFolderInfo == false && appSettings.isDefaultScanFolderNetwork && currentPreset.type == PresetType.COPY_PRESET)
                 {
                     path1 = Path.Combine(new string[] { settingsFolder + @"\temp\" });
 
@@ -1465,7 +1465,7 @@ namespace SmartWorks_MFP6
                     return path1;
 
                 }
-                else if (currentUser.useScanFolderInfo == false && appSettings.isDefaultScanFolderNetwork && currentPreset.type > PresetType.PRESET_CATEGORYSTART)
+                else if (currentUser.useScanFolderInfo == false && appSettings.isDefaultScanFolderNetwork && currentPreset.type > PresetType.COPY_PRESET)
                 {
                     lastFolderCheckStr = pathFolder;
 
@@ -1473,7 +1473,7 @@ namespace SmartWorks_MFP6
                 }
 
             }
-            else if(appSettings.isDefaultScanFolderNetwork && currentPreset.type == PresetType.PRESET_CATEGORYSTART) {
+            else if(appSettings.isDefaultScanFolderNetwork && currentPreset.type == PresetType.COPY_PRESET) {
 
                 path1 = Path.Combine(new string[] { settingsFolder + @"\temp\" });
 
@@ -1486,7 +1486,7 @@ namespace SmartWorks_MFP6
 
                 return path1;
 
-            } else if(appSettings.isDefaultScanFolderNetwork && currentPreset.type > PresetType.PRESET_CATEGORYSTART) {
+            } else if(appSettings.isDefaultScanFolderNetwork && currentPreset.type > PresetType.COPY_PRESET) {
 
                 lastFolderCheckStr = pathFolder;
 
@@ -1771,10 +1771,10 @@ namespace SmartWorks_MFP6
 
                     switch (setType)
                     {
-                        case PRINT_SETS_STATUS.PRINT_SETS_COLLATE:
-                        case PRINT_SETS_STATUS.PRINT_SETS_DOUBLE_SIDE:
-                        case PRINT_SETS_STATUS.PRINT_SETS_SCREEN:
-                        case PRINT_SETS_STATUS.PRINT_SETS_PRINTER:
+                        case PRINT_SETS_STATUS.PRINT_SETS_PRINT123:
+                        case PRINT_SETS_STATUS.PRINT_SETS_PRINT321:
+                        case PRINT_SETS_STATUS.PRINT_SETS_PRINT111:
+                        case PRINT_SETS_STATUS.PRINT_SETS_PRINT333:
                             PrintSets(currentPreset, setType);
                             SetScannerStatus(SCANNERSTATUS.SCANNER_SCAN_COMPLETE, null);
                             return true;

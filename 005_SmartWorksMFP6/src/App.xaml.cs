@@ -29,13 +29,10 @@ using Page = System.Windows.Controls.Page;
 using System.Dynamic;
 using System.Windows.Media;
 using System.Drawing.Printing;
-using TELSALIA.GUI.Viewer.Nyansa;
 using Microsoft.Web.WebView2.Wpf;
 using System.DirectoryServices.Protocols;
 using System.Runtime.CompilerServices;
-using SmartWorks_MFP6.Scripting;
 using TELSALIA.GUI.Viewer;
-using CS.SaveOnce.Encryption;
 using System.Runtime.ConstrainedExecution;
 
 namespace SmartWorks_MFP6

@@ -106,7 +106,7 @@ namespace SmartWorks_MFP6
 
                     user.userSecDesSecString = string.Empty;
                     // we do not export admin user ( level 0 == admin )
-                    if (user.userLevel == UserLevel.ADMIN)
+                    if (user.userLevel == UserLevel.Administrator)
                     {
                         continue;
                     }

@@ -126,7 +126,9 @@ namespace SmartWorks_MFP6
     {
         Administrator,
         PowerUser,
-        User
+        User,
+        NoLogin,
+        restricted
     }
 
     /// <summary>

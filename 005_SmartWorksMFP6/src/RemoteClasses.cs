@@ -1,4 +1,3 @@
-using DLLColCorrect;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using DLLColCorrect;
 
 namespace SmartWorks_MFP6
 {

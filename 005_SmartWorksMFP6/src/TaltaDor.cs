@@ -14,17 +14,14 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Ctx.Errors;
-using CtxRegistryInfo;
 using TELSALIA.Logic.TaskWrapper;
 using TELSALIA.Logic.TaskWrapper.File;
 using TELSALIA.Logic.TaskWrapper.Filter;
 using TELSALIA.Logic.TaskWrapper.ImageTransfer;
-using TELSALIA.Logic.TaskWrapper.Management;
 using TELSALIA.Logic.TaskWrapper.Printer;
 using TELSALIA.Logic.TaskWrapper.Property;
 using TELSALIA.Logic.TaskWrapper.Scanner;
 using TELSALIA.Logic.TaskWrapper.TaskEngine;
-using TELSALIA.Logic.TaskWrapper.UsbPort;
 using TELSALIA.GUI.Viewer;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -677,7 +674,7 @@ namespace SmartWorks_MFP6
 			{
 				case ColourMode.BlackAndWhite:
 					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.BLACK_AND_WHITE;
-					if (preset.monoMode == MonoMode.FIXED)
+					if (preset.monoMode == MonoMode.Threshold)
 					{
 
 						filterOptions.colorDepthOptions.bwType = BwType.THRESHOLD;
@@ -2474,7 +2471,7 @@ namespace SmartWorks_MFP6
 				heightPixels = 0;
 				return true;
 			}
-			if (scanSize == PAPER_SIZE_REF.PAPER_SIZE_NONE || scanSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH)
+			if (scanSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_SIZE || scanSize == PAPER_SIZE_REF.PAPER_SIZE_AUTO_TO_PAPER_WIDTH)
 			{
 				found = pApp.GetAutoSizeResult(dpi, out widthPixels, out offsetX);
 				heightPixels = 0;

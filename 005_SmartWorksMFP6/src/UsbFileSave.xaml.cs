@@ -35,9 +35,9 @@ namespace SmartWorks_MFP6
             InitializeComponent();
             usbStickPath = usbPath;
             okButton.hitButton.Click += okButton_Click;
-            okButton.title.Text = Resources.OkString;
+            okButton.title.Text = Properties.Resources.OkString;
             cancelButton.hitButton.Click += cancelButton_Click;
-            cancelButton.title.Text = Resources.CancelString;
+            cancelButton.title.Text = Properties.Resources.CancelString;
 
             // Whitespace-only arguments are ignored, so extensionStr stays "" and the start name
             // falls back to the default.
@@ -326,7 +326,7 @@ namespace SmartWorks_MFP6
             // Without a start name, the default user string becomes the proposed file name.
             if (string.IsNullOrEmpty(initStartName))
             {
-                currentFileName = Resources.UserString;
+                currentFileName = Properties.Resources.UserString;
             }
             else
             {

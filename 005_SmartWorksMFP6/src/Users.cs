@@ -172,7 +172,7 @@ namespace SmartWorks_MFP6
 		public bool CheckUserActiveDirectory(ref string userName, ref string pass, DirecoryServicesType dst)
 		{
 			bool result = false;
-			if (dst == DirecoryServicesType.ActiveDirectory)
+			if (dst == DirecoryServicesType.AD)
 			{
 				result = CheckUserActiveDirectory(ref userName, ref pass);
 			}

@@ -1,4 +1,3 @@
-using MFPAdmin;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +5,6 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Policy;
-using static MFPAdmin.MFP600CPP;
 
 namespace SmartWorks_MFP6
 {

@@ -1,5 +1,4 @@
 using TELSALIA.Logic;
-using TELSALIA.Logic.ScanSettings;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;

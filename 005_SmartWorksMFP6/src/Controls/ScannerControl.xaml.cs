@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using TELSALIA.Logic;
-using TELSALIA.Logic.ScanSettings;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Documents.DocumentStructures;
 using System.Security.Policy;
-using GS.Packets.ClientToServer.DataLoad;
-using GS.CtxRegistryInfo;
 namespace SmartWorks_MFP6.Controls
 {
     /// <summary>

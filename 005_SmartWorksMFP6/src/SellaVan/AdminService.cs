@@ -9,13 +9,13 @@ using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Xml.Serialization;
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 {
     public class AdminService : IAdminService
     {
@@ -102,7 +102,7 @@ namespace SellaVan
                     if (uInfo == null)
                         return null;
 
-                    if (uInfo.userLevel != UserLevel.administrator)
+                    if (uInfo.userLevel != UserLevel.Administrator)
                         return null;
 
 
@@ -688,7 +688,7 @@ namespace SellaVan
                                 {
                                     // Can never get rid of administrator as this is the only user with
                                     // access to this service outside of the device
-                                    if (user.userLevel != UserLevel.administrator)
+                                    if (user.userLevel != UserLevel.Administrator)
                                     {
                                         pApp.users.RemoveUserFromList(user);
                                         pApp.DeleteUserFile(user.name);
@@ -734,7 +734,7 @@ namespace SellaVan
 
                                 // This saves preset displayed and favourite status for presets loaded from internal
                                 // database
-                                if (preset.level == UserLevel.administrator)
+                                if (preset.level == PresetLevel.FACTORY_PRESET)
                                 {
                                     Preset pToUpdate = pApp.presets.GetPresetAdmin(preset.PresetName, preset.type);
 

@@ -1,12 +1,8 @@
 using TELSALIA.Logic.TaskWrapper;
-using TELSALIA.Logic.TaskWrapper.OperationResponses;
-using TELSALIA.Logic.TaskWrapper.TaskCloning;
-using TELSALIA.Logic.TaskWrapper.TaskKeyValueContents;
 using MFPAdminInterface;
 using Microsoft.Web.WebView2.Wpf;
-using QuickType;
-using SellaVan.Controls;
-using SellaVan.Views;
+using SmartWorks_MFP6.Controls;
+using SmartWorks_MFP6.Views;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +16,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Xml.Serialization;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 { 
     public partial class App : Application
     {
@@ -293,7 +289,7 @@ namespace SellaVan
                 catch (Exception ex)
                 {
                     connectToSharedFolder.Close();
-                    SendAdminError(SellaVan.Properties.Resources.SettingsString + "\n " + ex.Message);
+                    SendAdminError(SmartWorks_MFP6.Properties.Resources.SettingsString + "\n " + ex.Message);
                     return -1;
                 }
                 // Return codes: 0 applied, -1 no admin, no admin secret, no file or read failure,
@@ -303,7 +299,7 @@ namespace SellaVan
             else
             {
                 connectToSharedFolder.Close();
-                SendAdminError(SellaVan.Properties.Resources.ErrorFailedToContactServerString);
+                SendAdminError(SmartWorks_MFP6.Properties.Resources.ErrorFailedToContactServerString);
                 return -2;
             }
 
@@ -333,7 +329,7 @@ namespace SellaVan
                 }
                 catch (Exception ex)
                 {
-                    SendAdminError(SellaVan.Properties.Resources.FolderString + " " + filePath + "\\" + macAddress + "\n" + ex.Message);
+                    SendAdminError(SmartWorks_MFP6.Properties.Resources.FolderString + " " + filePath + "\\" + macAddress + "\n" + ex.Message);
                     connectToSharedFolder.Close();
                     return -1;
                 }
@@ -345,7 +341,7 @@ namespace SellaVan
                 catch (Exception ex)
                 {
                     connectToSharedFolder.Close();
-                    SendAdminError(SellaVan.Properties.Resources.FolderString + " " + filePath + "\\" + macAddress + "fromController\n" + ex.Message);
+                    SendAdminError(SmartWorks_MFP6.Properties.Resources.FolderString + " " + filePath + "\\" + macAddress + "fromController\n" + ex.Message);
                     return -2;
                 }
 
@@ -451,7 +447,7 @@ namespace SellaVan
                 catch (Exception ex)
                 {
                     connectToSharedFolder.Close();
-                    SendAdminError(SellaVan.Properties.Resources.SettingsString + "\n " + ex.Message);
+                    SendAdminError(SmartWorks_MFP6.Properties.Resources.SettingsString + "\n " + ex.Message);
                     return -5;
                 }
                 connectToSharedFolder.Close();
@@ -459,7 +455,7 @@ namespace SellaVan
             else
             {
                 connectToSharedFolder.Close();
-                SendAdminError(SellaVan.Properties.Resources.ErrorFailedToContactServerString);
+                SendAdminError(SmartWorks_MFP6.Properties.Resources.ErrorFailedToContactServerString);
                 return -6;
             }
             return 0;
@@ -519,7 +515,7 @@ namespace SellaVan
             {
 
                 SWLog.WriteEntry(startuplog, "-No Admin", true);
-                SellaVan.Controls.BaseMessageDialog.ShowDialog(SellaVan.Properties.Resources.ErrorString + " [" + SellaVan.Properties.Resources.AutoSystemUpdatesString + "] " + SellaVan.Properties.Resources.AdministratorString, false, true);
+                SmartWorks_MFP6.Controls.BaseMessageDialog.ShowDialog(SmartWorks_MFP6.Properties.Resources.ErrorString + " [" + SmartWorks_MFP6.Properties.Resources.AutoSystemUpdatesString + "] " + SmartWorks_MFP6.Properties.Resources.AdministratorString, false, true);
 
                 return;
             }
@@ -571,7 +567,7 @@ namespace SellaVan
 
                     foreach (User user in users.usersList)
                     {
-                        if (user.userType == UserType.Windoze)
+                        if (user.userType == UserType.LocalUserType)
                         {
                             using (var stream = File.Open(System.IO.Path.Combine(path, user.name + ".xml"), FileMode.Create))
                             {
@@ -582,7 +578,7 @@ namespace SellaVan
                     }
                 }
             }
-            catch { SellaVan.Controls.BaseMessageDialog.ShowDialog("Backup Users Failed", false, true); }
+            catch { SmartWorks_MFP6.Controls.BaseMessageDialog.ShowDialog("Backup Users Failed", false, true); }
         }
 
         /// <summary>
@@ -653,7 +649,7 @@ namespace SellaVan
         /// </summary>
         internal void ReinstateSystem()
         {
-            bool? saveSettings = new SellaVan.Controls.MessageDialog(SellaVan.Properties.Resources.SystemHasBeenUpdatedString, true, true) { message = { Text = SellaVan.Properties.Resources.DoYouWishtorestoreSettingsString } }.ShowDialog();
+            bool? saveSettings = new SmartWorks_MFP6.Controls.MessageDialog(SmartWorks_MFP6.Properties.Resources.SystemHasBeenUpdatedString, true, true) { message = { Text = SmartWorks_MFP6.Properties.Resources.DoYouWishtorestoreSettingsString } }.ShowDialog();
             if (saveSettings.HasValue && saveSettings.Value)
             {
 
@@ -665,7 +661,7 @@ namespace SellaVan
                 }
                 catch (Exception ex1)
                 {
-                    SellaVan.Controls.BaseMessageDialog.ShowDialog(ex1.Message, false, true);
+                    SmartWorks_MFP6.Controls.BaseMessageDialog.ShowDialog(ex1.Message, false, true);
                 }
                 if (ok.HasValue)
                 {
@@ -962,7 +958,7 @@ namespace SellaVan
                 {
                     foreach (User user in users.usersList)
                     {
-                        if (user.userType == UserType.Windoze && user.userAllowedSharing)
+                        if (user.userType == UserType.LocalUserType && user.userAllowedSharing)
                         {
                             // Re-saving each sharing Windows user before loading the user list, so
                             // the shares below can name those accounts.
@@ -1004,7 +1000,7 @@ namespace SellaVan
                             // separator yields an empty name.
                             string shareName = sf.folderPath.Split(System.IO.Path.DirectorySeparatorChar).Last();
 
-                            ShareLocalFolder.ShareFolder(sf.folderPath, shareName, "MFP6-" + SellaVan.Properties.Resources.SharedFoldersString);
+                            ShareLocalFolder.ShareFolder(sf.folderPath, shareName, "MFP6-" + SmartWorks_MFP6.Properties.Resources.SharedFoldersString);
                             if (sf.permissions != null && sf.permissions.Count > 0)
                             {
                                 foreach (SharedFolderPermissionsInfo sfpInf in sf.permissions)

@@ -1,8 +1,8 @@
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System;
 using System.IO;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 {
     class SWLog
     {

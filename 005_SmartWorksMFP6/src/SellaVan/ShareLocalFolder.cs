@@ -5,9 +5,9 @@ using System.Linq;
 using System.Management;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 {
     /// <summary>
     /// Wraps one Win32_Share instance for its properties and Delete, and holds static helpers that

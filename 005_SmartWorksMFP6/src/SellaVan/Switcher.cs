@@ -1,12 +1,12 @@
 using TELSALIA.Logic.TaskWrapper;
-using SellaVan.Controls;
-using SellaVan.Views;
-using SellaVan.Views.ImageEditor;
+using SmartWorks_MFP6.Controls;
+using SmartWorks_MFP6.Views;
+using SmartWorks_MFP6.Views.ImageEditor;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 {
     /// <summary>
     /// Static navigator for the station: it keeps the current hardware bar view, the page last

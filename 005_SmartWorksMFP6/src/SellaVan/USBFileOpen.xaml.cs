@@ -1,4 +1,4 @@
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace SellaVan
+namespace SmartWorks_MFP6
 {
     /// <summary>
     /// Interaction logic for USBFileOpen.xaml

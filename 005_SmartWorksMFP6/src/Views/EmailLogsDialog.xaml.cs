@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Properties;
 namespace SmartWorks_MFP6.Views
@@ -20,12 +19,12 @@ namespace SmartWorks_MFP6.Views
         public EmailLogsDialog()
         {
             InitializeComponent();
-            okStack.okButton.title.Text = Resources.OkString;
-            okStack.cancelButton.title.Text = Resources.CancelString;
+            okStack.okButton.title.Text = Properties.Resources.OkString;
+            okStack.cancelButton.title.Text = Properties.Resources.CancelString;
             okStack.okButton.hitButton.Click += OnOkButton;
             okStack.cancelButton.hitButton.Click += OnCancelButton;
 
-            List<string> options = new List<string> { Resources.DailyString, Resources.WeeklyString, Resources.MonthlyString };
+            List<string> options = new List<string> { Properties.Resources.DailyString, Properties.Resources.WeeklyString, Properties.Resources.MonthlyString };
             FrequencyCombo.ItemsSource = options;
             try
             {

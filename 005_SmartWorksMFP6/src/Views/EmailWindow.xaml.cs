@@ -66,7 +66,7 @@ namespace SmartWorks_MFP6.Views
             bool UseDefaults = false;
             UserLevel userLevel = theApp.GetCurrentUserLevel(false);
 
-            if (userLevel == UserLevel.Admin)
+            if (userLevel == UserLevel.Administrator)
             { 
                 UseDefaults = true;
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Properties;
 namespace SmartWorks_MFP6.Views
@@ -19,8 +18,8 @@ namespace SmartWorks_MFP6.Views
         public EncryptPDFDialog()
         {
             InitializeComponent();
-            okStack.okButton.title.Text = Resources.OkString;
-            okStack.cancelButton.title.Text = Resources.CancelString;
+            okStack.okButton.title.Text = Properties.Resources.OkString;
+            okStack.cancelButton.title.Text = Properties.Resources.CancelString;
             okStack.okButton.hitButton.Click += OnOkButton;
             okStack.cancelButton.hitButton.Click += OnCancelButton;
             UserPassCheck.Checked += OnIncludeUserPassCheck;
@@ -64,7 +63,7 @@ namespace SmartWorks_MFP6.Views
             // unchanged.
             if(string.IsNullOrWhiteSpace(ownerPassword.Password))
             {
-                BaseMessageDialog.ShowDialog(Resources.PasswordCannotBeEmptyString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.PasswordCannotBeEmptyString, false, true);
                 return;
             }
             // The user password is validated only when it is included; otherwise its box is
@@ -73,7 +72,7 @@ namespace SmartWorks_MFP6.Views
             {
                 if (string.IsNullOrWhiteSpace(userPassword.Password))
                 {
-                    BaseMessageDialog.ShowDialog(Resources.PasswordCannotBeEmptyString, false, true);
+                    BaseMessageDialog.ShowDialog(Properties.Resources.PasswordCannotBeEmptyString, false, true);
                     return;
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Controls;
 using System.Windows.Threading;
 using SmartWorks_MFP6.Properties;

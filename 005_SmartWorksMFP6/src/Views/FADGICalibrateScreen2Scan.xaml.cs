@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Controls;
 using TELSALIA.GUI.Viewer;
 using System.Threading.Tasks;

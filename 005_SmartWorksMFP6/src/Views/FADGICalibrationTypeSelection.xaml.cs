@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Controls;
 using System.IO;
 using SmartWorks_MFP6.Properties;

@@ -1,6 +1,5 @@
 using QRCoder;
 using SmartWorks_MFP6.Controls;
-using SmartWorks_MFP6.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using SmartWorks_MFP6.Controls;
 using System.Diagnostics;
-using SmartWorks_MFP6.MFPOperation;
 
 namespace SmartWorks_MFP6.Views
 {

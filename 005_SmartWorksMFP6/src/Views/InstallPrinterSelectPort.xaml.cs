@@ -1,7 +1,4 @@
 using SmartWorks_MFP6.Controls;
-using SmartWorks_MFP6.DataAccessors;
-using SmartWorks_MFP6.DomainObjects;
-using SmartWorks_MFP6.Messages;
 using SmartWorks_MFP6.Properties;
 using System;
 using System.Collections.Generic;

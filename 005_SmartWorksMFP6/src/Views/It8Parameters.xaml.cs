@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SmartWorks_MFP6.Controls;
-using CtxRegistryInfo;
 using SmartWorks_MFP6.Properties;
 
 namespace SmartWorks_MFP6.Views

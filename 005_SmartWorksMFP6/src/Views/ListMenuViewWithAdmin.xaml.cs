@@ -23,7 +23,7 @@ namespace SmartWorks_MFP6.Views
 			App pApp = (App)Application.Current;
 			BackButton.contentControl1.Content = "BACK";
 
-			if ((int)pApp.GetCurrentUserLevel(false) == (int)UseMode.USEMODE_ADMINISTRATOR && pApp.appSettings.UsersActive)
+			if ((int)pApp.GetCurrentUserLevel(false) == (int)UserLevel.Administrator && pApp.appSettings.UsersActive)
 			{
 				AllUsersItem.title.Text = Properties.Resources.SetForAllUsersString + ": ";
 				AllPowerUsersItem.title.Text = Properties.Resources.SetForAllPowerUsersString + ": ";

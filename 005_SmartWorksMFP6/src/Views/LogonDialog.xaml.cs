@@ -86,7 +86,7 @@ namespace SmartWorks_MFP6.Views
 					{
 						if (us != null)
 						{
-							if (!string.IsNullOrEmpty(us.name) && us.userType == UseMode.USEMODE_USER)
+							if (!string.IsNullOrEmpty(us.name) && us.userType == UserType.LocalUserType)
 							{
 								if (us.name != "Default")
 								{

@@ -10,11 +10,6 @@ using SmartWorks_MFP6.Controls;
 namespace SmartWorks_MFP6.Views
 {
     /// <summary>
-    /// Handler for OnSharedFolderUSersChanged; it takes no arguments, so listeners must reread the
-    /// share state themselves.
-    /// </summary>
-    public delegate void AddUsersChangeDelegate();
-    /// <summary>
     /// Interaction logic for LocalSharedFolderUserDialog.xaml
     /// </summary>
     public partial class LocalSharedFolderUserDialog : Window

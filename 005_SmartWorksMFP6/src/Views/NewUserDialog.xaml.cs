@@ -124,7 +124,7 @@ namespace SmartWorks_MFP6.Views
 			{
 				this.title.Text = Properties.Resources.EditUserString;
 
-				if (editUser.userLevel == UserLevel.Admin)
+				if (editUser.userLevel == UserLevel.Administrator)
 				{
 					this.title.Text += " (" + Properties.Resources.AdministratorString + ")";
 					AdminText.Text = Properties.Resources.AdministratorString;
@@ -132,7 +132,7 @@ namespace SmartWorks_MFP6.Views
 
 				UserNameControl.tBox.Text = editUser.name;
 
-				if (editUser.userLevel == UserLevel.Admin)
+				if (editUser.userLevel == UserLevel.Administrator)
 				{
 					standardUserControl.Visibility = Visibility.Collapsed;
 					powerUserControl.Visibility = Visibility.Collapsed;
@@ -843,7 +843,7 @@ namespace SmartWorks_MFP6.Views
 				snapShot.sPass = editUser.sPass;
 
 				// don't allow level changes for admin
-				if (editUser.userLevel != UserLevel.Admin)
+				if (editUser.userLevel != UserLevel.Administrator)
 				{
 					if (powerUserControl.Selected.Visibility == Visibility.Visible)
 					{
@@ -921,7 +921,7 @@ namespace SmartWorks_MFP6.Views
 
 				// if we are editing the admin user name/password or level we want to 
 				// change the current user to reflect these new details
-				if (editUser.userLevel == UserLevel.Admin)
+				if (editUser.userLevel == UserLevel.Administrator)
 				{
 					// An edited admin becomes the current user again with the new name and pin.
 					app.SetCurrentUser(editUser.name, editUser.pin, false);

@@ -533,7 +533,7 @@ namespace SmartWorks_MFP6.Views
                 return true;
             }
 
-            if (setsStatus == PRINT_SETS_STATUS.PRINT_SETS_HOME)
+            if (setsStatus == PRINT_SETS_STATUS.PRINT_SETS_SCAN_NEXT)
             {
                 pApp.batchModeActive = true;
                 return true;
@@ -569,7 +569,7 @@ namespace SmartWorks_MFP6.Views
                 retVal = false;
 
             }
-            if (retStatus == MPDF_STATUS.MPDF_STATUS_HOME)
+            if (retStatus == MPDF_STATUS.MPDF_STATUS_SCAN_NEXT)
             {
                 pApp.batchModeActive = true;
                 pApp.multiPdfActive = true;
@@ -1064,7 +1064,7 @@ namespace SmartWorks_MFP6.Views
             ms2.hitButton.Click += OnBackToMenu1;
             lmv.scrollerPanel.Children.Add(ms2);
 
-            if (previewData.currentPreset.colourMode == ColourMode.FullColour || previewData.currentPreset.colourMode == ColourMode.Greyscale)
+            if (previewData.currentPreset.colourMode == ColourMode.Colour || previewData.currentPreset.colourMode == ColourMode.Greyscale)
             {
                 // Brightness Contrast
 
@@ -1094,7 +1094,7 @@ namespace SmartWorks_MFP6.Views
 
             if (previewData.currentPreset.specialBluePrintFilterEnabled == true)
             {
-                if (previewData.currentPreset.colourMode == ColourMode.FullColour)
+                if (previewData.currentPreset.colourMode == ColourMode.Colour)
                 {
                     var msBlue = new MenuSelection();
                     AddMenuSelection(msBlue, SmartWorks_MFP6.Properties.Resources.Blueprint3String, true, lmv.scrollerPanel);
@@ -1103,7 +1103,7 @@ namespace SmartWorks_MFP6.Views
             }
             else
             {
-                if (previewData.currentPreset.colourMode == ColourMode.FullColour)
+                if (previewData.currentPreset.colourMode == ColourMode.Colour)
                 {
                     //      Colour change
 
@@ -1114,7 +1114,7 @@ namespace SmartWorks_MFP6.Views
 
                 //    Brightness Contrast
 
-                if (previewData.currentPreset.colourMode == ColourMode.FullColour || previewData.currentPreset.colourMode == ColourMode.Greyscale)
+                if (previewData.currentPreset.colourMode == ColourMode.Colour || previewData.currentPreset.colourMode == ColourMode.Greyscale)
                 {
                     MenuSelection msBrightness = new MenuSelection();
                     AddMenuSelection(msBrightness, SmartWorks_MFP6.Properties.Resources.BrightnessContrastString, true, lmv.scrollerPanel);
@@ -1136,7 +1136,7 @@ namespace SmartWorks_MFP6.Views
 
                 //  Rendering Intent
 
-                if (previewData.currentPreset.colourMode == ColourMode.FullColour)
+                if (previewData.currentPreset.colourMode == ColourMode.Colour)
                 {
                     MenuSelection msRendering = new MenuSelection();
                     AddMenuSelection(msRendering, SmartWorks_MFP6.Properties.Resources.RenderingIntentString, true, lmv.scrollerPanel);
@@ -1433,7 +1433,7 @@ namespace SmartWorks_MFP6.Views
             ms2.title.Text = SmartWorks_MFP6.Properties.Resources.BWPointsString;
             ms2.hitButton.Click += OnBackToMenu2;
             lmv.scrollerPanel.Children.Add(ms2);
-            if (previewData.currentPreset.colourMode == ColourMode.FullColour)
+            if (previewData.currentPreset.colourMode == ColourMode.Colour)
             {
                 var ms = new MenuSelection();
                 AddMenuSelectionWithStringBinding(ms, "blackAndWhitePtType", true, lmv.scrollerPanel);

@@ -36,7 +36,7 @@ namespace SmartWorks_MFP6.Views
             string gfxName = app.GetPrinterGraphicName();
             statusGraphic.SetGraphic(gfxName);
 
-            OnlineHelpButton.title.Text = Resources.HelpString;
+            OnlineHelpButton.title.Text = Properties.Resources.HelpString;
             OnlineHelpButton.hitButton.Click += OnOnlineHelp;
 
             // dialog buttons
@@ -49,7 +49,7 @@ namespace SmartWorks_MFP6.Views
 
             PrinterNameText.Text = app.currentPrinterInfo.spoolerName;
             if (app.currentPrinterInfo.isUSB)
-                PrinterPortText.Text = Resources.UsbString;
+                PrinterPortText.Text = Properties.Resources.UsbString;
             else
                 PrinterPortText.Text = app.currentPrinterInfo.ipAddress;
 
@@ -58,7 +58,7 @@ namespace SmartWorks_MFP6.Views
 
 
             // Update media button
-            updateMediaButton.title.Text = Resources.UpdateString;
+            updateMediaButton.title.Text = Properties.Resources.UpdateString;
             updateMediaButton.hitButton.Click += OnUpdateMediaButton;
 
             app.OnChangePrinterStatus += OnPrinterStatusChanged;
@@ -121,7 +121,7 @@ namespace SmartWorks_MFP6.Views
 
                 // The code is shown in hex, e.g. error 4660 appears as "(1234)"; an unknown code
                 // leaves the looked-up text empty.
-                PrinterErrorText.Text = Resources.ErrorCodeString + ": " + err + " (" + printerErrorCode.ToString("X") + ")";
+                PrinterErrorText.Text = Properties.Resources.ErrorCodeString + ": " + err + " (" + printerErrorCode.ToString("X") + ")";
 
                 int iErrSeverity = 0; // 10=ServiceCall     20=OperatorCall     30=Emergency     40=Busy    50=Guide     60=Info
                 int num = 50;
@@ -133,27 +133,27 @@ namespace SmartWorks_MFP6.Views
                 TaltaDor.MfpPrinter_GetPrinterErrorInfo(out int _, out iErrSeverity, Err_type, num);
 
 
-                string severity = Resources.SeverityString + ": ";
+                string severity = Properties.Resources.SeverityString + ": ";
 
                 switch (iErrSeverity)
                 {
                     case 10:
-                        severity += Resources.ServiceCallString;
+                        severity += Properties.Resources.ServiceCallString;
                         break;
                     case 20:
-                        severity += Resources.OperatorCallString;
+                        severity += Properties.Resources.OperatorCallString;
                         break;
                     case 30:
-                        severity += Resources.WarningString;
+                        severity += Properties.Resources.WarningString;
                         break;
                     case 40:
-                        severity += Resources.BusyString;
+                        severity += Properties.Resources.BusyString;
                         break;
                     case 50:
-                        severity += Resources.GuideString;
+                        severity += Properties.Resources.GuideString;
                         break;
                     case 60:
-                        severity += Resources.InformationString;
+                        severity += Properties.Resources.InformationString;
                         break;
                     default:
                         break;
@@ -164,33 +164,33 @@ namespace SmartWorks_MFP6.Views
                 severity += " (" + iErrSeverity.ToString() + ")";
                 PrinterErrorSeverityText.Text = severity;
 
-                string summary = Resources.SummaryString + ": ";
+                string summary = Properties.Resources.SummaryString + ": ";
 
                 switch (Err_type.ToString())
                 {
                     case "Other":
-                        summary += Resources.OtherString;
+                        summary += Properties.Resources.OtherString;
                         break;
                     case "InkEmpty":
-                        summary += Resources.InkEmptyString;
+                        summary += Properties.Resources.InkEmptyString;
                         break;
                     case "InkLow":
-                        summary += Resources.LowInkString;
+                        summary += Properties.Resources.LowInkString;
                         break;
                     case "InkUnknown":
-                        summary += Resources.InkErrorString;
+                        summary += Properties.Resources.InkErrorString;
                         break;
                     case "MaintenanceCartridgeAlmostFull":
-                        summary += Resources.MaintenanceCartridgeAlmostFullString;
+                        summary += Properties.Resources.MaintenanceCartridgeAlmostFullString;
                         break;
                     case "MaintenanceCartridgeFull":
-                        summary += Resources.MaintenanceCartridgeFullString;
+                        summary += Properties.Resources.MaintenanceCartridgeFullString;
                         break;
                     case "PaperEmpty":
-                        summary += Resources.PaperEmptyString;
+                        summary += Properties.Resources.PaperEmptyString;
                         break;
                     case "PaperJam":
-                        summary += Resources.PaperJamString;
+                        summary += Properties.Resources.PaperJamString;
                         break;
                     default:
                         // An unrecognised summary type clears the whole line, label included,
@@ -215,19 +215,19 @@ namespace SmartWorks_MFP6.Views
                     statusDetail = "";
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_DEVICE_BUSY:
-                    statusDetail = Resources.BusyString;
+                    statusDetail = Properties.Resources.BusyString;
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_DOOR_OPEN:
-                    statusDetail = Resources.DoorOpenString;
+                    statusDetail = Properties.Resources.DoorOpenString;
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_MARK_SUPPLY_ATTENTION:
-                    statusDetail = Resources.LowInkString;
+                    statusDetail = Properties.Resources.LowInkString;
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_MEDIA_EMPTY:
-                    statusDetail = Resources.NoMediaString;
+                    statusDetail = Properties.Resources.NoMediaString;
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_MEDIA_JAM:
-                    statusDetail = statusDetail = Resources.MediaJamString;
+                    statusDetail = statusDetail = Properties.Resources.MediaJamString;
                     break;
                 case PRINTERSTATUS_DETAIL.PRINTER_DETAIL_STATUS_ATTENTION_REQUIRED:
                     // A single space keeps the detail line occupied while showing no text for this
@@ -246,16 +246,16 @@ namespace SmartWorks_MFP6.Views
             switch (status)
             {
                 case PRINTERSTATUS.PRINTER_OFF_LINE:
-                    onlineStr = Resources.OffLineString;
+                    onlineStr = Properties.Resources.OffLineString;
                     break;
                 case PRINTERSTATUS.PRINTER_NEEDS_ATTENTION:
-                    onlineStr = Resources.PrinterNeedsAttensionSting;
+                    onlineStr = Properties.Resources.PrinterNeedsAttensionSting;
                     break;
                 case PRINTERSTATUS.PRINTER_CRITICAL_FAULT:
-                    onlineStr = Resources.CriticalFaultString;
+                    onlineStr = Properties.Resources.CriticalFaultString;
                     break;
                 case PRINTERSTATUS.PRINTER_ON_LINE:
-                    onlineStr = Resources.OnlineString;
+                    onlineStr = Properties.Resources.OnlineString;
                     break;
                 default:
                     break;
@@ -292,19 +292,19 @@ namespace SmartWorks_MFP6.Views
 
             if (numBins > 0)
             {
-                MediaTitle.Text = Resources.MediaString;
+                MediaTitle.Text = Properties.Resources.MediaString;
             }
             else
             {
                 // we have no bins.  Change the title to show that fact
-                MediaTitle.Text = Resources.NoMediaString;
+                MediaTitle.Text = Properties.Resources.NoMediaString;
                 // With zero bins the status line is replaced by the no-media text, overwriting
                 // whatever OnPrinterStatusChanged wrote there.
-                PrinterStatusText.Text = Resources.NoMediaString;
+                PrinterStatusText.Text = Properties.Resources.NoMediaString;
             }
 
             string mediaStr = "";
-            string units = Resources.InchesString;
+            string units = Properties.Resources.InchesString;
 
             for (int i = 0; i < numBins; i++)
             {
@@ -335,7 +335,7 @@ namespace SmartWorks_MFP6.Views
                     {
                         title =
                         {
-                            Text = Resources.RemoveMediaString
+                            Text = Properties.Resources.RemoveMediaString
                         },
                         Height = 40,
                         Width = 180,
@@ -363,7 +363,7 @@ namespace SmartWorks_MFP6.Views
                 // create text info
                 if (app.appSettings.usesMM)
                 {
-                    units = Resources.mmString;
+                    units = Properties.Resources.mmString;
                 }
 
                 // A bin with no media string still gets its grid row and remove button, but no
@@ -375,7 +375,7 @@ namespace SmartWorks_MFP6.Views
                     if (app.appSettings.usesMM)
                         fWidth *= 25.4;
 
-                    string FileWidthStr = Resources.WidthString + ": " + fWidth.ToString("0.0") + ' ' + units;
+                    string FileWidthStr = Properties.Resources.WidthString + ": " + fWidth.ToString("0.0") + ' ' + units;
 
                     TextBlock t = new TextBlock
                     {
@@ -414,7 +414,7 @@ namespace SmartWorks_MFP6.Views
 
                         TextBlock t3 = new TextBlock
                         {
-                            Text = Resources.MediaRemainingString + ": " + mediaLenInches.ToString("0.0") + ' ' + units,
+                            Text = Properties.Resources.MediaRemainingString + ": " + mediaLenInches.ToString("0.0") + ' ' + units,
                             Foreground = br,
                             FontWeight = FontWeights.Light,
                             FontSize = 24

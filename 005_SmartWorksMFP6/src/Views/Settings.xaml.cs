@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SmartWorks_MFP6.Controls;
 
-using Ctx.Interop;
-using Ctx;
 using System.Net.NetworkInformation;
 using System.Windows.Markup;
 
@@ -311,7 +309,7 @@ namespace SmartWorks_MFP6.Views
         /// </summary>
         void OnSetPresetDisplayed(object sender, RoutedEventArgs e)
         {
-            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.GeneralUser)
+            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.User)
             {
                 settingsViewData.currentEditPreset.presetDisplayed = !settingsViewData.currentEditPreset.presetDisplayed;
             }

@@ -1,6 +1,5 @@
 using TELSALIA.Logic.TaskWrapper;
 using Microsoft.Win32;
-using MFPAdmin;
 using QRCoder;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Properties;

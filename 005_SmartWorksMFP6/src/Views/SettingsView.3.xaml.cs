@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Serialization;
-using WIATestApp;
 using System.IO;
 using SmartWorks_MFP6.Controls;
 using Microsoft.Win32;

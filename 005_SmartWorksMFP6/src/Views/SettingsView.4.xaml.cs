@@ -1,12 +1,6 @@
-using GalretiaAppOnDevice;
-using GdIO;
-using GenLib;
 using TELSALIA.Logic.TaskWrapper;
 using Microsoft.Win32;
-using MiddlewareSupport;
 using SmartWorks_MFP6.Controls;
-using SmartWorks_MFP6.Management;
-using SmartWorks_MFP6.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -163,7 +157,7 @@ namespace SmartWorks_MFP6.Views
             for (int ii = 0; ii < typeList.Count; ii++)
             {
                 Preset pp = typeList[ii];
-                if (pp.level != UserLevel.Admin)
+                if (pp.level != PresetLevel.FACTORY_PRESET)
                 {
                     allUsersPresetsList.Add(pp);
                 }
@@ -358,7 +352,7 @@ namespace SmartWorks_MFP6.Views
 
             // Admins get the admin listing, everyone else the current user's listing. This uses
             // currentUser.userLevel, not the setup-mode level read above.
-            if (pApp.currentUser.userLevel == UserLevel.Admin)
+            if (pApp.currentUser.userLevel == UserLevel.Administrator)
             {
                 pApp.presets.GetPresetsAdmin(presetList, currentPresetGroup);
             }
@@ -370,7 +364,7 @@ namespace SmartWorks_MFP6.Views
             {
                 // In delete mode admin presets are left out, so factory presets cannot be chosen
                 // for deletion. Other modes list all of them.
-                if ((pp.level != UserLevel.Admin) || (isDelete == false))
+                if ((pp.level != PresetLevel.FACTORY_PRESET) || (isDelete == false))
                 {
                     MenuSelection ms = new MenuSelection();
                     ms.title.Text = pp.PresetName;
@@ -492,7 +486,7 @@ namespace SmartWorks_MFP6.Views
             }
 
             UserLevel myLevel = pApp.GetCurrentUserLevel(inSetupMode);
-            if (myLevel == UserLevel.Admin)
+            if (myLevel == UserLevel.Administrator)
             {
                 settingsViewData.OnChangePreset(pApp.GetPresetAdmin(cc.title.Text, currentPresetGroup));
             }
@@ -614,7 +608,7 @@ namespace SmartWorks_MFP6.Views
             menuView.BackButton.Visibility = Visibility.Visible;
             menuView.BackButton.hitButton.Click += new RoutedEventHandler(OnBackButtonToMenu4);
 
-            if (settingsViewData.currentEditPreset.level == UserLevel.Admin)
+            if (settingsViewData.currentEditPreset.level == PresetLevel.FACTORY_PRESET)
             {
                 menuView.title.Text = SmartWorks_MFP6.Properties.Resources.EditFactoryPresetString;
             }
@@ -685,7 +679,7 @@ namespace SmartWorks_MFP6.Views
             menuView.scrollerPanel.Children.Add(ms);
 
             //if not an admin preset, the detailed settings can be edited here.
-            if (settingsViewData.currentEditPreset.level != UserLevel.Admin)
+            if (settingsViewData.currentEditPreset.level != PresetLevel.FACTORY_PRESET)
             {
                 // Quality is not offered for long-scan presets.
                 if (settingsViewData.currentEditPreset.type != PresetType.LONG_SCAN_PRESET)
@@ -731,7 +725,7 @@ namespace SmartWorks_MFP6.Views
             UserLevel myLevel = pApp.GetCurrentUserLevel(inSetupMode);
             // The default note appears only for admin and power-user levels, and only on an exact
             // name match.
-            if ((myLevel == UserLevel.Admin) || (myLevel == UserLevel.PowerUser))
+            if ((myLevel == UserLevel.Administrator) || (myLevel == UserLevel.PowerUser))
             {
                 string defaultPresetName = " ";
                 switch (settingsViewData.currentEditPreset.type)

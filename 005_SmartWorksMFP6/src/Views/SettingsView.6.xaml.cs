@@ -1,8 +1,6 @@
 using MFPAdminInterface;
 using SmartWorks_MFP6.Controls;
-using SmartWorks_MFP6.Models;
 using SmartWorks_MFP6.Properties;
-using SmartWorks_MFP6.Service;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -171,7 +169,7 @@ namespace SmartWorks_MFP6.Views
                     // The point-type choice appears only in 8-bit colour. In other modes the
                     // standard and threshold point items still appear, and their visibility
                     // follows the bound values.
-                    if (this.settingsViewData.currentEditPreset.colourMode == ColourMode.Colour8Bit)
+                    if (this.settingsViewData.currentEditPreset.colourMode == ColourMode.Colour)
                     {
                         MenuSelection colourPointType = new MenuSelection();
                         BindTextBlock(colourPointType.title, "blackAndWhitePtType");
@@ -203,7 +201,7 @@ namespace SmartWorks_MFP6.Views
                 }
 
                 // Colour change and rendering intent are offered only in 8-bit colour.
-                if (this.settingsViewData.currentEditPreset.colourMode == ColourMode.Colour8Bit)
+                if (this.settingsViewData.currentEditPreset.colourMode == ColourMode.Colour)
                 {
                     MenuSelection level6 = new MenuSelection();
                     BindTextBlock(level6.title, "colourChangeString");
@@ -223,7 +221,7 @@ namespace SmartWorks_MFP6.Views
                 // Fine detail is shown only in a colour mode, and never for long-scan presets.
                 // When it is not built, fineDetailSwitch keeps whatever it held before.
                 if (this.settingsViewData.currentEditPreset.colourMode != ColourMode.BlackAndWhite &&
-                    this.settingsViewData.currentEditPreset.type != LongScan.PresetType.LONG_SCAN_PRESET)
+                    this.settingsViewData.currentEditPreset.type != PresetType.LONG_SCAN_PRESET)
                 {
                     this.fineDetailSwitch = new MenuSelectionSwitch();
                     // The last two arguments to SetTitleText are passed as true for both switches,
@@ -606,7 +604,7 @@ namespace SmartWorks_MFP6.Views
             standard.hitButton.Click += OnThresholdTypeChanged;
             standard.hitButton.Click += this.OnStackItemSelected;
 
-            if (settingsViewData.currentEditPreset.monoMode == MonoMode.Simple)
+            if (settingsViewData.currentEditPreset.monoMode == MonoMode.Threshold)
             {
                 standard.selected = true;
             }

@@ -13,21 +13,14 @@ using System.IO;
 using System.Printing;
 using System.ServiceProcess;
 using System.Drawing.Printing;
-using SmartWorks_MFP6.Resources;
-using SmartWorks_MFP6_Extensions;
 using System.Security.Policy;
 using UserControl = System.Windows.Controls.UserControl;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using Path = System.IO.Path;
-using WS_FileHelperAPI.Classes;
 using Microsoft.Web.WebView2.Wpf;
 
-using CloudAPINameSpace;
-using static CloudAPINameSpace.CloudAPI;
 
-using SmartWorks_MFP6.Classes;
-using WS_FileHelperAPI;
 
 
 namespace SmartWorks_MFP6.Views

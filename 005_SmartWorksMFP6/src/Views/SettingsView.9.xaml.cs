@@ -50,7 +50,7 @@ namespace SmartWorks_MFP6.Views
                 ms.OnwardArrow.Visibility = Visibility.Visible;
                 lmv.scrollerPanel.Children.Add(ms);
             }
-            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.LocalAdministrator)
+            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.Administrator)
             {
                 MenuSelection ms;
                 ms = new MenuSelection();

@@ -164,7 +164,7 @@ namespace SmartWorks_MFP6.Views
                 this.AboutButton.Visibility = Visibility.Collapsed;
                 this.BackButton.Visibility = Visibility.Collapsed;
             }
-            else if (this.pApp.appSettings.UsersActive && this.pApp.currentUser.userLevel == UserLevel.NetworkAdmin)
+            else if (this.pApp.appSettings.UsersActive && this.pApp.currentUser.userLevel == UserLevel.Administrator)
             {
                 this.BackButton.contentControl1.Content = (object)"LOGOFF_BIG";
                 this.BackButton.hitButton.Click += new RoutedEventHandler(this.Admin_ExitButton_Click);
@@ -258,7 +258,7 @@ namespace SmartWorks_MFP6.Views
             }
             // The administration entry is added only for network admins. No allow-for-PowerUsers
             // setting applies to it.
-            if (currentUserLevel == UserLevel.NetworkAdmin)
+            if (currentUserLevel == UserLevel.Administrator)
             {
                 MenuSelection menuSelection6 = new MenuSelection();
                 this.BindTextBlock(menuSelection6.title, "systemAdminString");
@@ -358,7 +358,7 @@ namespace SmartWorks_MFP6.Views
             // The level is read again here, not cached, and the setup-mode flag is passed so that
             // setup runs get the level they expect. Only network admins get accounts, file,
             // sharing and email entries.
-            if (this.pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.NetworkAdmin)
+            if (this.pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.Administrator)
             {
                 // User accounts and file management are left out during first-time setup. Shared
                 // folders and email are still offered there.

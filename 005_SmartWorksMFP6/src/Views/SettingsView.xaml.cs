@@ -5,9 +5,7 @@ using System.ServiceProcess;
 using System.Windows;
 using System.Windows.Controls;
 
-using MFPAdmin;
 using Ctx.Errors;
-using Ctx.manager;
 using TELSALIA.Logic.TaskWrapper;
 
 using SmartWorks_MFP6.Controls;

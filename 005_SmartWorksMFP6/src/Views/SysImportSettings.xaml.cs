@@ -245,7 +245,7 @@ namespace SmartWorks_MFP6.Views
                                                     // Admin accounts from the file are never imported.
                                                     // If users are switched on, an admin is made locally
                                                     // through AddAdmin instead.
-                                                    if (usr.userLevel != UserRoles.ADMIN)
+                                                    if (usr.userLevel != UserLevel.Administrator)
                                                     {
                                                         pApp.users.AddUser(usr);
                                                     }
@@ -333,7 +333,7 @@ namespace SmartWorks_MFP6.Views
             {
                 foreach (User user in newUser.usersList)
                 {
-                    if (user.userLevel == UserRoles.ADMIN)
+                    if (user.userLevel == UserLevel.Administrator)
                     {
                         found = true;
                     }

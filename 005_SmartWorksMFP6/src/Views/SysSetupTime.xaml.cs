@@ -5,8 +5,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
-using CtxRegistryInfo;
-using MFPClient;
 using SmartWorks_MFP6.Controls;
 
 namespace SmartWorks_MFP6.Views

@@ -10,9 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Management;
 using System.Windows.Threading;
-using MFPClient;
 using SmartWorks_MFP6.Controls;
-using MFPAdmin;
 using System.Linq.Expressions;
 
 namespace SmartWorks_MFP6.Views

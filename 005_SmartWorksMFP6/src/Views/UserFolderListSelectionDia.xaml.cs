@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Ctx;
-using SmartWorks_MFP6.Log;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Properties;
 using static SmartWorks_MFP6.Controls.MenuSelection;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     ///<Summary>
     /// INTERACTION LOGIC FOR BLANKMENUVIEW

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System.ComponentModel;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     public partial class Calculator : UserControl, INotifyPropertyChanged
     {

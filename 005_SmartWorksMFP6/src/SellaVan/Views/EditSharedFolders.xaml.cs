@@ -1,8 +1,6 @@
 using Ctx.Errors;
 using PdfSharp.Pdf.Filters;
-using SellaVan.Classes;
-using SellaVan.Controls;
-using SellaVan.FormControllers;
+using SmartWorks_MFP6.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,14 +12,12 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.DirectoryServices.AccountManagement;
 using MFPAdminInterface;
-using Ctx.Registry;
-using SellaVan.Properties;
 using System.Windows.Threading;
 using System.Security.Cryptography;
 using TELSALIA.Logic.TaskWrapper;
 using System.IO;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// Interaction logic for EditSharedFolders.xaml

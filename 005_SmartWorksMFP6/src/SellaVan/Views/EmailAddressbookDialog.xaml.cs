@@ -1,7 +1,5 @@
 using PdfSharp.Pdf.Filters;
-using SellaVan.Controls;
-using SellaVan.FormControllers;
-using SellaVan.Properties;
+using SmartWorks_MFP6.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// Interaction logic for EmailAddressBookDialog.xaml

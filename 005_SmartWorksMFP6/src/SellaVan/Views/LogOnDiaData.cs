@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     public class LogOnDiaData : INotifyPropertyChanged
     {

@@ -1,8 +1,8 @@
-using SellaVan.Properties;
+using SmartWorks_MFP6.Properties;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
 
 	internal struct PrinterErrorStrct

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// Interaction logic for ReinstateSettingsView.xaml

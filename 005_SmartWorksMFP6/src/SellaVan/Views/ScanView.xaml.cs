@@ -9,10 +9,10 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Shapes;
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System.Net.NetworkInformation;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     public partial class ScanView : UserControl
     {
@@ -2103,7 +2103,7 @@ namespace SellaVan.Views
             // allowed.
             if (((u.userLevel == UserLevel.PowerUser) && (app.appSettings.allowUserFolderListNetworkLocationsForPowerUsers == false)) ||
                 ((u.userLevel == UserLevel.User) && (app.appSettings.allowUserFolderListNetworkLocationsForUsers == false)) ||
-                ((u.userLevel == UserLevel.NoUser) && (app.appSettings.allowUsersFolderListNetworkLocationsForNoUsers == false)))
+                ((u.userLevel == UserLevel.NoLogin) && (app.appSettings.allowUsersFolderListNetworkLocationsForNoUsers == false)))
             {
                 allowNetworkLocationAccess = false;
             }
@@ -3282,7 +3282,7 @@ namespace SellaVan.Views
             ms.title.Text = Properties.Resources.RelativeWhitePointString;
             ms.hitButton.Click += new RoutedEventHandler(OnStackItemSelected);
             ms.hitButton.Click += new RoutedEventHandler(OnRelativeRenderingIntent);
-            if (scanViewData.currentPreset.renderingIntent == RENDERING_INTENT.RELATIVE)
+            if (scanViewData.currentPreset.renderingIntent == RENDERING_INTENT.COLORIMETRIC)
             {
                 ms.selected = true;
             }
@@ -3612,7 +3612,7 @@ namespace SellaVan.Views
              bool showCopySettings = false;
             // Copy settings are shown only for archive presets, and the long-scan option only for
             // scan and long-scan presets.
-            if (scanViewData.currentPreset.type == PresetType.ARCHIVE_PRESET)
+            if (scanViewData.currentPreset.type == PresetType.COPY_AND_ARCHIVE_PRESET)
             {
                 showCopySettings = true;
             }

@@ -4,13 +4,11 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using SellaVan.Controls;
-using SellaVan.Data;
-using SellaVan.Properties;
+using SmartWorks_MFP6.Controls;
 using System.DirectoryServices.AccountManagement;
 using System.IO;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// Interaction logic for SettingsView.xaml

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using SellaVan;
-using SellaVan.Controls;
-using SellaVan.Properties;
+using SmartWorks_MFP6;
+using SmartWorks_MFP6.Controls;
+using SmartWorks_MFP6.Properties;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// Interaction logic for SettingsView.xaml
@@ -22,7 +22,7 @@ namespace SellaVan.Views
         {
             menu2 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu2 as ListMenuView;
-            view.title.Text = Resources.ScannerSettingsString;
+            view.title.Text = Properties.Resources.ScannerSettingsString;
             pApp.GetCurrentUserLevel(inSetupMode);
             MenuSelection scanDPI = new MenuSelection();
             BindTextBlock(scanDPI.title, "scanDpiString");
@@ -70,11 +70,11 @@ namespace SellaVan.Views
             // opens.
             if (pApp.appSettings.scanEjectRear)
             {
-                settingsViewData.postScanMediaHandling = Resources.EjectMediaString;
+                settingsViewData.postScanMediaHandling = Properties.Resources.EjectMediaString;
             }
             else
             {
-                settingsViewData.postScanMediaHandling = Resources.HoldMediaString;
+                settingsViewData.postScanMediaHandling = Properties.Resources.HoldMediaString;
             }
             BindTextBlock(mediaHandling.title, "postScanMediaHandling");
             view.scrollerPanel.Children.Add(mediaHandling);
@@ -90,7 +90,7 @@ namespace SellaVan.Views
                 // The switch starts from the saved setting. OnAutoDeskewSwitch inverts that
                 // setting on every click, so the switch and the setting must stay in step.
                 MenuSelectionSwitch autoDeskew = new MenuSelectionSwitch();
-                autoDeskew.SetTitleText(Resources.AutoDeskewString + ": ", MaxSwitchTextSize, true, true);
+                autoDeskew.SetTitleText(Properties.Resources.AutoDeskewString + ": ", MaxSwitchTextSize, true, true);
             autoDeskew.SetSwitch(pApp.appSettings.useAutoDeskew);
             autoDeskew.hitButton.Click += OnAutoDeskewSwitch;
             view.scrollerPanel.Children.Add(autoDeskew);
@@ -100,7 +100,7 @@ namespace SellaVan.Views
             if (!inSetupMode)
             {
                 MenuSelection scannerMaintenance = new MenuSelection();
-                scannerMaintenance.title.Text = Resources.ScannerMaintenanceString;
+                scannerMaintenance.title.Text = Properties.Resources.ScannerMaintenanceString;
                 scannerMaintenance.OnwardArrow.Visibility = Visibility.Visible;
                 scannerMaintenance.hitButton.Click += OnStackItemSelected;
                 scannerMaintenance.hitButton.Click += OnscannerMaintenance;
@@ -139,18 +139,18 @@ namespace SellaVan.Views
         {
             menu3 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu3 as ListMenuView;
-            view.title.Text = Resources.MediaWidthString;
+            view.title.Text = Properties.Resources.MediaWidthString;
             view.BackButton.Visibility = Visibility.Visible;
             view.BackButton.hitButton.Click += OnBackButtonToMenu2;
 
             MenuSelection standView = new MenuSelection();
-            standView.title.Text = Resources.StandardString;
+            standView.title.Text = Properties.Resources.StandardString;
             standView.hitButton.Click += OnStackItemSelected;
             standView.hitButton.Click += OnScannerAutoSizeTypeSelection;
             view.scrollerPanel.Children.Add(standView);
 
             MenuSelection qVHiView = new MenuSelection();
-            qVHiView.title.Text = Resources.QualityVHighString;
+            qVHiView.title.Text = Properties.Resources.QualityVHighString;
             qVHiView.hitButton.Click += OnStackItemSelected;
             qVHiView.hitButton.Click += OnGsEngineAutoSelectected;
             view.scrollerPanel.Children.Add(qVHiView);
@@ -170,12 +170,12 @@ namespace SellaVan.Views
 
         private void OnGsEngineAutoSelectected(object sender, RoutedEventArgs e)
         {
-            settingsViewData.autoSizeType = Resources.QualityVHighString;
+            settingsViewData.autoSizeType = Properties.Resources.QualityVHighString;
         }
 
         private void OnScannerAutoSizeTypeSelection(object sender, RoutedEventArgs e)
         {
-            settingsViewData.autoSizeType = Resources.StandardString;
+            settingsViewData.autoSizeType = Properties.Resources.StandardString;
         }
 
 
@@ -183,18 +183,18 @@ namespace SellaVan.Views
         {
             menu3 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu3 as ListMenuView;
-            view.title.Text = Resources.PostScanString;
+            view.title.Text = Properties.Resources.PostScanString;
             view.BackButton.Visibility = Visibility.Visible;
             view.BackButton.hitButton.Click += OnBackButtonToMenu2;
 
             MenuSelection eject = new MenuSelection();
-            eject.title.Text = Resources.EjectMediaString;
+            eject.title.Text = Properties.Resources.EjectMediaString;
             eject.hitButton.Click += OnStackItemSelected;
             eject.hitButton.Click += OnPostScanEject;
             view.scrollerPanel.Children.Add(eject);
 
             MenuSelection hold = new MenuSelection();
-            hold.title.Text = Resources.HoldMediaString;
+            hold.title.Text = Properties.Resources.HoldMediaString;
             hold.hitButton.Click += OnStackItemSelected;
             hold.hitButton.Click += OnPostScanHold;
             view.scrollerPanel.Children.Add(hold);
@@ -215,19 +215,19 @@ namespace SellaVan.Views
 
         private void OnPostScanHold(object sender, RoutedEventArgs e)
         {
-            settingsViewData.postScanMediaHandling = Resources.HoldMediaString;
+            settingsViewData.postScanMediaHandling = Properties.Resources.HoldMediaString;
         }
 
         private void OnPostScanEject(object sender, RoutedEventArgs e)
         {
-            settingsViewData.postScanMediaHandling = Resources.EjectMediaString;
+            settingsViewData.postScanMediaHandling = Properties.Resources.EjectMediaString;
         }
 
         private void OnscannerMaintenance(object sender, RoutedEventArgs e)
         {
             menu3 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu3 as ListMenuView;
-            view.title.Text = Resources.ScannerMaintenanceString;
+            view.title.Text = Properties.Resources.ScannerMaintenanceString;
             view.BackButton.Visibility = Visibility.Visible;
             view.BackButton.hitButton.Click += OnBackButtonToMenu2;
 
@@ -241,21 +241,21 @@ namespace SellaVan.Views
             view.scrollerPanel.Children.Add(PowerSaver);
 
             MenuSelection calibrateScanner = new MenuSelection();
-            calibrateScanner.title.Text = Resources.CalibrationString;
+            calibrateScanner.title.Text = Properties.Resources.CalibrationString;
             calibrateScanner.OnwardArrow.Visibility = Visibility.Visible;
             calibrateScanner.hitButton.Click += OnCalibrateScanner;
             calibrateScanner.hitButton.Click += OnStackItemSelected;
             view.scrollerPanel.Children.Add(calibrateScanner);
 
             MenuSelection updateFirmware = new MenuSelection();
-            updateFirmware.title.Text = Resources.FirmwareString + ": " + pApp.GetScannerFirmwareString();
+            updateFirmware.title.Text = Properties.Resources.FirmwareString + ": " + pApp.GetScannerFirmwareString();
             updateFirmware.OnwardArrow.Visibility = Visibility.Visible;
             updateFirmware.hitButton.Click += OnStackItemSelected;
             updateFirmware.hitButton.Click += OnUpdateFirmware;
             view.scrollerPanel.Children.Add(updateFirmware);
 
             MenuSelection engMenu = new MenuSelection();
-            engMenu.title.Text = Resources.EngineerMenuString;
+            engMenu.title.Text = Properties.Resources.EngineerMenuString;
             engMenu.OnwardArrow.Visibility = Visibility.Visible;
             engMenu.hitButton.Click += OnStackItemSelected;
             engMenu.hitButton.Click += OnEngineeringMenu;
@@ -268,12 +268,12 @@ namespace SellaVan.Views
         {
             menu4 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu4 as ListMenuView;
-            view.title.Text = Resources.CalibrationString;
+            view.title.Text = Properties.Resources.CalibrationString;
             view.BackButton.Visibility = Visibility.Visible;
             view.BackButton.hitButton.Click += OnBackButtonToMenu3;
 
             MenuSelection Calibrate = new MenuSelection();
-            Calibrate.title.Text = Resources.CalibrateString;
+            Calibrate.title.Text = Properties.Resources.CalibrateString;
             Calibrate.hitButton.Click += OnStackItemSelected;
             Calibrate.hitButton.Click += OnScannerNormalise;
             view.scrollerPanel.Children.Add(Calibrate);
@@ -283,7 +283,7 @@ namespace SellaVan.Views
             if (pApp.allowFADGI)
             {
                 MenuSelection FADGICalibrate = new MenuSelection();
-                FADGICalibrate.title.Text = Resources.CalibrationString + " [FADGI]";
+                FADGICalibrate.title.Text = Properties.Resources.CalibrationString + " [FADGI]";
                 FADGICalibrate.OnwardArrow.Visibility = Visibility.Visible;
                 FADGICalibrate.hitButton.Click += OnStackItemSelected;
                 FADGICalibrate.hitButton.Click += OnFADGICalibration;
@@ -291,7 +291,7 @@ namespace SellaVan.Views
             }
 
             MenuSelection AutoStitch  = new MenuSelection();
-            AutoStitch.title.Text = Resources.AutoStitchString;
+            AutoStitch.title.Text = Properties.Resources.AutoStitchString;
             AutoStitch.hitButton.Click += OnStackItemSelected;
             AutoStitch.hitButton.Click += OnAutoStitchScanner;
             view.scrollerPanel.Children.Add(AutoStitch);
@@ -408,9 +408,9 @@ namespace SellaVan.Views
                 pApp.CloseScannerSearch();
                 if (TaltaDor.Utils_OpenScanner() == false)
                 {
-                    MessageDialog dialog = new MessageDialog(Resources.ScannerCommumicationErrorString, true, true);
+                    MessageDialog dialog = new MessageDialog(Properties.Resources.ScannerCommumicationErrorString, true, true);
                     dialog.okButton.Visibility = Visibility.Visible;
-                    dialog.okButton.title.Text = Resources.OkString;
+                    dialog.okButton.title.Text = Properties.Resources.OkString;
                     dialog.cancelButton.Visibility = Visibility.Collapsed;
                     dialog.ShowDialog();
                     OnEndFirmwareUpdate();
@@ -449,9 +449,9 @@ namespace SellaVan.Views
                         // an error.
                         if (FileInfoPath.Length != 1)
                         {//we dont have the FPGA image
-                            MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (S0)", true, true);
+                            MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (S0)", true, true);
                             dialog.cancelButton.Visibility = Visibility.Collapsed;
-                            dialog.okButton.title.Text = Resources.OkString;
+                            dialog.okButton.title.Text = Properties.Resources.OkString;
                             dialog.ShowDialog();
                             OnEndFirmwareUpdate();
                             return;
@@ -479,9 +479,9 @@ namespace SellaVan.Views
                     //we need firmware!
                     if (FileInfoPath.Length != 1)
                     {
-                        MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (S0)", true, true);
+                        MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (S0)", true, true);
                         dialog.cancelButton.Visibility = Visibility.Collapsed;
-                        dialog.okButton.title.Text = Resources.OkString;
+                        dialog.okButton.title.Text = Properties.Resources.OkString;
                         dialog.ShowDialog();
                         OnEndFirmwareUpdate();
                         return;
@@ -501,19 +501,19 @@ namespace SellaVan.Views
                     switch((res - 1))
                     {
                         case (int)FIRMWARE_SEC_ERR.FIRMWARE_SEC_ERR_OPEN_FAILED:
-                            dialog.title.Text = Resources.FirmwareErrorString + ": " + Resources.MemoryErrorString + "(S1)";
+                            dialog.title.Text = Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.MemoryErrorString + "(S1)";
                             break;
                         case (int)FIRMWARE_SEC_ERR.FIRMWARE_SEC_ERR_NOT_SEC_FILE:
-                            dialog.title.Text = Resources.FirmwareErrorString + ": " + Resources.CabFileErrorString + "(S2)";
+                            dialog.title.Text = Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.CabFileErrorString + "(S2)";
                             break;
                         case (int)FIRMWARE_SEC_ERR.FIRMWARE_SEC_ERR_FAILED_TO_GET_CRC:
-                            dialog.title.Text = Resources.FirmwareErrorString + ": " + Resources.CabFileErrorString + "(S3)";
+                            dialog.title.Text = Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.CabFileErrorString + "(S3)";
                             break;
                         case (int)FIRMWARE_SEC_ERR.FIRMWARE_SEC_ERR_DEVICE_NOT_OPEN:
-                            dialog.title.Text = Resources.FirmwareErrorString + ": " + Resources.ScannerOffLineString + "(S4)";
+                            dialog.title.Text = Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.ScannerOffLineString + "(S4)";
                             break;
                         case (int)FIRMWARE_SEC_ERR.FIRMWARE_SEC_ERR_SCANNER_NOT_ENGINEERED:
-                            dialog.title.Text = Resources.FirmwareErrorString + ": " + Resources.WrongFirmwareString + "(S5)";
+                            dialog.title.Text = Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.WrongFirmwareString + "(S5)";
                             break;
 
                         // An unknown code still shows the dialog and aborts, but with an empty
@@ -522,7 +522,7 @@ namespace SellaVan.Views
                             break;
                     }
                     dialog.cancelButton.Visibility = Visibility.Collapsed;
-                    dialog.okButton.title.Text = Resources.OkString;
+                    dialog.okButton.title.Text = Properties.Resources.OkString;
                     dialog.ShowDialog();
                     OnEndFirmwareUpdate();
                     return;
@@ -533,8 +533,8 @@ namespace SellaVan.Views
                 FileInfoPath = directory.GetFiles("*.bin");
                 if (FileInfoPath.Length != 1)
                 {
-                    MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (B0)", true, true);
-                    dialog.okButton.title.Text = Resources.OkString;
+                    MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (B0)", true, true);
+                    dialog.okButton.title.Text = Properties.Resources.OkString;
                     dialog.cancelButton.Visibility = Visibility.Collapsed;
                     dialog.ShowDialog();
                     OnEndFirmwareUpdate();
@@ -543,9 +543,9 @@ namespace SellaVan.Views
                 res = Utils_CheckCRCFile(FileInfoPath[0].FullName, firmwareCRC, false);
                 if (res != 0)
                 {
-                    MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (B" + res.ToString() + ")", true, true);
+                    MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (B" + res.ToString() + ")", true, true);
                     dialog.cancelButton.Visibility = Visibility.Collapsed;
-                    dialog.okButton.title.Text = Resources.OkString;
+                    dialog.okButton.title.Text = Properties.Resources.OkString;
                     dialog.ShowDialog();
                     OnEndFirmwareUpdate();
                     return;
@@ -564,9 +564,9 @@ namespace SellaVan.Views
                     {//this FPGA needs an spi2 file
                         if (FileInfoPath.Length != 1)
                         {
-                            MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (F0)", true, true);
+                            MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (F0)", true, true);
                             dialog.cancelButton.Visibility = Visibility.Collapsed;
-                            dialog.okButton.title.Text = Resources.OkString;
+                            dialog.okButton.title.Text = Properties.Resources.OkString;
                             dialog.ShowDialog();
                             OnEndFirmwareUpdate();
                             return;
@@ -591,9 +591,9 @@ namespace SellaVan.Views
                     FileInfoPath = directory.GetFiles("*.spi");
                     if (FileInfoPath.Length != 1)
                     {
-                        MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (F0)", true, true);
+                        MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (F0)", true, true);
                         dialog.cancelButton.Visibility = Visibility.Collapsed;
-                        dialog.okButton.title.Text = Resources.OkString;
+                        dialog.okButton.title.Text = Properties.Resources.OkString;
                         dialog.ShowDialog();
                         OnEndFirmwareUpdate();
                         return;
@@ -604,9 +604,9 @@ namespace SellaVan.Views
                 res = Utils_CheckCRCFile(FileInfoPath[0].FullName, fpgaCRC, true);
                 if (res != 0)
                 {
-                    MessageDialog dialog = new MessageDialog(Resources.FirmwareErrorString + ": " + Resources.FileErrorString + " (S" + res.ToString() + ")", true, true);
+                    MessageDialog dialog = new MessageDialog(Properties.Resources.FirmwareErrorString + ": " + Properties.Resources.FileErrorString + " (S" + res.ToString() + ")", true, true);
                     dialog.cancelButton.Visibility = Visibility.Collapsed;
-                    dialog.okButton.title.Text = Resources.OkString;
+                    dialog.okButton.title.Text = Properties.Resources.OkString;
                     dialog.ShowDialog();
                     OnEndFirmwareUpdate();
                     return;
@@ -619,10 +619,10 @@ namespace SellaVan.Views
 
 
                 // This is the last chance to cancel. Nothing has been flashed up to this point.
-                bool? msgResult = new MessageDialog(Resources.ContinueFirmwareInstallString, true, true)
+                bool? msgResult = new MessageDialog(Properties.Resources.ContinueFirmwareInstallString, true, true)
                 {
-                    okButton = { title = { Text = Resources.OkString } },
-                    cancelButton = { title = { Text = Resources.CancelString } }
+                    okButton = { title = { Text = Properties.Resources.OkString } },
+                    cancelButton = { title = { Text = Properties.Resources.CancelString } }
                 }.ShowDialog();
 
                 // OK, Cancel and a null result all end in OnEndFirmwareUpdate. Only OK flashes the
@@ -696,7 +696,7 @@ namespace SellaVan.Views
         /// </summary>
         private void OnEngineeringMenu(object sender, RoutedEventArgs e)
         {
-            PasswordDia dia = new PasswordDia(Resources.ScannerEngineringPasswordString);
+            PasswordDia dia = new PasswordDia(Properties.Resources.ScannerEngineringPasswordString);
             pApp.TimersStop();
             dia.ShowDialog();
             pApp.TimersStart();
@@ -715,7 +715,7 @@ namespace SellaVan.Views
                     else
                     {
                         // A wrong password shows a message, and the menu stays where it is.
-                        BaseMessageDialog.ShowDialog(SellaVan.Properties.Resources.IncorrectPasswordString, false, true);
+                        BaseMessageDialog.ShowDialog(SmartWorks_MFP6.Properties.Resources.IncorrectPasswordString, false, true);
                     }
                 }
                 else
@@ -734,18 +734,18 @@ namespace SellaVan.Views
                 // held there. Back goes to menu3.
                 menu4 = new ListMenuView("SCANNER_SETTINGS");
                 ListMenuView view = menu4 as ListMenuView;
-                view.title.Text = Resources.EngineerMenuString;
+                view.title.Text = Properties.Resources.EngineerMenuString;
                 view.BackButton.Visibility = Visibility.Visible;
                 view.BackButton.hitButton.Click += OnBackButtonToMenu3;
 
                 MenuSelection manualSettings = new MenuSelection();
-                manualSettings.title.Text = Resources.ManualScannerSettingsString;
+                manualSettings.title.Text = Properties.Resources.ManualScannerSettingsString;
                 manualSettings.hitButton.Click += OnStackItemSelected;
                 manualSettings.hitButton.Click += OnManualScannerSettings;
                 view.scrollerPanel.Children.Add(manualSettings);
 
                 MenuSelection restoreValues = new MenuSelection();
-                restoreValues.title.Text = Resources.RestoreScannerValuesString;
+                restoreValues.title.Text = Properties.Resources.RestoreScannerValuesString;
                 restoreValues.hitButton.Click += OnStackItemSelected;
                 restoreValues.hitButton.Click += OnRestoreScannerValues;
                 view.scrollerPanel.Children.Add(restoreValues);
@@ -760,24 +760,24 @@ namespace SellaVan.Views
             // This menu is level 5. Its Back button returns to the engineering menu in menu4.
             menu5 = new ListMenuView("SCANNER_SETTINGS");
             ListMenuView view = menu5 as ListMenuView;
-            view.title.Text = Resources.ManualScannerSettingsString;
+            view.title.Text = Properties.Resources.ManualScannerSettingsString;
             view.BackButton.Visibility = Visibility.Visible;
             view.BackButton.hitButton.Click += OnBackButtonToMenu4;
 
             MenuSelection motorSpeed = new MenuSelection();
-            motorSpeed.title.Text = Resources.MotorSpeedString;
+            motorSpeed.title.Text = Properties.Resources.MotorSpeedString;
             motorSpeed.hitButton.Click += OnStackItemSelected;
             motorSpeed.hitButton.Click += OnScannerMotorSpeed;
             view.scrollerPanel.Children.Add(motorSpeed);
 
             MenuSelection manualStitch = new MenuSelection();
-            manualStitch.title.Text = Resources.ManualStitchString;
+            manualStitch.title.Text = Properties.Resources.ManualStitchString;
             manualStitch.hitButton.Click += OnStackItemSelected;
             manualStitch.hitButton.Click += OnScannerManualStitch;
             view.scrollerPanel.Children.Add(manualStitch);
 
             MenuSelection paperStaging = new MenuSelection();
-            paperStaging.title.Text = Resources.PaperStagingString;
+            paperStaging.title.Text = Properties.Resources.PaperStagingString;
             paperStaging.hitButton.Click += OnStackItemSelected;
             paperStaging.hitButton.Click += OnScannerPaperStaging;
             view.scrollerPanel.Children.Add(paperStaging);

@@ -3,11 +3,10 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using SellaVan;
-using SellaVan.Controls;
-using SellaVan.Properties;
+using SmartWorks_MFP6;
+using SmartWorks_MFP6.Controls;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
 	public partial class EmailSettingsDialog : BaseDia
 	{
@@ -126,7 +125,7 @@ namespace SellaVan.Views
 
             if (SMTPSeverEdit.Text == "")
             {
-                BaseMessageDialog.ShowDialog(Resources.ErrorInvalidServerString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorInvalidServerString, false, true);
                 ok = false;
                 return;
             }
@@ -142,7 +141,7 @@ namespace SellaVan.Views
                 {
                     if (pApp.IsValidEmailAddress(DefaultEmailAddressEdit.Text) == false)
                     {
-                        BaseMessageDialog.ShowDialog(Resources.ErrorInvalidEmailAdressString, false, true);
+                        BaseMessageDialog.ShowDialog(Properties.Resources.ErrorInvalidEmailAdressString, false, true);
 
                         ok = false;
                         return;
@@ -158,7 +157,7 @@ namespace SellaVan.Views
 
             if (SMTPSeverPortEdit.Text == "")
             {
-                BaseMessageDialog.ShowDialog(Resources.ErrorInvalidEmailPort, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorInvalidEmailPort, false, true);
                 ok = false;
                 return;
             }
@@ -166,7 +165,7 @@ namespace SellaVan.Views
             // paste, so it is parsed here without TryParse.
             if (pApp.IsValidEmailPort(Convert.ToInt32(SMTPSeverPortEdit.Text)) == false)
             {
-                BaseMessageDialog.ShowDialog(Resources.ErrorInvalidEmailPort, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorInvalidEmailPort, false, true);
                 ok = false;
                 return;
             }

@@ -1,9 +1,9 @@
-using SellaVan.Controls;
+using SmartWorks_MFP6.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace SellaVan.Views
+namespace SmartWorks_MFP6.Views
 {
     /// <summary>
     /// This dialog lets the user add or edit a folder location,
