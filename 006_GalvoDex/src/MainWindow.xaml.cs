@@ -40,6 +40,8 @@ namespace GalvoDex
         public MainWindow()
         {
             InitializeComponent();
+            // The hidden static timerWaitWindow stays open, so closing this window ends the program.
+            Closed += (s, e) => Application.Current.Shutdown(0);
 
             LogoutButton.IsEnabled = false;
             LogoutButton.Content = Properties.Resources.LogOffString;
@@ -73,6 +75,7 @@ namespace GalvoDex
                 FilesTitle.Visibility = Visibility.Collapsed;
                 FilePanel.Visibility = Visibility.Hidden;
                 SetFolderString();
+                CreateFolderButton.Visibility = Visibility.Visible;
                 fileColumn.Width = new GridLength(0);
             } else {
                 // In download mode the New folder button is hidden but still takes up layout
@@ -810,7 +813,11 @@ namespace GalvoDex
                 Parent = new BoxRequestEntity() { Id = parentId }
             };
 
-            var folder = await boxClient.FoldersManager.CreateAsync(requestParams);
+            try {
+                var folder = await boxClient.FoldersManager.CreateAsync(requestParams);
+            } catch {
+                return false;
+            }
             return true;
         }
     }
