@@ -165,7 +165,7 @@ namespace SmartWorks_MFP6
                 catch (Exception excp)
                 {
                     // Errors reading the folder are shown to the user, and the list stays empty.
-                    BaseMessageDialog.ShowDialog(excp.Message, showCommit: false, showCancel: true);
+                    BaseMessageDialog.ShowDialog(excp.Message, false, true);
                 }
             }));
         }

@@ -127,7 +127,7 @@ namespace SmartWorks_MFP6
                 catch (Exception e)
                 {
                     // On a read error the list stays empty and the message is shown.
-                    BaseMessageDialog.ShowDialog(e.Message, false, true, null);
+                    BaseMessageDialog.ShowDialog(e.Message, false, true);
                 }
             }));
         }
@@ -242,7 +242,7 @@ namespace SmartWorks_MFP6
                 }
                 else
                 {
-                    BaseMessageDialog.ShowDialog(Properties.Resources.NoFileSelectedString, false, true, null);
+                    BaseMessageDialog.ShowDialog(Properties.Resources.NoFileSelectedString, false, true);
                 }
             }
             else
@@ -251,7 +251,7 @@ namespace SmartWorks_MFP6
                 // one, and -1 means no row was chosen.
                 if (lastIndex == -1)
                 {
-                    BaseMessageDialog.ShowDialog(Properties.Resources.NoFileSelectedString, false, true, null);
+                    BaseMessageDialog.ShowDialog(Properties.Resources.NoFileSelectedString, false, true);
                     return;
                 }
                 if (lastIndex < this.folderfileList.Items.Count)
