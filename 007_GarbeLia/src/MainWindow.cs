@@ -13,7 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Dropbox.Api.Team;
+using GalvoDex;
 
 namespace GarbeLia
 {
@@ -82,6 +82,8 @@ namespace GarbeLia
         public MainWindow()
         {
             InitializeComponent();
+            // The hidden static timerWaitWindow stays open, so closing this window ends the program.
+            Closed += (s, e) => Application.Current.Shutdown(0);
 
             pApp = (App)App.Current;
             LogoutButton.IsEnabled = false;
