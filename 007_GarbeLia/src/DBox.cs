@@ -10,7 +10,7 @@ namespace GarbeLia
 {
     /// <summary>
     /// GarbeLia's wrapper over the Dropbox SDK. Folders are Dropbox paths: "" for the root and "/a/b"
-    /// below it. Upload and DownloadFile let errors through to MainWindow, which shows them.
+    /// below it. The uploads and DownloadFile let errors through to MainWindow, which shows them.
     /// </summary>
     internal class DBox
     {
