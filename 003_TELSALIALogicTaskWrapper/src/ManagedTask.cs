@@ -105,6 +105,7 @@ namespace TELSALIA.Logic.TaskWrapper
 
                 try
                 {
+                    Log.Directory = logDirectory;
                     uint result = NativeMethods.OpenLibrary(logDirectory, driverSetup);
                     Initialized = (result == 0u)? true : false;
                     return new CtxResult(result);
