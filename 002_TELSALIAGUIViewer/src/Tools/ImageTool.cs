@@ -3,8 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
-using Galretia.Errors;
-using GalretiaLog;
+using Ctx.Errors;
+using CtxLog;
 using TELSALIA.GUI.Viewer.Helpers;
 using TELSALIA.GUI.Viewer.PInvoke;
 using TELSALIA.Logic.TaskWrapper.ImageTransfer;
@@ -105,7 +105,7 @@ namespace TELSALIA.GUI.Viewer.Tools
         }
         else
         {
-          Log.WriteLine(Log.Level.Error, string.Format("Unable to find ICC file ({0})", (object) str));
+          Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Unable to find ICC file ({0})", (object) str));
           this.Setup.IccSource = "";
         }
       }
@@ -187,10 +187,10 @@ namespace TELSALIA.GUI.Viewer.Tools
         return true;
       ViewerChainPageOptions pageOptions = this.GetPageOptions(update, samplingFactor);
       uint code = this.Setup.ViewerOptions.functions.functionSendPage(this.Setup.ViewerOptions.functions.handle, ref pageOptions);
-      GalretiaResult result = new GalretiaResult(code);
-      if (result != GalretiaResult.OK)
-        Log.WriteLine(Log.Level.Error, string.Format("Error during UpdateData ({0}-{1})", (object) result.Module, (object) result.Value));
-      return result == GalretiaResult.OK;
+      CtxResult result = new CtxResult(code);
+      if (result != CtxResult.OK)
+        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Error during UpdateData ({0}-{1})", (object) result.Module, (object) result.Value));
+      return result == CtxResult.OK;
     }
 
     private ViewerChainPageOptions GetPageOptions(RectangleF update, float samplingFactor)
@@ -217,13 +217,13 @@ namespace TELSALIA.GUI.Viewer.Tools
       this.headerTransfer = header;
       if (header.colorDepth != ColorDepthType.Color16Bpp)
       {
-        Log.WriteLine(Log.Level.Error, string.Format("Invalid color depth ({0})", (object) header.colorDepth));
+        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Invalid color depth ({0})", (object) header.colorDepth));
         return 16777215U;
       }
       this.bitmapTransfer.CreateImage(header.width, header.length);
       this.bitmapTransfer.Lock(ImageLockMode.WriteOnly);
       this.currentLine = 0;
-      return GalretiaResult.OK.Code;
+      return CtxResult.OK.Code;
     }
 
     private uint SubmitLine(IntPtr buffer, int length)
@@ -233,7 +233,7 @@ namespace TELSALIA.GUI.Viewer.Tools
       if (this.currentLine < this.headerTransfer.length)
         NativeMethods.RtlCopyMemory(IntPtr.Add(this.bitmapTransfer.Data.Scan0, this.currentLine * this.bitmapTransfer.Data.Stride), buffer, new UIntPtr((uint) length));
       ++this.currentLine;
-      return GalretiaResult.OK.Code;
+      return CtxResult.OK.Code;
     }
 
     private uint ClosePage()
@@ -241,12 +241,12 @@ namespace TELSALIA.GUI.Viewer.Tools
       // Not locked means no page is open (rejected, cancelled or already closed), so there is
       // nothing to publish.
       if (!this.bitmapTransfer.Locked)
-        return GalretiaResult.OK.Code;
+        return CtxResult.OK.Code;
       // A short page gets its missing rows filled with 0xFF bytes. A long page only produces the
       // warning.
       if (this.currentLine != this.headerTransfer.length)
       {
-        Log.WriteLine(Log.Level.Warning, string.Format("Wrong length received ({0} != {1})", (object) this.currentLine, (object) this.headerTransfer.length));
+        Log.WriteLine(Log.Level.LOG_WARNING, string.Format("Wrong length received ({0} != {1})", (object) this.currentLine, (object) this.headerTransfer.length));
         while (this.currentLine < this.headerTransfer.length)
         {
           int left = this.currentLine * this.bitmapTransfer.Data.Stride;
@@ -259,13 +259,13 @@ namespace TELSALIA.GUI.Viewer.Tools
       this.bitmapTransfer.Unlock();
       lock (this.bitmapLock)
         this.bitmapPaint.SetImage((Bitmap) this.bitmapTransfer.Image.Clone());
-      return GalretiaResult.OK.Code;
+      return CtxResult.OK.Code;
     }
 
     private uint CancelPage()
     {
       this.bitmapTransfer.Unlock();
-      return GalretiaResult.OK.Code;
+      return CtxResult.OK.Code;
     }
 
     public override bool WantMouse(PointF point, ref ViewerCursorType cursor) => this.ToolMode == ToolModeType.Enabled;
