@@ -2013,7 +2013,7 @@ namespace SmartWorks_MFP6.Views
         {
             set
             {
-                PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.MeasureLine, value ? ToolModeType.Edit : ToolModeType.Inactive);
+                PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.MeasureLine, value ? ToolModeType.Enabled : ToolModeType.Hidden);
             }
         }
 
@@ -2111,7 +2111,7 @@ namespace SmartWorks_MFP6.Views
         {
             ShowDeskew = false;
             ShowSelectionRectangle = false;
-            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Edit);
+            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Enabled);
         }
 
         /// <summary>
@@ -2125,7 +2125,7 @@ namespace SmartWorks_MFP6.Views
             deskewDegrees = PreviewViewer.Tools.MeasureLine.AngleInDegrees;
             PreviewViewer.RotationInDegrees = (float)deskewDegrees + rotateAngle;
             ShowDeskew = false;
-            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Edit);
+            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Enabled);
             PreviewViewer.UpdateData(true);
 
             Size size = new Size();
@@ -2441,7 +2441,7 @@ namespace SmartWorks_MFP6.Views
             }
             set
             {
-                PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Selection, value ? ToolModeType.Create : ToolModeType.Behind);
+                PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Selection, value ? ToolModeType.ActiveDraw : ToolModeType.Disabled);
                 selectionOn = value;
             }
         }
@@ -3519,7 +3519,7 @@ namespace SmartWorks_MFP6.Views
                 {
                     ActiviateMainMenu(true);
                 }));
-            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Edit);
+            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Image, ToolModeType.Enabled);
             RectangleF rect = new RectangleF(PointF.Empty, PreviewViewer.GetImageSizeFromMemory());
             PreviewViewer.Tools.PaperFrame.ImageCoordinates = rect;
             PreviewViewer.Tools.Selection.ImageCoordinates = rect;
@@ -3537,7 +3537,7 @@ namespace SmartWorks_MFP6.Views
             float dy = (float)(rect.Height / 10);
             PreviewViewer.Tools.MeasureLine.ImageLine = new LineF(dx, dy, rect.Width - dx, dy);
             lineStyle.upDateDeskew += OnUpdateDeskewValue;
-            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Selection, ToolModeType.Behind);
+            PreviewViewer.Tools.SetToolMode(PreviewViewer.Tools.Selection, ToolModeType.Disabled);
             screenTimer.Stop();
 
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
@@ -4418,7 +4418,7 @@ namespace SmartWorks_MFP6.Views
             {
                 var brush = new System.Drawing.SolidBrush(Color.FromArgb(96, Color.Black));
 
-                if (this.frameTool.ToolMode != ToolModeType.Behind)
+                if (this.frameTool.ToolMode != ToolModeType.Disabled)
                 {
                     using (var region = new Region(rectangle))
                     {
@@ -4427,7 +4427,7 @@ namespace SmartWorks_MFP6.Views
                 }
                 Pen pen;
 
-                if (this.frameTool.ToolMode != ToolModeType.Behind)
+                if (this.frameTool.ToolMode != ToolModeType.Disabled)
                 {
                     pen = new Pen(System.Drawing.Color.Black);
                 }
