@@ -654,10 +654,10 @@ namespace SmartWorks_MFP6
                     break;
                 case InternalFileType.TIFF:
                 case InternalFileType.MTIFF:
-                    retType = FileFormatType.TIF;
+                    retType = FileFormatType.TIFF;
                     break;
                 case InternalFileType.RAW_TIF:
-                    retType = FileFormatType.TIF;
+                    retType = FileFormatType.TIFF;
                     break;
                 default:
                     break;

@@ -673,7 +673,7 @@ namespace SmartWorks_MFP6
 			switch (preset.colourMode)
 			{
 				case ColourMode.BlackAndWhite:
-					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.BLACK_AND_WHITE;
+					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.CM_MONOCHROME_1_BIT;
 					if (preset.monoMode == MonoMode.Threshold)
 					{
 
@@ -690,7 +690,7 @@ namespace SmartWorks_MFP6
 					break;
 
 				case ColourMode.Colour:
-					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.RGB_COLOR;
+					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.CM_COLOR_24_BIT;
 					filterOptions.bwPointOptions.blackpoint = 0;
 					filterOptions.bwPointOptions.whitepoint = 255;
 
@@ -751,7 +751,7 @@ namespace SmartWorks_MFP6
 
 					break;
 				case ColourMode.Greyscale:
-					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.GRAY_SCALE;
+					filterOptions.colorDepthOptions.colorDepth = ColorDepthType.CM_GRAY_8_BIT;
 					filterOptions.lutOptions.blackPoint = preset.filterBlackPoint;
 					filterOptions.lutOptions.whitePoint = preset.filterWhitePoint;
 					filterOptions.sharpenOptions.radius = preset.sharpenRadius;
@@ -2230,11 +2230,11 @@ namespace SmartWorks_MFP6
 			switch (cmode)
 			{
 				case ColourMode.Colour:
-					scannerOptions.colorDepth = ColorDepthType.RGB_COLOR;
+					scannerOptions.colorDepth = ColorDepthType.CM_COLOR_24_BIT;
 					break;
 				case ColourMode.Greyscale:
 				case ColourMode.BlackAndWhite:
-					scannerOptions.colorDepth = ColorDepthType.GRAY_SCALE;
+					scannerOptions.colorDepth = ColorDepthType.CM_GRAY_8_BIT;
 					break;
 			}
 			scannerOptions.Dpi = scanDpi;
@@ -3659,14 +3659,14 @@ namespace SmartWorks_MFP6
 			// Greyscale and unknown depths count 1 byte per pixel, black and white 1/8, and RGB 3.
 			switch (inFileInfo.pages[0].colorDepth)
 			{
-				case ColorDepthType.GRAY_SCALE:
+				case ColorDepthType.CM_GRAY_8_BIT:
 					cm = ColourMode.Greyscale;
 					break;
-				case ColorDepthType.BLACK_AND_WHITE:
+				case ColorDepthType.CM_MONOCHROME_1_BIT:
 					bytesPerPixel = 0.125;
 					cm = ColourMode.BlackAndWhite;
 					break;
-				case ColorDepthType.RGB_COLOR:
+				case ColorDepthType.CM_COLOR_24_BIT:
 					bytesPerPixel = 3;
 					break;
 				default:

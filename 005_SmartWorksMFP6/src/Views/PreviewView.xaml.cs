@@ -619,19 +619,19 @@ namespace SmartWorks_MFP6.Views
 
             var tfo1 = TransferOptions.Default;
 
-            tfo1.transferType = TransferType.TRANSFER_TYPE_MULTI_FILE_ADD;
-            tfo1.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo1.targetOptions.target = TransferTargetType.TRANSFER_TARGET_FILE;
+            tfo1.transferType = TransferType.MULTI_TRANSFER_CONTINUE;
+            tfo1.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo1.targetOptions.target = TransferTargetType.FILE;
             switch (previewData.currentPreset.scanFileType)
             {
                 case InternalFileType.MPDF:
-                    tfo1.targetOptions.file1.fileFormat = FileFormatType.FILE_FORMAT_PDF;
+                    tfo1.targetOptions.file1.fileFormat = FileFormatType.PDF;
                     break;
                 case InternalFileType.MPDFEnc:
-                    tfo1.targetOptions.file1.fileFormat = FileFormatType.FILE_FORMAT_PDF;
+                    tfo1.targetOptions.file1.fileFormat = FileFormatType.PDF;
                     break;
                 case InternalFileType.MTIFF:
-                    tfo1.targetOptions.file1.fileFormat = FileFormatType.FILE_FORMAT_TIFF;
+                    tfo1.targetOptions.file1.fileFormat = FileFormatType.TIFF;
                     break;
                 // Only MPDF, MPDFEnc and MTIFF can be appended; other types leave the format unset
                 // after the message.
@@ -3671,8 +3671,8 @@ namespace SmartWorks_MFP6.Views
         private bool FindAutoDeskew()
         {
             var tfo = TransferOptions.Default;
-            tfo.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo.targetOptions.target = TransferTargetType.TRANSFER_TARGET_NONE;
+            tfo.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo.targetOptions.target = TransferTargetType.NONE;
             var detectTask = managedTask.DetectAlignment(tfo);
             detectTask.Wait();
             if (detectTask.Result.Item1 == CtxResult.OK)
@@ -3692,8 +3692,8 @@ namespace SmartWorks_MFP6.Views
             blackPoint = 0;
             whitePoint = 255;
             var tfo = TransferOptions.Default;
-            tfo.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo.targetOptions.target = TransferTargetType.TRANSFER_TARGET_NONE;
+            tfo.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo.targetOptions.target = TransferTargetType.NONE;
             var detectTask = managedTask.DetectBWPoint(tfo);
             detectTask.Wait();
             if (detectTask.Result.Item1 == CtxResult.OK)
@@ -3873,9 +3873,9 @@ namespace SmartWorks_MFP6.Views
                 copies = 1;
             }
             var tfo = TransferOptions.Default;
-            tfo.transferType = TransferType.TRANSFER_TYPE_SINGLE;
-            tfo.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo.targetOptions.target = TransferTargetType.TRANSFER_TARGET_PRINTER;
+            tfo.transferType = TransferType.TRANSFER_FILE;
+            tfo.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo.targetOptions.target = TransferTargetType.PRINTER;
             tfo.filterOptions = previewData.filterOptions;
             tfo.filterOptions.scaleOptions.factorX = printScale / 100.0;
             tfo.filterOptions.scaleOptions.factorY = printScale / 100.0;
@@ -3942,9 +3942,9 @@ namespace SmartWorks_MFP6.Views
                 copies = 1;
             }
             var tfo = TransferOptions.Default;
-            tfo.transferType = TransferType.TRANSFER_TYPE_SINGLE;
-            tfo.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo.targetOptions.target = TransferTargetType.TRANSFER_TARGET_PRINTER;
+            tfo.transferType = TransferType.TRANSFER_FILE;
+            tfo.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo.targetOptions.target = TransferTargetType.PRINTER;
             tfo.filterOptions = previewData.filterOptions;
             tfo.filterOptions.scaleOptions.factorX = printScale / 100.0;
             tfo.filterOptions.scaleOptions.factorY = printScale / 100.0;
@@ -4077,9 +4077,9 @@ namespace SmartWorks_MFP6.Views
         private void SetUpSaveFile(string filename, FileFormatType fileFormat, ColourMode cm, out TransferOptions tfo)
         {
             tfo = TransferOptions.Default;
-            tfo.transferType = TransferType.TRANSFER_TYPE_SINGLE;
-            tfo.sourceOptions.source = TransferSourceType.TRANSFER_SOURCE_MEMORY;
-            tfo.targetOptions.target = TransferTargetType.TRANSFER_TARGET_FILE;
+            tfo.transferType = TransferType.TRANSFER_FILE;
+            tfo.sourceOptions.source = TransferSourceType.MEMORY;
+            tfo.targetOptions.target = TransferTargetType.FILE;
             tfo.targetOptions.file1.fileFormat = fileFormat;
             SetGSFileCompression(ref tfo, cm, previewData.currentPreset.scanFileType);
             tfo.filterOptions = previewData.filterOptions;
@@ -4198,7 +4198,7 @@ namespace SmartWorks_MFP6.Views
                 case InternalFileType.DWF:
                     if (cm == ColourMode.BlackAndWhite)
                     {
-                        tfo.targetOptions.file1.dwfOptions.tifOptions.compression = TiffCompressionType.TIFF_COMPRESSION_G4;
+                        tfo.targetOptions.file1.dwfOptions.tifOptions.compression = TiffCompressionType.G4;
                     }
                     else
                     {
@@ -4207,7 +4207,7 @@ namespace SmartWorks_MFP6.Views
                     break;
 
                 case InternalFileType.PDFA:
-                    tfo.targetOptions.file1.pdfOptions.version = PdfVersion.PDF_VERSION_PDFA;
+                    tfo.targetOptions.file1.pdfOptions.version = PdfVersion.PDFA_1B;
                     tfo.targetOptions.file1.pdfOptions.jpgOptions.quality = jpgQuality;
                     tfo.targetOptions.file1.pdfOptions.title = "Scan";
                     if (cm == ColourMode.BlackAndWhite)
@@ -4223,7 +4223,7 @@ namespace SmartWorks_MFP6.Views
                 // Unlike PDF/A, plain PDF leaves flateCompression at its default for non-mono
                 // modes.
                 case InternalFileType.PDF:
-                    tfo.targetOptions.file1.pdfOptions.version = PdfVersion.PDF_VERSION_STANDARD;
+                    tfo.targetOptions.file1.pdfOptions.version = PdfVersion.V1_4_COMPATIBLE;
                     tfo.targetOptions.file1.pdfOptions.jpgOptions.quality = jpgQuality;
                     tfo.targetOptions.file1.pdfOptions.title = "Scan";
                     if (cm == ColourMode.BlackAndWhite)
@@ -4236,11 +4236,11 @@ namespace SmartWorks_MFP6.Views
                 case InternalFileType.MTIFF:
                     if (cm == ColourMode.BlackAndWhite)
                     {
-                        tfo.targetOptions.file1.tifOptions.compression = TiffCompressionType.TIFF_COMPRESSION_G4;
+                        tfo.targetOptions.file1.tifOptions.compression = TiffCompressionType.G4;
                     }
                     else
                     {
-                        tfo.targetOptions.file1.tifOptions.compression = TiffCompressionType.TIFF_COMPRESSION_NONE;
+                        tfo.targetOptions.file1.tifOptions.compression = TiffCompressionType.NONE;
                     }
                     break;
 
