@@ -662,6 +662,7 @@ namespace SmartWorks_MFP6.Views
                         }
 
                         pApp.appSettings.remoteManagementPortNumber = (int)correctValue;
+                        settingsViewData.SetRemoteManagementPortUI(pApp.appSettings.remoteManagementPortNumber);
                     }
                     else
                     {

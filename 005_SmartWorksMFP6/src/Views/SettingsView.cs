@@ -6,6 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
+using SettingsViewData = SmartWorks_MFP6.ViewModels.Settings.SettingsViewData;
+
 namespace SmartWorks_MFP6.Views
 {
     public partial class SettingsView : UserControl

@@ -154,8 +154,8 @@ namespace SmartWorks_MFP6.Views
             qVHiView.hitButton.Click += OnStackItemSelected;
             qVHiView.hitButton.Click += OnGsEngineAutoSelectected;
             view.scrollerPanel.Children.Add(qVHiView);
-            // The row marked as selected reflects useScannerAutoSize. The selection handlers here
-            // update only the label text, not the setting.
+            // The row marked as selected reflects useScannerAutoSize. The selection handlers set
+            // the label, and through it the setting.
             if (pApp.appSettings.useScannerAutoSize)
             {
                 standView.selected = true;
@@ -199,8 +199,8 @@ namespace SmartWorks_MFP6.Views
             hold.hitButton.Click += OnPostScanHold;
             view.scrollerPanel.Children.Add(hold);
 
-            // The row marked as selected reflects scanEjectRear. The Hold and Eject handlers
-            // change only the displayed string.
+            // The row marked as selected reflects scanEjectRear. The Hold and Eject handlers set
+            // the displayed string, and through it the setting.
             if (pApp.appSettings.scanEjectRear)
             {
                 eject.selected = true;
