@@ -15,9 +15,8 @@ namespace SmartWorks_MFP6
 
             if (!TaltaDor.Utils_OpenScanner())
             {
-                // The dialog is built with OK hidden and Cancel as the default, then reshaped into
-                // a single OK button.
-                SmartWorks_MFP6.Controls.MessageDialog md = new SmartWorks_MFP6.Controls.MessageDialog(Properties.Resources.ScannerCommumicationErrorString, trueCancelFalseOK: true, hideOkButton: true);
+                // The dialog shows a single OK button.
+                SmartWorks_MFP6.Controls.MessageDialog md = new SmartWorks_MFP6.Controls.MessageDialog(Properties.Resources.ScannerCommumicationErrorString, false);
                 md.okButton.Visibility = Visibility.Visible;
                 md.okButton.title.Text = Properties.Resources.OkString;
                 md.cancelButton.Visibility = Visibility.Collapsed;

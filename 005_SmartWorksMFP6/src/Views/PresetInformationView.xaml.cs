@@ -231,12 +231,12 @@ namespace SmartWorks_MFP6.Views
             }
 
             // Rendering intent is shown for colour only and not for RAW_TIF output; any value
-            // other than RelativeWhite is labelled as absolute.
+            // other than COLORIMETRIC (relative white point) is labelled as absolute.
             if (preset.colourMode == ColourMode.Colour && preset.scanFileType != InternalFileType.RAW_TIF)
             {
                 AddNewText(SmartWorks_MFP6.Properties.Resources.RenderingIntentString + ":", " ", familyLabelFontSize, true);
                 string renderingIntent = SmartWorks_MFP6.Properties.Resources.AbsoluteWhitePointString;
-                if (preset.renderingIntent == RenderingIntent.RelativeWhite)
+                if (preset.renderingIntent == RENDERING_INTENT.COLORIMETRIC)
                 {
                     renderingIntent = SmartWorks_MFP6.Properties.Resources.RelativeWhitePointString;
                 }

@@ -1,5 +1,6 @@
 using System.Text;
 using System.Windows;
+using static System.Windows.Application;
 using System.Windows.Controls;
 using System.Windows.Media;
 using SmartWorks_MFP6.Controls;

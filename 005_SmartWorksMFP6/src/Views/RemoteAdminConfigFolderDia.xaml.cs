@@ -100,18 +100,18 @@ namespace SmartWorks_MFP6.Views
                     {
                         // A non-zero return is shown as a bare error number after the generic
                         // error text.
-                        BaseMessageDialog diaMessageDialog = BaseMessageDialog.ShowDialog(Properties.Resources.ErrorString + " " + iErr.ToString(), false, true);
+                        BaseMessageDialog.ShowDialog(Properties.Resources.ErrorString + " " + iErr.ToString(), false, true);
                     }
                     else
                     {
-                        BaseMessageDialog diaMessageDialog = BaseMessageDialog.ShowDialog(Properties.Resources.NetworkConnectionOkString, false, true);
+                        BaseMessageDialog.ShowDialog(Properties.Resources.NetworkConnectionOkString, false, true);
                     }
                 }
                 catch (Exception ex)
                 {
                     // Exceptions from the upload are caught and their message is shown, so a
                     // failed test never closes the dialog.
-                    BaseMessageDialog diaMessageDialog = BaseMessageDialog.ShowDialog(ex.Message, false, true);
+                    BaseMessageDialog.ShowDialog(ex.Message, false, true);
                 }
 
                 // Returning here keeps the remote admin form from also running the shared-folder
@@ -126,11 +126,11 @@ namespace SmartWorks_MFP6.Views
             // credentials.
             if (theConnect.Connect(sServerDir, theNetworkCredentials, true) == true)
             {
-                BaseMessageDialog diaMessageDialog = BaseMessageDialog.ShowDialog(Properties.Resources.NetworkConnectionOkString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.NetworkConnectionOkString, false, true);
             }
             else
             {
-                BaseMessageDialog diaMessageDialog = BaseMessageDialog.ShowDialog(Properties.Resources.ErrorFailedToContactServerString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorFailedToContactServerString, false, true);
             }
         }
 
@@ -146,13 +146,13 @@ namespace SmartWorks_MFP6.Views
             // below also rejects whitespace, so "  " passes as a server name.
             if (Server.tBox.Text == "")
             {
-                BaseMessageDialog diaMessageDialog2 = BaseMessageDialog.ShowDialog(Properties.Resources.ErrorEmptyServerNameString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorEmptyServerNameString, false, true);
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(ServerDirectory.tBox.Text))
             {
-                BaseMessageDialog diaMessageDialog2 = BaseMessageDialog.ShowDialog(Properties.Resources.ErrorEmptySubFolderNameString, false, true);
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorEmptySubFolderNameString, false, true);
                 return;
             }
 

@@ -76,7 +76,7 @@ namespace SmartWorks_MFP6.Views
                 SecurityIdentifier sid = new SecurityIdentifier(sidStr);
                 if (sid != null)
                 {
-                    FileSystemRights rights = ShareLocalFolder.GetPermissions(path, sid);
+                    FileSystemRights rights = (FileSystemRights)ShareLocalFolder.GetPermissions(path, sid);
                     if (rights != 0)
                     {
                         res = true;

@@ -2458,7 +2458,7 @@ namespace SmartWorks_MFP6.Views
                             {
                                 // A failed browse shows the error and restarts the timers. It then
                                 // falls through to return false.
-                                MessageDialog.ShowDialog(e.Message, false);
+                                BaseMessageDialog.ShowDialog(e.Message, false);
                                 app.TimersStart();
                             }
                         }
@@ -2516,7 +2516,7 @@ namespace SmartWorks_MFP6.Views
                     }
                     catch (Exception e)
                     {
-                        MessageDialog.ShowDialog(e.Message, false);
+                        BaseMessageDialog.ShowDialog(e.Message, false);
                         app.TimersStart();
                     }
                 }
@@ -4069,7 +4069,7 @@ namespace SmartWorks_MFP6.Views
 
         void OnGoButton(object sender, RoutedEventArgs e)
         {
-            ((App)Application.Current).OnGoButton();
+            ((App)Application.Current).OnGoButton(false);
         }
     }
 }
