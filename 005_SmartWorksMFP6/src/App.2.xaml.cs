@@ -4,7 +4,7 @@ namespace SmartWorks_MFP6
     using TELSALIA.Logic.TaskWrapper;
     using MFPAdminInterface;
     using SmartWorks_MFP6.Controls;
-    using SmartWorks_MFP6.GSProxyScanModule;
+    using Scanner = TELSALIA.Logic.TaskWrapper.Scanner;
     using SmartWorks_MFP6.Views;
     using System;
     using System.Collections.Generic;

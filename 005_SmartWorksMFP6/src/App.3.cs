@@ -18,7 +18,6 @@ using MFPAdminInterface;
 using System.Windows.Media.Imaging;
 using Microsoft.Web.WebView2.Core;
 using System.Windows.Media;
-using static SmartWorks_MFP6.WPFCustomMessageBox;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;

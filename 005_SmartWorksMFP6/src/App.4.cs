@@ -458,7 +458,7 @@ namespace SmartWorks_MFP6
                         }
                         catch                        
                         {
-                            OnMFPInitFail(filePaths[0]);
+                            OnMFPInitFail(filePaths[0], false, true);
                             currentUser = new User();
                         }
                     }
@@ -657,9 +657,10 @@ namespace SmartWorks_MFP6
                     if (!string.IsNullOrWhiteSpace(user.adminSecString))
                     passStr = SecString.Decrypt(user.adminSecString);
 
-                // create local windows account if NONE exists
+                // create local windows account if NONE exists; its password is the kiosk's, so it
+                // is kept as set and doesn't expire
                 if (!string.IsNullOrWhiteSpace(passStr))
-                    LocalWindowsUser.CreateLocalWindowsAccount(user.name, passStr, user.name, user.name);
+                    LocalWindowsUser.CreateLocalWindowsAccount(user.name, passStr, user.name, user.name, true, true);
 
                 user.userAllowedSharing = true;
             }

@@ -1020,14 +1020,14 @@ namespace SmartWorks_MFP6
 		/// Show login dialog if users are active
 		/// </summary>
 		/// <returns>Dialog result</returns>
-		public bool? ShowLogOn(bool allowCancel = false, bool allowShutDown = false)
+		public bool? ShowLogOn(bool allowCancel = false, bool allowShutDown = false, bool forceAdmin = false)
 		{
 			bool? retVal = null;
 			bool isClosing = false;
 
 			if (appSettings.UsersActive)
 			{
-				LogonDialog ld = new LogonDialog(allowCancel, allowShutDown);
+				LogonDialog ld = new LogonDialog(allowCancel, allowShutDown, forceAdmin);
 
 				TimersStop();
 

@@ -15,7 +15,7 @@ namespace SmartWorks_MFP6 {
     /// Each setter moves the current value into "last" before storing. Call this once per poll:
     /// repeating the same values makes HasChanged false.
     /// </summary>
-    public void SetPrinterStatus(PRINTERSTATUS status, PRINTERSTATUS_DETAIL detail, int printerError) {
+    public void SetPrinterStatus(PRINTERSTATUS status, PRINTERSTATUS_DETAIL detail, int printerError = 0) {
       currentPrinterStatus = status;
       currentDetail = detail;
       currentPrinterError = printerError;

@@ -496,6 +496,7 @@ namespace SmartWorks_MFP6
                             using (CryptoStream outCryptStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
                                 outCryptStream.Write(data, 0, data.Count());
+                                outCryptStream.FlushFinalBlock();
                                 ms.Seek(0, SeekOrigin.Begin);
                                            
                                 var inK = ms.GetBuffer();
@@ -559,7 +560,7 @@ namespace SmartWorks_MFP6
                     return false;
                 }
 
-                return false;
+                return true;
             }
             catch
             {
@@ -588,6 +589,7 @@ namespace SmartWorks_MFP6
                             using (CryptoStream outCryptStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
                                 outCryptStream.Write(data, 0, data.Count());
+                                outCryptStream.FlushFinalBlock();
                                 ms.Seek(0, SeekOrigin.Begin);
 
                                 var inK = ms.GetBuffer();
@@ -679,6 +681,7 @@ namespace SmartWorks_MFP6
                             using (CryptoStream outCryptStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
                                 outCryptStream.Write(data, 0, data.Count());
+                                outCryptStream.FlushFinalBlock();
                                 ms.Seek(0, SeekOrigin.Begin);
 
                                 username = (MFPAdminInterface.Name)co.Deserialize(ms);
@@ -729,6 +732,7 @@ namespace SmartWorks_MFP6
                             using (CryptoStream outCryptStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
                                 outCryptStream.Write(data, 0, data.Count());
+                                outCryptStream.FlushFinalBlock();
                                 ms.Seek(0, SeekOrigin.Begin);
                                 preset = (Preset)co.Deserialize(ms);
 
@@ -790,6 +794,7 @@ namespace SmartWorks_MFP6
                             using (CryptoStream outCryptStream = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
                                 outCryptStream.Write(data, 0, data.Count());
+                                outCryptStream.FlushFinalBlock();
                                 ms.Seek(0, SeekOrigin.Begin);
                                 preset = (Preset)co.Deserialize(ms);
 

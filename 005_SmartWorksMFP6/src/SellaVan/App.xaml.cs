@@ -505,6 +505,15 @@ namespace SmartWorks_MFP6
             return keyOp;
         }
 
+        /// <summary>
+        /// True when keyop.xml holds any key operator detail to show.
+        /// </summary>
+        public bool KeyOperatorInfoAvailable()
+        {
+            KeyOperatorInformation keyOp = LoadKeyOperatorInfo();
+            return keyOp != null && new[] { keyOp.keyOperatorName, keyOp.phoneNumber, keyOp.email, keyOp.systemLocation, keyOp.systemIdentifierStr }.Any(s => !string.IsNullOrWhiteSpace(s));
+        }
+
 
         /// <summary>
         /// Prepare for/Save the current system settings, users and shared folder settings before a reinstall of the MFP
@@ -668,7 +677,8 @@ namespace SmartWorks_MFP6
                     if (ok.Value)
 
                     {
-
+                        WaitWindow ww = new WaitWindow();
+                        ww.SetTitleMessage(SmartWorks_MFP6.Properties.Resources.PleaseWaitString);
                         ww.Show();
 
 
