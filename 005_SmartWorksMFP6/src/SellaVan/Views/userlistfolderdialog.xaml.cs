@@ -200,7 +200,7 @@ namespace SmartWorks_MFP6.Views
         /// </summary>
         private void OnSelectFolder(object sender, RoutedEventArgs e)
         {
-            ConfigAppSettings AS = ((App)Application.Current).appSettings;
+            AllUsersSettings AS = ((App)Application.Current).appSettings;
             if (AS.allowLocalFolderBrowsing)
             {
                 OnShowSelectFolder();
