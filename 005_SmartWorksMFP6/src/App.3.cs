@@ -953,7 +953,7 @@ namespace SmartWorks_MFP6
             // The slots are fixed: 3 is the theme, and 7 and 8 are the WebView2 arguments. Slots
             // left as "" still add a space when joined. Paths are wrapped in quotes because they
             // may contain spaces.
-            string[] paramsToPass = {"-d", "\"-f:" + tempDLFolder + "\"", appSettings.UsersActive ? "-user:" + currentUser!.name : "",
+            string[] paramsToPass = {"-d", "\"-f:" + tempDLFolder + "\"", appSettings.UsersActive ? "\"-user:" + currentUser!.name + "\"" : "",
                                      "-theme:dark", "\"-s:" + settingsFolder + "\"", "-l:" + appSettings.lang, "-r:" + retName, "", ""};
 
             // Theme 1 is passed as the light theme. Every other theme value keeps "-theme:dark".
@@ -1059,6 +1059,12 @@ namespace SmartWorks_MFP6
             {
                 dfltCloudDis = currentUser.lastUsedCloudService;
             }
+            // as the scan view shows it: the other service when this one may not upload
+            CloudServiceName other = dfltCloudDis == CloudServiceName.CSN_DROPBOX ? CloudServiceName.CSN_BOX : CloudServiceName.CSN_DROPBOX;
+            if (!IsCloudServiceAvailable(dfltCloudDis, CloudServiceFunction.CSF_UPLOAD) && IsCloudServiceAvailable(other, CloudServiceFunction.CSF_UPLOAD))
+            {
+                dfltCloudDis = other;
+            }
 
             // get the cloud service app path 
             String cloudAppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
@@ -1076,7 +1082,7 @@ namespace SmartWorks_MFP6
             // Slot 3 is the theme, and slots 6 and 7 are the WebView2 arguments. Unlike the
             // download path, the WebView2 arguments are passed on every system, not just embedded
             // ones.
-            string[] paramsToPass = {"-u", "-f:\"" + filePath + "\"", appSettings.UsersActive ? "-user:" + currentUser!.name : "", "", "-s:" + settingsFolder, "-l:" + appSettings.lang, "", "" };
+            string[] paramsToPass = {"-u", "-f:\"" + filePath + "\"", appSettings.UsersActive ? "\"-user:" + currentUser!.name + "\"" : "", "", "\"-s:" + settingsFolder + "\"", "-l:" + appSettings.lang, "", "" };
 
             if (((App)Application.Current).appSettings.theme == 1)
             {
