@@ -300,7 +300,7 @@ namespace SmartWorks_MFP6
 
         // The profiler that makes a scanner's ICC profile from a scan of its target: ArgyllCMS's
         // scanin (reads the patches, given the target's chart recognition file) and colprof (builds
-        // the profile), in the folder "profiler" beside the program, with the .cht files.
+        // the profile), in the folder "profiler" beside the program, with the targets' .cht files.
         private static string ProfilerFolder
         {
             get { return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "profiler"); }
@@ -320,7 +320,8 @@ namespace SmartWorks_MFP6
         public bool CreateScannerProfile(string refFile, string tiffFile, string targetName)
         {
             string scannerId = appSettings.lastUsedScanner;
-            string chart = Path.Combine(ProfilerFolder, targetName == "DL1_FADGI" ? "dl1.cht" : "it8.cht");
+            // the target's chart recognition file: it8.cht, it8_2.cht, dl1.cht
+            string chart = Path.Combine(ProfilerFolder, targetName.Replace("_FADGI", "").ToLowerInvariant() + ".cht");
 
             if (!CheckForProfiler() || !File.Exists(chart) || !File.Exists(refFile) || !File.Exists(tiffFile) || string.IsNullOrWhiteSpace(scannerId))
             {

@@ -43,7 +43,7 @@ namespace SmartWorks_MFP6
         {
             NETRESOURCE netResource = new NETRESOURCE();
             netResource.dwType = RESOURCETYPE_DISK;
-            netResource.lpRemoteName = remotePath.TrimEnd('\\');
+            netResource.lpRemoteName = ShareOf(remotePath);
 
             string userName = credentials?.UserName;
             if (!string.IsNullOrEmpty(credentials?.Domain))
@@ -77,7 +77,16 @@ namespace SmartWorks_MFP6
         /// </summary>
         public static void Close(string remotePath)
         {
-            WNetCancelConnection2(remotePath.TrimEnd('\\'), 0, true);
+            WNetCancelConnection2(ShareOf(remotePath), 0, true);
+        }
+
+        /// <summary>
+        /// The share a path lies in: \\server\share of \\server\share\scans\new.
+        /// </summary>
+        private static string ShareOf(string path)
+        {
+            string[] parts = path.TrimStart('\\').Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            return path.StartsWith(@"\\") && parts.Length >= 2 ? @"\\" + parts[0] + "\\" + parts[1] : path.TrimEnd('\\');
         }
 
         public void Dispose()
