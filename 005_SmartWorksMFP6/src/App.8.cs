@@ -191,11 +191,12 @@ namespace SmartWorks_MFP6
         /// folder, for the embedded system to apply when the program ends. The copy runs on its own
         /// thread and goes on from where an earlier one stopped; while it runs
         /// currentDownloadComplete is false and EndApp waits. Clearing oktoContinueDownload stops it
-        /// after the current block.
+        /// after the current block. One check a shutdown: once EndApp has been held up
+        /// (shutDownDelayTimer), its calls that follow start none.
         /// </summary>
         internal void StartLocalUpdateCheck()
         {
-            if (!currentDownloadComplete || string.IsNullOrWhiteSpace(appSettings.updateServerName))
+            if (!currentDownloadComplete || shutDownDelayTimer != null || string.IsNullOrWhiteSpace(appSettings.updateServerName))
             {
                 return;
             }
