@@ -1,7 +1,6 @@
 using TELSALIA.Logic.TaskWrapper;
 using SmartWorks_MFP6.Controls;
 using SmartWorks_MFP6.Views;
-using SmartWorks_MFP6.Views.ImageEditor;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -300,16 +299,17 @@ namespace SmartWorks_MFP6
                 switch (view)
                 {
                     case MyViews.VIEW_HOME:
-                    case MyViews.VIEW_COPY_PREVIEW:
-                    case MyViews.VIEW_EDIT:
-                    case MyViews.VIEW_SETTINGS:
-                    case MyViews.VIEW_COPY_PROGRESS:
-                    case MyViews.VIEW_SCAN_PROGRESS:
-                    case MyViews.VIEW_PRINT:
-                    case MyViews.VIEW_PRINT_PROGRESS:
-                    case MyViews.VIEW_COPY_AND_ARCHIVE_PROGRESS:
-                    case MyViews.VIEW_EDIT_PROGRESS:
+                    case MyViews.VIEW_HOME_FORCED:
+                    case MyViews.VIEW_SCAN_TO_FILE:
+                    case MyViews.VIEW_SCAN_TO_FADGI:
+                    case MyViews.VIEW_SCAN_TO_PRINT:
+                    case MyViews.VIEW_COPY_AND_ARCHIVE:
+                    case MyViews.VIEW_PRINT_FILE:
+                    case MyViews.VIEW_SETTINGS_HOME:
+                    case MyViews.VIEW_HELP:
                     case MyViews.VIEW_PRINTERS_UI:
+                    case MyViews.VIEW_PRINTER_ERROR_HELP:
+                    case MyViews.VIEW_PRINTER_HELP:
                         ((App)Application.Current).TimersStart();
                         hview.SetCurrentView(view, returning);
                         // Navigates only when another page is showing, so the bar is not reloaded
