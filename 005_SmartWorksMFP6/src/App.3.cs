@@ -18,7 +18,6 @@ using MFPAdminInterface;
 using System.Windows.Media.Imaging;
 using Microsoft.Web.WebView2.Core;
 using System.Windows.Media;
-using static SmartWorks_MFP6.WPFCustomMessageBox;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
@@ -971,7 +970,7 @@ namespace SmartWorks_MFP6
                 // however in the kiosk we launched this from the bios temp folder.
                 string sysDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\webView2";
                 paramsToPass[7] = "\"-wv:" + sysDir + "\"";
-                paramsToPass[8] = "-tempWV:" + browserTempFolder;
+                paramsToPass[8] = "-tempWV" + browserTempFolder;
             }
             
             String paramsJoined = String.Join(" ", paramsToPass);
@@ -1092,7 +1091,7 @@ namespace SmartWorks_MFP6
             // however in the kiosk we launched this from the bios temp folder.
             string sysDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\webView2";
             paramsToPass[6] = "\"-wv:" + sysDir + "\"";
-            paramsToPass[7] = "-tempWV:" + browserTempFolder;
+            paramsToPass[7] = "-tempWV" + browserTempFolder;
 
 
 			String paramsJoined = String.Join(" ", paramsToPass);

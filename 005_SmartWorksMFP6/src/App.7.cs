@@ -121,7 +121,6 @@ namespace SmartWorks_MFP6
             usbMon.Start();
             scannerConnectedEvent += OnScannerConnected;
             scannerDisconnectedEvent += OnScannerDisconected;
-            scannerConnectAllowed = true;
             InitialiseScanner();
 
             LoadPrinter();
