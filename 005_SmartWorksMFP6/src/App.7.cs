@@ -105,7 +105,9 @@ namespace SmartWorks_MFP6
             taltaDor.Init(settingsFolder);
             startupOk = true;
 
-            // users, e-mail directory, a current preset for the scanner poll
+            // users, e-mail directory, a current preset for the scanner poll; without user
+            // accounts the Default user is current (LoadUsers replaces it from Default.xml)
+            currentUser = new User();
             LoadUsers(true);
             if (appSettings.UseActiveDirectory)
             {
@@ -126,6 +128,9 @@ namespace SmartWorks_MFP6
             LoadPrinter();
 
             CheckNetworkDiscovery();
+
+            // the usage log e-mail to the administrator, when one is due
+            SendAutoLogAdminEmail();
 
             // remote management: the URL is registered once for each port
             if (appSettings.remoteManagementActive)

@@ -242,6 +242,7 @@ namespace SmartWorks_MFP6
                                 }
                                 if (dlg.raction == REPLACEACTION.REPLACE_ALL)
                                 {
+                                    ReplaceUser(tempUser, users);
                                     replaceAllUsers = true;
                                 }
                                 if (dlg.raction == REPLACEACTION.REPLACE_SKIPALL)

@@ -65,8 +65,8 @@ namespace SmartWorks_MFP6.Views {
                 l.SetOUSearch(ouFilelds);
             }
 
-            // A logon is attempted only when an e-mail or home-folder attribute is set; with both
-            // empty, pressing OK does nothing and adds no line to the result list.
+            // The e-mail and home-folder attributes are read only when set; the logon is tried
+            // either way, as Users.CheckUserLDAP does.
             if (!String.IsNullOrWhiteSpace(emailfield) || !String.IsNullOrWhiteSpace(homeField)) {
                 if (!String.IsNullOrWhiteSpace(emailfield)) {
                     l.SetEmailAttribute(emailfield);
@@ -77,26 +77,26 @@ namespace SmartWorks_MFP6.Views {
                 if (!String.IsNullOrEmpty(userobjectClass)) {
                     l.SetUserClass(userobjectClass);
                 }
-                l.Connect(UserNameControl.tBox.Text, PasswordControl.tBox.Password, true);
+            }
+            l.Connect(UserNameControl.tBox.Text, PasswordControl.tBox.Password, true);
 
-                // Results are appended on each attempt, so repeated tests build up in the list
-                // rather than replacing earlier ones.
-                if (l.connectionOk) {
-                    resBox.Items.Add(Properties.Resources.ConnectingToServerString +
-                        " " + Properties.Resources.OkString);
-                    resBox.Items.Add(Properties.Resources.UserString + " " + UserNameControl.tBox.Text);
+            // Results are appended on each attempt, so repeated tests build up in the list
+            // rather than replacing earlier ones.
+            if (l.connectionOk) {
+                resBox.Items.Add(Properties.Resources.ConnectingToServerString +
+                    " " + Properties.Resources.OkString);
+                resBox.Items.Add(Properties.Resources.UserString + " " + UserNameControl.tBox.Text);
 
-                    if (!String.IsNullOrWhiteSpace(emailfield)) {
-                        resBox.Items.Add(Properties.Resources.EmailAddressString + " " + l.email);
-                    }
-
-                    if (!String.IsNullOrWhiteSpace(homeField)) {
-                        resBox.Items.Add(Properties.Resources.HomeFolderString + " " + l.homeDirectory);
-                    }
-
-                } else {
-                    resBox.Items.Add(Properties.Resources.ErrorFailedToContactServerString);
+                if (!String.IsNullOrWhiteSpace(emailfield)) {
+                    resBox.Items.Add(Properties.Resources.EmailAddressString + " " + l.email);
                 }
+
+                if (!String.IsNullOrWhiteSpace(homeField)) {
+                    resBox.Items.Add(Properties.Resources.HomeFolderString + " " + l.homeDirectory);
+                }
+
+            } else {
+                resBox.Items.Add(Properties.Resources.ErrorFailedToContactServerString);
             }
 
         }
