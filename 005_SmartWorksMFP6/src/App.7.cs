@@ -106,9 +106,12 @@ namespace SmartWorks_MFP6
             startupOk = true;
 
             // users, e-mail directory, a current preset for the scanner poll; without user
-            // accounts the Default user is current (LoadUsers replaces it from Default.xml)
-            currentUser = new User();
+            // accounts the Default user is current, a new one until Default.xml is saved
             LoadUsers(true);
+            if (!appSettings.UsersActive && currentUser == null)
+            {
+                currentUser = new User();
+            }
             if (appSettings.UseActiveDirectory)
             {
                 LoadEmailDirectory();

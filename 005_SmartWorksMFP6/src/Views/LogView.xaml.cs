@@ -105,6 +105,8 @@ namespace SmartWorks_MFP6.Views
         
         private void OnCancelButton(object sender, RoutedEventArgs e)
         {
+            // OnShowUsageLogs stopped the timers; they run again however the window is left.
+            ((App)Application.Current).TimersStart();
             this.Close();
         }
 
