@@ -38,6 +38,8 @@ namespace SmartWorks_MFP6.Views
 
         private void OnOkButton(object sender, RoutedEventArgs e)
         {
+            // each OK checks the dates as they are now, after any rejected entry
+            dateOk = true;
             bool containsError = false;
             DateTime? Startdate = null;
             DateTime? Enddate = null;
