@@ -243,6 +243,7 @@ namespace SmartWorks_MFP6
                                 if (dlg.raction == REPLACEACTION.REPLACE_ALL)
                                 {
                                     replaceAllUsers = true;
+                                    ReplaceUser(tempUser, users);
                                 }
                                 if (dlg.raction == REPLACEACTION.REPLACE_SKIPALL)
                                 {
