@@ -639,7 +639,7 @@ namespace SmartWorks_MFP6.Views
 
             dialog.numpad.HideDecimalPoint();
 
-            dialog.numpad.SetCurrentValue(pApp.appSettings.remoteManagementPortNumber.ToString());
+            dialog.numpad.SetInitDisplay(pApp.appSettings.remoteManagementPortNumber.ToString());
 
             dialog.title.Text = Properties.Resources.PortNumberString;
 
