@@ -244,6 +244,7 @@ namespace SmartWorks_MFP6
                                 {
                                     ReplaceUser(tempUser, users);
                                     replaceAllUsers = true;
+                                    ReplaceUser(tempUser, users);
                                 }
                                 if (dlg.raction == REPLACEACTION.REPLACE_SKIPALL)
                                 {
