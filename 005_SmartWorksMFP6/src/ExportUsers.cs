@@ -242,7 +242,6 @@ namespace SmartWorks_MFP6
                                 }
                                 if (dlg.raction == REPLACEACTION.REPLACE_ALL)
                                 {
-                                    ReplaceUser(tempUser, users);
                                     replaceAllUsers = true;
                                     ReplaceUser(tempUser, users);
                                 }
