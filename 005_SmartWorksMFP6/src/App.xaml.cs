@@ -479,7 +479,7 @@ namespace SmartWorks_MFP6
 			{
 				for (int i = 0; i < presets.PresetsList.Count; i++)
 				{
-					if (presets.PresetsList[i].level != PresetLevel.GLOBAL_PRESET)
+					if (presets.PresetsList[i].level != PresetLevel.FACTORY_PRESET)
 					{
 						if (presets.PresetsList[i].PresetName != SmartWorks_MFP6.Properties.Resources.CustomPresetString)
 						{

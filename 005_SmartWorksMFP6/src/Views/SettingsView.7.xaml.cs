@@ -605,7 +605,7 @@ namespace SmartWorks_MFP6.Views
                 // Only the from group is checked for a value. The to paper is cast from its
                 // nullable field, so it must already be set in the same group, which the callers
                 // ensure before they call this method.
-                double scale = this.CalcScaleFromPaperSizes((PAPER_SIZE_REF)this.fromScalePaper, (PAPER_SIZE_REF)this.toScalePaper);
+                double scale = pApp.CalcScaleFromPaperSizes((PAPER_SIZE_REF)this.fromScalePaper, (PAPER_SIZE_REF)this.toScalePaper);
                 switch (this.fromScalePaperGroup)
                 {
                     case PAPER_GROUP_REF.ANSI:
@@ -662,25 +662,6 @@ namespace SmartWorks_MFP6.Views
                 this.KeepPaperGroup();
                 this.SetUIScale();
             }
-        }
-
-        private double CalcScaleFromPaperSizes(PAPER_SIZE_REF psFrom, PAPER_SIZE_REF psTo)
-        {
-            // The list is built fresh on each call with the four standard groups switched on and a
-            // 200 by 200 inch limit, so a size outside those groups or over that limit may not be
-            // found here.
-            PaperSizesList paperList = new PaperSizesList() { maxWidthInches = 200d, maxHeightInches = 200d };
-            paperList.populatePaperSizeList(false, true, true, true, true, false);
-            double width1;
-            double height1;
-            double width2;
-            double height2;
-            paperList.GetPaperSizeInches(psFrom, out width1, out height1);
-            paperList.GetPaperSizeInches(psTo, out width2, out height2);
-            // Scale is a percentage from widths only: 8.27 in wide to 11.69 in wide gives (11.69 /
-            // 8.27) * 100, about 141. Heights are read but never enter the result, so a change in
-            // height alone does not change the scale.
-            return ((width2 / width1) * 100d);
         }
 
         private void SelectScalePaperSelections(MenuSelection selected)

@@ -251,6 +251,49 @@ namespace SmartWorks_MFP6.Views
         }
 
 
+        private void OnScannerLoadDelay(object sender, RoutedEventArgs e)
+        {
+            long loadDelay = 0;
+            if (OnOpenScannerforCals())
+            {
+                loadDelay = Utils_GetLoadDelay();
+                // As with the motor speed, 0 is a failed read; the dialog accepts 501 to 4999.
+                if (loadDelay == 0)
+                {
+                    MessageDialog mDia = new MessageDialog(Properties.Resources.ScannerCommumicationErrorString + " (ld1)", true, true);
+                    mDia.okButton.Visibility = Visibility.Visible;
+                    mDia.okButton.title.Text = Properties.Resources.OkString;
+                    mDia.cancelButton.Visibility = Visibility.Hidden;
+                    mDia.ShowDialog();
+                    OnCloseScannerForCals();
+                    return;
+                }
+
+                ScannerLoadDelay sDia = new ScannerLoadDelay();
+                sDia.SetLoadDelay(loadDelay);
+
+                bool? dret = sDia.ShowDialog();
+                if (dret == true)
+                {
+                    if (Utils_SetLoadDelay(sDia.GetLoadDelay()) == false)
+                    {
+                        MessageDialog mDia = new MessageDialog(Properties.Resources.ScannerCommumicationErrorString + " (ld2)", true, true);
+                        mDia.okButton.Visibility = Visibility.Visible;
+                        mDia.okButton.title.Text = Properties.Resources.OkString;
+                        mDia.cancelButton.Visibility = Visibility.Hidden;
+                        mDia.ShowDialog();
+                        OnCloseScannerForCals();
+                        return;
+                    }
+                    SaveAndExitScannerCals();
+                }
+                else
+                {
+                    OnCloseScannerForCals();
+                }
+            }
+        }
+
         /// <summary>
         /// Common exit after a calibration value was written. It closes the device, records a
         /// restore point through CheckScannerCals under a wait window, then hands back to the

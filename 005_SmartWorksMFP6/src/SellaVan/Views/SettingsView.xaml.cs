@@ -782,6 +782,12 @@ namespace SmartWorks_MFP6.Views
             paperStaging.hitButton.Click += OnScannerPaperStaging;
             view.scrollerPanel.Children.Add(paperStaging);
 
+            MenuSelection loadDelay = new MenuSelection();
+            loadDelay.title.Text = Properties.Resources.LoadDelayString;
+            loadDelay.hitButton.Click += OnStackItemSelected;
+            loadDelay.hitButton.Click += OnScannerLoadDelay;
+            view.scrollerPanel.Children.Add(loadDelay);
+
             SlideLeft(menu5);
         }
     }
