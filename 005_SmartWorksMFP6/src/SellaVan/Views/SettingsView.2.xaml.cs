@@ -257,18 +257,6 @@ namespace SmartWorks_MFP6.Views
             if (OnOpenScannerforCals())
             {
                 loadDelay = Utils_GetLoadDelay();
-                // As with the motor speed, 0 is a failed read; the dialog accepts 501 to 4999.
-                if (loadDelay == 0)
-                {
-                    MessageDialog mDia = new MessageDialog(Properties.Resources.ScannerCommumicationErrorString + " (ld1)", true, true);
-                    mDia.okButton.Visibility = Visibility.Visible;
-                    mDia.okButton.title.Text = Properties.Resources.OkString;
-                    mDia.cancelButton.Visibility = Visibility.Hidden;
-                    mDia.ShowDialog();
-                    OnCloseScannerForCals();
-                    return;
-                }
-
                 ScannerLoadDelay sDia = new ScannerLoadDelay();
                 sDia.SetLoadDelay(loadDelay);
 
