@@ -970,7 +970,7 @@ namespace SmartWorks_MFP6
                 // however in the kiosk we launched this from the bios temp folder.
                 string sysDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\webView2";
                 paramsToPass[7] = "\"-wv:" + sysDir + "\"";
-                paramsToPass[8] = "-tempWV" + browserTempFolder;
+                paramsToPass[8] = "\"-tempWV" + browserTempFolder + "\"";
             }
             
             String paramsJoined = String.Join(" ", paramsToPass);
@@ -1097,7 +1097,7 @@ namespace SmartWorks_MFP6
             // however in the kiosk we launched this from the bios temp folder.
             string sysDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\webView2";
             paramsToPass[6] = "\"-wv:" + sysDir + "\"";
-            paramsToPass[7] = "-tempWV" + browserTempFolder;
+            paramsToPass[7] = "\"-tempWV" + browserTempFolder + "\"";
 
 
 			String paramsJoined = String.Join(" ", paramsToPass);

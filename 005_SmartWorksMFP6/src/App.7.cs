@@ -105,7 +105,9 @@ namespace SmartWorks_MFP6
             taltaDor.Init(settingsFolder);
             startupOk = true;
 
-            // users, e-mail directory, a current preset for the scanner poll
+            // users, e-mail directory, a current preset for the scanner poll; until LoadUsers reads
+            // Default.xml or a user logs on, the current user is the Default user
+            currentUser = new User();
             LoadUsers(true);
             if (appSettings.UseActiveDirectory)
             {

@@ -89,9 +89,12 @@ namespace SmartWorks_MFP6
             return path.StartsWith(@"\\") && parts.Length >= 2 ? @"\\" + parts[0] + "\\" + parts[1] : path.TrimEnd('\\');
         }
 
+        /// <summary>
+        /// Leaves the connection: ServerFolderSelection lists each folder of the share in a using
+        /// block while it still browses the share, and releases it with Close on OK or Cancel.
+        /// </summary>
         public void Dispose()
         {
-            Close();
         }
     }
 }

@@ -576,6 +576,7 @@ namespace SmartWorks_MFP6
 			if (pApp.multipleDestiantionScanToFileList.Count > 0)
 			{
 				string inFile = pApp.GetScanLastFileName();
+				bool toNetwork = false;
 				foreach (string computerFolder in pApp.multipleDestiantionScanToFileList)
 				{
 					// Only list entries that are folder ids are handled. Copy failures, such as an
@@ -599,12 +600,16 @@ namespace SmartWorks_MFP6
 							}
 							else
 							{
-								// A network folder opens the network save dialog. It runs once per
-								// network entry.
-								SaveToNetwork(deleteFileWhenSavingToNetwork);
+								toNetwork = true;
 							}
 						}
 					}
+				}
+				// The network save window sends to every network entry of the list, so it opens
+				// once, on the UI thread because it is a window.
+				if (toNetwork)
+				{
+					pApp.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => SaveToNetwork(deleteFileWhenSavingToNetwork)));
 				}
 			}
 			else if (pApp.IsUsingTempLocalDirectory())
@@ -623,8 +628,8 @@ namespace SmartWorks_MFP6
 				}));
 			}
 
-			// Cloud and e-mail sending happen only for scan presets.
-			if (pApp.GetCurrentPresetType() == PresetType.SCAN_PRESET)
+			// Cloud and e-mail sending happen only for scan and FADGI presets.
+			if (pApp.GetCurrentPresetType() == PresetType.SCAN_PRESET || pApp.GetCurrentPresetType() == PresetType.FADGI_PRESET)
 			{
 				preset = pApp.GetCurrentPreset();
 				if (cloudAvailable && preset.scanToCloud)

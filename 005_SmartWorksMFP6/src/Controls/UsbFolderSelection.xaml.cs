@@ -26,6 +26,11 @@ namespace SmartWorks_MFP6.Controls
         {
             InitializeComponent();
             rootPath = rootFolder.TrimEnd('\\');
+            // a drive's root keeps its backslash: "E:" alone is the drive's current folder
+            if (rootPath.EndsWith(":"))
+            {
+                rootPath += "\\";
+            }
             startPath = startFolder;
             currentSelection = rootPath;
 

@@ -151,23 +151,23 @@ namespace SmartWorks_MFP6.Controls
                 destinationList.Add(reviewPreset.scanFolder);
             }
 
-            // Copies run off the UI thread; the window closes only after every destination has
-            // been tried.
+            // Copies run off the UI thread; the window closes after every destination has been
+            // tried. Each destination is checked on its own, so of several destinations only the
+            // network ones are sent here.
             Thread workerThread = new Thread(() =>
             {
-                    // If the save path is not a network folder, the window is never closed here.
-                    if (pApp.IsSavePathaNetworkFolder())
+                    foreach (string temp in destinationList)
                     {
-                        foreach (string temp in destinationList)
+                        if (pApp.IsSavePathaNetworkFolder(temp))
                         {
                             SendFileToServer(temp);
                         }
-                        pApp.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
-                          delegate
-                          {
-                              Close();
-                          }));
                     }
+                    pApp.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
+                      delegate
+                      {
+                          Close();
+                      }));
                 
             });
             workerThread.Start();

@@ -21,6 +21,7 @@ namespace SmartWorks_MFP6
 
         public static void DisableGoButton()
         {
+            if (hview != null) hview.DisableGoButton();
         }
 
         /// <summary>

@@ -1291,6 +1291,11 @@ namespace SmartWorks_MFP6.Views
             // construction onwards.
             this.scanView.SetStartButton(func);
         }
+
+        public void DisableGoButton()
+        {
+            this.scanView.DisableGoButton();
+        }
         #endregion
     }
 }
