@@ -637,7 +637,9 @@ namespace SmartWorks_MFP6
 					string inFile = pApp.GetScanLastFileName();
 					try
 					{
-						pApp.SpawnCloudAppForfileSend(inFile);
+						// on the UI thread, as the preview sends it: the helper's exit code may end
+						// the program
+						pApp.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => pApp.SpawnCloudAppForfileSend(inFile)));
 					}
 					catch
 					{
