@@ -178,9 +178,10 @@ namespace SmartWorks_MFP6
 
     /// <summary>
     /// The USB monitor (App.usbMon). It watches Windows device changes through WMI; they arrive on
-    /// another thread. A drive coming or going raises UsbChange (App.OnUsbChange). Once the scanner
-    /// is active, each device change also looks for an imaging device (the device class of
-    /// scanners) and tells App when one came or went.
+    /// another thread. A drive coming or going raises UsbChange (App.OnUsbChange). Each device
+    /// change also looks for an imaging device (the device class of scanners) and tells App when one
+    /// came or went, so a scanner switched on after the start is opened too (SetScannerActive tells
+    /// it the scanner the start opened).
     /// </summary>
     internal class UsbMonitor
     {
@@ -190,7 +191,6 @@ namespace SmartWorks_MFP6
 
         private ManagementEventWatcher volumeWatcher;
         private ManagementEventWatcher deviceWatcher;
-        private bool scannerActive;
         private bool scannerPresent;
 
         public void Start()
@@ -213,17 +213,11 @@ namespace SmartWorks_MFP6
 
         public void SetScannerActive(bool on)
         {
-            scannerActive = on;
             scannerPresent = on && IsImagingDevicePresent();
         }
 
         private void OnDeviceChange(object sender, EventArrivedEventArgs e)
         {
-            if (!scannerActive)
-            {
-                return;
-            }
-
             bool present = IsImagingDevicePresent();
             if (present != scannerPresent)
             {

@@ -100,8 +100,8 @@ namespace SmartWorks_MFP6
         private string _fadgiProfilePath;
 
 
-        private List<int> multiPagePrintPageList;
-        public List<string> setsFileList;
+        private List<int> multiPagePrintPageList = new List<int>();
+        public List<string> setsFileList = new List<string>();
 
         private string lastFolderCheckStr;
 

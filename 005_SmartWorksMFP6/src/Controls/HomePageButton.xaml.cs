@@ -19,10 +19,12 @@ namespace SmartWorks_MFP6.Controls
         }
 
         /// <summary>
-        /// Changes only the graphic; the function key in contentControl1 stays.
+        /// The graphic becomes the key as well: the print tile's key is its printer's graphic
+        /// (TZ_PRINTER, PRINT, ...), which the home page and the go button act on.
         /// </summary>
         public void SetGraphic(string graphicName)
         {
+            contentControl1.Content = graphicName;
             graphicControl.Content = graphicName;
         }
     }

@@ -3610,9 +3610,9 @@ namespace SmartWorks_MFP6.Views
         private void OnScanPrefs(object sender, RoutedEventArgs e)
         {
              bool showCopySettings = false;
-            // Copy settings are shown only for archive presets, and the long-scan option only for
-            // scan and long-scan presets.
-            if (scanViewData.currentPreset.type == PresetType.COPY_AND_ARCHIVE_PRESET)
+            // Copy settings (sets) are shown only for copy presets, and the long-scan option only
+            // for scan and long-scan presets.
+            if (scanViewData.currentPreset.type == PresetType.COPY_PRESET)
             {
                 showCopySettings = true;
             }
