@@ -549,7 +549,8 @@ namespace SmartWorks_MFP6
 			Preset preset = pApp.GetCurrentPreset();
 			if (pApp.IsPDFEcryptedFileType(preset.scanFileType))
 			{
-				EncryptPDF();
+				// on the UI thread, as the saves below: it shows the password window
+				pApp.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => EncryptPDF()));
 			}
 
 			bool cloudAvailable = false;
