@@ -691,6 +691,11 @@ namespace SmartWorks_MFP6
                     }
 
                 }
+                else if (taltaDor != null)
+                {
+                    // closed above for every system, so reopened here too
+                    ReOpenScannerSearch();
+                }
               
             }
             catch
