@@ -39,6 +39,8 @@ namespace SmartWorks_MFP6.Views
             // the New port buttons.
             NewPortButtonIP.hitButton.Click += OnNewPort;
             NewPortButtonIP.title.Text = Properties.Resources.NewPortIPString;
+            NewPortButtonName.hitButton.Click += OnNewNamedPort;
+            NewPortButtonName.title.Text = Properties.Resources.NewPortByPrinterNameString;
             // the selection holders.
             SetPortGrid.Visibility = Visibility.Hidden;
             okStack.Visibility = Visibility.Hidden;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -211,6 +212,13 @@ namespace SmartWorks_MFP6.Views
             printerSetup.hitButton.Click += OnSelectPrinter;
             lmv.scrollerPanel.Children.Add(printerSetup);
 
+            MenuSelection installPrinter = new MenuSelection();
+            installPrinter.title.Text = Properties.Resources.InstallNewPrinterString;
+            installPrinter.OnwardArrow.Visibility = Visibility.Visible;
+            installPrinter.hitButton.Click += OnStackItemSelected;
+            installPrinter.hitButton.Click += OnInstallNewPrinter;
+            lmv.scrollerPanel.Children.Add(installPrinter);
+
             MenuSelectionSwitch monitoring = new MenuSelectionSwitch();
             monitoring.SetTitleText(Properties.Resources.PrinterMonitoringString + ": ", MaxSwitchTextSize, true, true);
             monitoring.SetSwitch(pApp.appSettings.printerStatusMonitoring);
@@ -244,6 +252,77 @@ namespace SmartWorks_MFP6.Views
                 lastSelectedPrinter = dialog.GetSelected();
                 printerMaintenanceSupportSet = false;
                 pApp.SetPrinterSpooler(lastSelectedPrinter, true);
+            }
+        }
+
+        /// <summary>
+        /// The printer models the program has drivers for. A model picked there is installed on a
+        /// port chosen in InstallPrinterSelectPort: a USB port or a network one (which may be new).
+        /// </summary>
+        private void OnInstallNewPrinter(object sender, RoutedEventArgs e)
+        {
+            List<string> models = new List<string>();
+            List<string> drivers = new List<string>();
+            pApp.GetPrinterDriverList(models, drivers);
+
+            menu3 = new ListMenuView("PRINTER_SETTINGS");
+            ListMenuView lmv = menu3 as ListMenuView;
+            lmv.title.Text = Properties.Resources.InstallNewPrinterString;
+            lmv.BackButton.Visibility = Visibility.Visible;
+            lmv.BackButton.hitButton.Click += OnBackButtonToMenu2;
+
+            for (int i = 0; i < models.Count; i++)
+            {
+                MenuSelection model = new MenuSelection();
+                model.title.Text = models[i];
+                model.dataTextStr = models[i];
+                model.dataTextStr2 = drivers[i];
+                model.OnwardArrow.Visibility = Visibility.Visible;
+                model.hitButton.Click += OnStackItemSelected;
+                model.hitButton.Click += OnInstallPrinterModel;
+                lmv.scrollerPanel.Children.Add(model);
+            }
+            SlideLeft(menu3);
+        }
+
+        /// <summary>
+        /// The kind of port for the model picked; each item carries the model and its driver.
+        /// </summary>
+        private void OnInstallPrinterModel(object sender, RoutedEventArgs e)
+        {
+            MenuSelection model = GetMenuSelectionFromButton(sender);
+
+            menu4 = new ListMenuView("PRINTER_SETTINGS");
+            ListMenuView lmv = menu4 as ListMenuView;
+            lmv.title.Text = model.dataTextStr + ": " + Properties.Resources.PortString;
+            lmv.BackButton.Visibility = Visibility.Visible;
+            lmv.BackButton.hitButton.Click += OnBackButtonToMenu3;
+
+            foreach (bool usb in new[] { true, false })
+            {
+                MenuSelection portType = new MenuSelection();
+                portType.title.Text = usb ? Properties.Resources.UsbString : Properties.Resources.NetworkString;
+                portType.dataTextStr = model.dataTextStr;
+                portType.dataTextStr2 = model.dataTextStr2;
+                portType.Tag = usb;
+                portType.hitButton.Click += OnStackItemSelected;
+                portType.hitButton.Click += OnInstallPrinterOnPort;
+                lmv.scrollerPanel.Children.Add(portType);
+            }
+            SlideLeft(menu4);
+        }
+
+        private void OnInstallPrinterOnPort(object sender, RoutedEventArgs e)
+        {
+            MenuSelection portType = GetMenuSelectionFromButton(sender);
+            InstallPrinterSelectPort dialog = new InstallPrinterSelectPort((bool)portType.Tag);
+            pApp.TimersStop();
+            dialog.ShowDialog();
+            pApp.TimersStart();
+
+            if (dialog.GetDiaRes() && !string.IsNullOrEmpty(dialog.currentPortName))
+            {
+                pApp.InstallPrinter(portType.dataTextStr, dialog.currentPortName, portType.dataTextStr2);
             }
         }
 
