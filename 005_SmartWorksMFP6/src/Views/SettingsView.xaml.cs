@@ -46,13 +46,14 @@ namespace SmartWorks_MFP6.Views
 
                 if (pApp.appSettings.ApachiServerEnabled)
                 {
-                    
+                    pApp.StartApachiServer();
                     // Both branches wait the same ten seconds (10 * 1000 ms); turning on and
                     // turning off hold the busy flag for the same length of time.
                     System.Threading.Thread.Sleep(10 * 1000);
                 }
                 else
                 {
+                    pApp.EndApachiServer();
                     System.Threading.Thread.Sleep(10 * 1000);
                 }
 
