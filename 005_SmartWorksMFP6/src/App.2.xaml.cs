@@ -995,6 +995,14 @@ namespace SmartWorks_MFP6
 
                 adminHost = new ServiceHost(typeof(AdminService), address);
 
+                // The one endpoint of IAdminService. The service encrypts what it hands over itself
+                // (the Init/Init2 key exchange), so the binding adds no security of its own; users,
+                // presets and settings travel as whole byte arrays, so no size limit is put on them.
+                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+                binding.MaxReceivedMessageSize = int.MaxValue;
+                binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+                adminHost.AddServiceEndpoint(typeof(IAdminService), binding, "");
+
                 adminHost.Open();
 
             }

@@ -126,9 +126,17 @@ namespace SmartWorks_MFP6
             LoadPrinter();
 
             CheckNetworkDiscovery();
+            // the station's MAC names it in the logs and in the remote admin folder
+            UpdateMacAddress();
 
-            // remote management: the URL is registered once for each port
-            if (appSettings.remoteManagementActive)
+            // remote management: on the LAN the admin service, its URL registered once for each
+            // port; off site the admin folder, whose settings are taken in and the station's put back
+            if (appSettings.remoteManagementActive && !appSettings.remoteManagerLANOnly)
+            {
+                GetAdminFilesFromServer();
+                SendAdminFilesToServer();
+            }
+            else if (appSettings.remoteManagementActive)
             {
                 string port = appSettings.remoteManagementPortNumber.ToString();
                 if (appSettings.lastRemoteManagementPort != appSettings.remoteManagementPortNumber)
@@ -147,6 +155,8 @@ namespace SmartWorks_MFP6
             {
                 StartApachiServer();
             }
+
+            SendAutoLogAdminEmail();
 
             SmartWorks_MFP6.MainWindow mainWindow = new SmartWorks_MFP6.MainWindow();
             MainWindow = mainWindow;
