@@ -105,8 +105,13 @@ namespace SmartWorks_MFP6
             taltaDor.Init(settingsFolder);
             startupOk = true;
 
-            // users, e-mail directory, a current preset for the scanner poll
+            // users, e-mail directory, a current preset for the scanner poll; without user
+            // accounts the Default user is current, a new one until Default.xml is saved
             LoadUsers(true);
+            if (!appSettings.UsersActive && currentUser == null)
+            {
+                currentUser = new User();
+            }
             if (appSettings.UseActiveDirectory)
             {
                 LoadEmailDirectory();
@@ -128,6 +133,9 @@ namespace SmartWorks_MFP6
             CheckNetworkDiscovery();
             // the station's MAC names it in the logs and in the remote admin folder
             UpdateMacAddress();
+
+            // the usage log e-mail to the administrator, when one is due
+            SendAutoLogAdminEmail();
 
             // remote management: on the LAN the admin service, its URL registered once for each
             // port; off site the admin folder, whose settings are taken in and the station's put back
@@ -155,8 +163,6 @@ namespace SmartWorks_MFP6
             {
                 StartApachiServer();
             }
-
-            SendAutoLogAdminEmail();
 
             SmartWorks_MFP6.MainWindow mainWindow = new SmartWorks_MFP6.MainWindow();
             MainWindow = mainWindow;
@@ -188,9 +194,10 @@ namespace SmartWorks_MFP6
 
     /// <summary>
     /// The USB monitor (App.usbMon). It watches Windows device changes through WMI; they arrive on
-    /// another thread. A drive coming or going raises UsbChange (App.OnUsbChange). Once the scanner
-    /// is active, each device change also looks for an imaging device (the device class of
-    /// scanners) and tells App when one came or went.
+    /// another thread. A drive coming or going raises UsbChange (App.OnUsbChange). Each device
+    /// change also looks for an imaging device (the device class of scanners) and tells App when one
+    /// came or went, so a scanner switched on after the start is opened too (SetScannerActive tells
+    /// it the scanner the start opened).
     /// </summary>
     internal class UsbMonitor
     {
@@ -200,7 +207,6 @@ namespace SmartWorks_MFP6
 
         private ManagementEventWatcher volumeWatcher;
         private ManagementEventWatcher deviceWatcher;
-        private bool scannerActive;
         private bool scannerPresent;
 
         public void Start()
@@ -223,17 +229,11 @@ namespace SmartWorks_MFP6
 
         public void SetScannerActive(bool on)
         {
-            scannerActive = on;
             scannerPresent = on && IsImagingDevicePresent();
         }
 
         private void OnDeviceChange(object sender, EventArrivedEventArgs e)
         {
-            if (!scannerActive)
-            {
-                return;
-            }
-
             bool present = IsImagingDevicePresent();
             if (present != scannerPresent)
             {
