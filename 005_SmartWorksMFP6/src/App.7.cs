@@ -131,12 +131,20 @@ namespace SmartWorks_MFP6
             LoadPrinter();
 
             CheckNetworkDiscovery();
+            // the station's MAC names it in the logs and in the remote admin folder
+            UpdateMacAddress();
 
             // the usage log e-mail to the administrator, when one is due
             SendAutoLogAdminEmail();
 
-            // remote management: the URL is registered once for each port
-            if (appSettings.remoteManagementActive)
+            // remote management: on the LAN the admin service, its URL registered once for each
+            // port; off site the admin folder, whose settings are taken in and the station's put back
+            if (appSettings.remoteManagementActive && !appSettings.remoteManagerLANOnly)
+            {
+                GetAdminFilesFromServer();
+                SendAdminFilesToServer();
+            }
+            else if (appSettings.remoteManagementActive)
             {
                 string port = appSettings.remoteManagementPortNumber.ToString();
                 if (appSettings.lastRemoteManagementPort != appSettings.remoteManagementPortNumber)
