@@ -96,6 +96,7 @@ namespace SmartWorks_MFP6
             // program settings, then the language and the presets in it
             appSettings = new AllUsersSettings();
             LoadProgamSettings();
+            CheckCustomPaperSizes();
             LoadCurrentPrinterInfo();
             UpdateUILanguage(appSettings.lang);
             ResetPresets();
@@ -116,7 +117,18 @@ namespace SmartWorks_MFP6
             {
                 LoadEmailDirectory();
             }
-            SetCurrentPreset(appSettings.defaultPresetNameSCAN, PresetType.SCAN_PRESET);
+            // SetCurrentPreset looks among the current user's presets; with user accounts no one is
+            // logged on yet, so the default scan preset is taken whoever saved it (ResetCurrentPreset's
+            // colour preset when it is gone)
+            if (currentUser != null)
+            {
+                SetCurrentPreset(appSettings.defaultPresetNameSCAN, PresetType.SCAN_PRESET);
+            }
+            else
+            {
+                currentPreset = new Preset(GetPresetAdmin(appSettings.defaultPresetNameSCAN, PresetType.SCAN_PRESET)
+                    ?? GetPresetAdmin(SmartWorks_MFP6.Properties.Resources.PresetColorMixedString, PresetType.SCAN_PRESET));
+            }
 
             CheckForGhostScript();
 

@@ -627,6 +627,8 @@ namespace SmartWorks_MFP6
         public void SetFadgiProfile()
         {
             SWLog.WriteEntry(startuplog, "Set fadgi profile", true);
+            // no scanner seen yet (lastUsedScanner "") is id 0, a scanner that can't be identified
+            long.TryParse(appSettings.lastUsedScanner, out long lastUsedScannerId);
             try
             {
                 
@@ -668,7 +670,7 @@ namespace SmartWorks_MFP6
 
 
                                 SWLog.WriteEntry(startuplog, "SetFadgiProfile lastUsedScanner", false);
-                                SetFadgiProfile(Int64.Parse(appSettings.lastUsedScanner));
+                                SetFadgiProfile(lastUsedScannerId);
                             }
 
                             return;
@@ -678,7 +680,7 @@ namespace SmartWorks_MFP6
                     else
                     {
                         // most likely a user is logged on and the scanner is locked...
-                        SetFadgiProfile(Int64.Parse(appSettings.lastUsedScanner));
+                        SetFadgiProfile(lastUsedScannerId);
                     }
 
                     TaltaDor.Utils_CloseScanner();
@@ -700,7 +702,7 @@ namespace SmartWorks_MFP6
             }
             catch
             {
-                SetFadgiProfile(Int64.Parse(appSettings.lastUsedScanner));
+                SetFadgiProfile(lastUsedScannerId);
             }
         }
 

@@ -70,6 +70,8 @@ namespace SmartWorks_MFP6.Views
             pApp.OnChangePrinterStatus += OnPrinterStatusChanged;
             pApp.OnChangePrinterMonitorOn += OnMonitorActiveChanged;
             pApp.scannerStatusChangedEvent += SetScannerStatus; // Used internal to this window currently
+            // the start may have set the scanner's status before this view existed
+            SetScannerStatus(pApp.GetScannerStatus(), null);
             infoButton.Click += OnPrinterInfo;
         }
 

@@ -148,11 +148,11 @@ namespace SmartWorks_MFP6.Views
             // Check if user has admin priviledge to see USB Icon
             if (pApp.appSettings.UsersActive)
             {
-                if (pApp.currentUser.userLevel == UserLevel.User && !pApp.appSettings.allowAutoDectectUSBStickForUsers)
+                if (pApp.GetCurrentUserLevel() == UserLevel.User && !pApp.appSettings.allowAutoDectectUSBStickForUsers)
                 {
                     show = false;
                 }
-                if (pApp.currentUser.userLevel == UserLevel.PowerUser && !pApp.appSettings.allowAutoDectectUSBStickForPowerUsers)
+                if (pApp.GetCurrentUserLevel() == UserLevel.PowerUser && !pApp.appSettings.allowAutoDectectUSBStickForPowerUsers)
                 {
                     show = false;
                 }
