@@ -138,8 +138,8 @@ namespace SmartWorks_MFP6
 
 
 			bool bIsNet = false;
-			// With multiple destinations, only an entry that is a folder ID and equals folderName
-			// is checked. A null folderName therefore never matches and the result is false.
+			// With multiple destinations, only entries that are folder IDs are checked: the one
+			// equal to folderName, or every one for a null folderName (the whole save target).
 			if (multipleDestiantionScanToFileList.Count > 0)
 			{
 				foreach (string pathSt in multipleDestiantionScanToFileList)
@@ -148,7 +148,7 @@ namespace SmartWorks_MFP6
 						continue;
 					if (IsFolderStringAnID(pathSt))
 					{
-						if (pathSt == folderName)
+						if (folderName == null || pathSt == folderName)
 						{
 							if (GetfolderInfoFromId(pathSt).isNetworkFolder == true)
 								bIsNet = true;
@@ -825,8 +825,8 @@ namespace SmartWorks_MFP6
 
         /// <summary>
         /// The user must first be allowed to use the cloud function. CSN_ANY then succeeds if
-        /// either Dropbox or Box is allowed for the user's level. Levels other than User, PowerUser
-        /// and NoLogin always get false.
+        /// either Dropbox or Box is allowed for the user's level, or with user accounts off by the
+        /// no-users switches. Other levels (an Administrator with accounts on) always get false.
         /// </summary>
         public bool IsCloudServiceAvailable(CloudServiceName cloudservice, CloudServiceFunction cloudServiceFunction)
         {
@@ -849,7 +849,7 @@ namespace SmartWorks_MFP6
                             if(appSettings.allowDropBoxForPowerUsers == true || appSettings.allowBoxForPowerUsers == true)
                                 avail = true;
                         }
-                        if(currentUser.userLevel == UserLevel.NoLogin)
+                        if(!appSettings.UsersActive)
                         {
                             if(appSettings.allowDropBoxForNoUsers == true || appSettings.allowBoxForNoUsers == true)
                                 avail = true;
@@ -866,7 +866,7 @@ namespace SmartWorks_MFP6
                             if(appSettings.allowDropBoxForPowerUsers == true)
                                 avail = true;
                         }
-                        if(currentUser.userLevel == UserLevel.NoLogin)
+                        if(!appSettings.UsersActive)
                         {
                             if(appSettings.allowDropBoxForNoUsers == true)
                                 avail = true;
@@ -883,7 +883,7 @@ namespace SmartWorks_MFP6
                             if(appSettings.allowBoxForPowerUsers == true)
                                 avail = true;
                         }
-                        if(currentUser.userLevel == UserLevel.NoLogin)
+                        if(!appSettings.UsersActive)
                         {
                             if(appSettings.allowBoxForNoUsers == true)
                                 avail = true;

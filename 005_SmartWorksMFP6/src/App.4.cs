@@ -1096,8 +1096,8 @@ namespace SmartWorks_MFP6
             bool isTempLocalScanName = false;
             string tempEmailFileName = "";
             
-            // For a temporary local directory the size is measured on lastScanFilePath, but the
-            // reduction below always works on the actual last scan name.
+            // For a temporary local directory the temp copy (lastScanFilePath) is measured,
+            // reduced and attached.
             string attachmentName = GetActualLastScanName();
             if (IsUsingTempLocalDirectory())
                     {
@@ -1110,7 +1110,6 @@ namespace SmartWorks_MFP6
             long reductionCount = fileInfo.Length;
             // Megabytes to bytes, e.g. 10 MB gives 10 × 1024 × 1024 = 10,485,760 bytes.
             long maxEmailSize = appSettings.DefaultEmailMaxAttachSizeMB * 1024 * 1024;
-            attachmentName = GetActualLastScanName();
 
             bool resizeOk = true;
             String ext = Path.GetExtension(attachmentName);

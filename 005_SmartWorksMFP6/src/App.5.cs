@@ -476,14 +476,16 @@ namespace SmartWorks_MFP6
                         try
                         {
 
+                            // The dialog released the share on OK: it is connected again with the
+                            // chosen credentials for the copy.
+                            new ConnectToSharedFolder().Connect(serverbasePath, cred, true);
                             // File.Copy without the overwrite flag throws if the target exists,
                             // which is why the old copy is deleted first.
                             File.Copy(actualScanPath, lastScanFilePath);
                             filename = lastScanFilePath;
-                            // The connection closed here is built from the current user's network
-                            // server and scan folder, not from the path passed in; errors while
-                            // closing are ignored so a successful copy still returns true.
-                            string pathStr = GetServerPath(currentUser.networkServer, currentUser.networkScanFolder);
+                            // The share copied from is released; errors while closing are ignored
+                            // so a successful copy still returns true.
+                            string pathStr = serverbasePath;
                             try {
                                 if (!string.IsNullOrWhiteSpace(pathStr)) { 
                                    ConnectToSharedFolder.Close(pathStr);

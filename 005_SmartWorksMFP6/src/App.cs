@@ -912,7 +912,7 @@ namespace SmartWorks_MFP6
 
 
             // for embedded only..
-            if (appSettings.printerStatusMonitoring == false && currentPreset.type != PresetType.EDIT_PRESET && currentPreset.type != PresetType.SCAN_PRESET && currentPreset.type != PresetType.LONG_SCAN_PRESET)
+            if (appSettings.printerStatusMonitoring == false && currentPreset.type != PresetType.EDIT_PRESET && currentPreset.type != PresetType.SCAN_PRESET && currentPreset.type != PresetType.LONG_SCAN_PRESET && currentPreset.type != PresetType.FADGI_PRESET)
             {
                 if (CheckPrinterStatusBeforeFunction() == false)
                 {

@@ -624,7 +624,7 @@ namespace SmartWorks_MFP6
 					}
 					else
 					{
-						pApp.SaveFromTempToLocal(true);
+						pApp.SaveFromTempToLocal(false);
 					}
 				}));
 			}

@@ -396,9 +396,13 @@ namespace SmartWorks_MFP6.Controls
 
                         ftp.KeepAlive = false;
                         FileInfo ftpfile = new FileInfo(tempLastScan);
+                        // The upload takes its name from the local file, so without overwrite the
+                        // scan is copied locally under the free name worked out above first.
+                        if (!overWriteFile && Path.GetFileName(fileName) != ftpfile.Name)
+                        {
+                            ftpfile = ftpfile.CopyTo(Path.Combine(ftpfile.DirectoryName, Path.GetFileName(fileName)), true);
+                        }
 
-                        // The upload uses the local file's own name, not the fileName worked out
-                        // above.
                         bool reply = ftp.UploadFile2(ftpfile);
                         // The non-short-circuit & evaluates both sides, but the delete still
                         // happens only when both are true.

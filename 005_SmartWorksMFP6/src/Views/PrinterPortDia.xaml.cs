@@ -114,9 +114,9 @@ namespace SmartWorks_MFP6.Views
         {
             NewPrinterIPPort npp = new NewPrinterIPPort();
             Visibility = Visibility.Hidden;
-            bool? res = npp.ShowDialog();
+            npp.ShowDialog();
             Visibility = Visibility.Visible;
-            if (res == true)
+            if (npp.GetDiaRes())
             {
                 string newPortName = npp.GetPortName();
                 currentPortName = newPortName;

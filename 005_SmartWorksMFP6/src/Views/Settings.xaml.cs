@@ -304,12 +304,13 @@ namespace SmartWorks_MFP6.Views
             return retVal;
         }
         /// <summary>
-        /// General users toggle the shared presetDisplayed flag. Every other level keeps visibility
-        /// per user instead, by adding or removing their name in the preset's display-off list.
+        /// Administrators toggle the shared (general) presetDisplayed flag. Every other level keeps
+        /// visibility per user instead, by adding or removing their name in the preset's
+        /// display-off list.
         /// </summary>
         void OnSetPresetDisplayed(object sender, RoutedEventArgs e)
         {
-            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.User)
+            if (pApp.GetCurrentUserLevel(inSetupMode) == UserLevel.Administrator)
             {
                 settingsViewData.currentEditPreset.presetDisplayed = !settingsViewData.currentEditPreset.presetDisplayed;
             }

@@ -1647,6 +1647,12 @@ namespace SmartWorks_MFP6.Views
                             ufiH.userfoldershareType = app.appSettings.defaultFoldershareType;
                             ufiH.networkServer = app.appSettings.defaultNetworkServer;
                         }
+                        // The server prefix is removed from the path, as for a folder added by
+                        // name: the sender joins the server and the folder again.
+                        if (ufiH.folderName.StartsWith(ufiH.networkServer) == true)
+                        {
+                            ufiH.folderName = ufiH.folderName.Remove(0, ufiH.networkServer.Length);
+                        }
                     }
                     ufiH.isDisplayed = false;
                     u.userFolders.Add(ufiH);
@@ -2103,7 +2109,7 @@ namespace SmartWorks_MFP6.Views
             // allowed.
             if (((u.userLevel == UserLevel.PowerUser) && (app.appSettings.allowUserFolderListNetworkLocationsForPowerUsers == false)) ||
                 ((u.userLevel == UserLevel.User) && (app.appSettings.allowUserFolderListNetworkLocationsForUsers == false)) ||
-                ((u.userLevel == UserLevel.NoLogin) && (app.appSettings.allowUsersFolderListNetworkLocationsForNoUsers == false)))
+                ((!app.appSettings.UsersActive) && (app.appSettings.allowUsersFolderListNetworkLocationsForNoUsers == false)))
             {
                 allowNetworkLocationAccess = false;
             }
