@@ -231,13 +231,30 @@ namespace TELSALIA.GUI.Viewer
         private UpdateMethodFlags queuedUpdateFlags = UpdateMethodFlags.Disabled;
         private void DoUpdateData(UpdateMethodFlags updateFlags)
         {
+            try
+            {
+                DoUpdateDataLoop(updateFlags);
+            }
+            catch
+            {
+                lock (thisLock)
+                {
+                    inUpdateData = false;
+                }
+                throw;
+            }
+        }
+
+        private void DoUpdateDataLoop(UpdateMethodFlags updateFlags)
+        {
             while (true)
             {
                 UpdateImageSize();
 
                 if (updateFlags.HasFlag(UpdateMethodFlags.ZoomAll))
                 {
-                    ZoomRectangle(setup.Sizes.Image.ToRectangleF());
+                    var imageRect = setup.Sizes.Image.ToRectangleF();
+                    Dispatcher.Invoke(new Action(() => ZoomRectangle(imageRect)));
                 }
 
                 if (Tools.Image.UpdateData(updateFlags.HasFlag(UpdateMethodFlags.Quality) ? SamplingFactorQuality : SamplingFactorFast))
