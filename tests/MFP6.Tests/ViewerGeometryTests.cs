@@ -3,6 +3,7 @@ using System.Drawing;
 using TELSALIA.GUI.Viewer;
 using TELSALIA.GUI.Viewer.ExtensionMethods;
 using TELSALIA.GUI.Viewer.Helpers;
+using TELSALIA.GUI.Viewer.Tools;
 using Xunit;
 
 namespace MFP6.Tests
@@ -88,6 +89,28 @@ namespace MFP6.Tests
             Assert.Equal((MouseModeType.ResizeE, ViewerCursorType.SizeWE), ResizeMode.CheckBook(new PointF(398, 150), book, spine));
             Assert.Equal((MouseModeType.SpineW, ViewerCursorType.SizeWE), ResizeMode.CheckBook(new PointF(178, 150), book, spine));
             Assert.Equal((MouseModeType.SpineE, ViewerCursorType.SizeWE), ResizeMode.CheckBook(new PointF(223, 150), book, spine));
+        }
+
+        [Fact]
+        public void BookFrameFollowsATouchDragOfItsEdge()
+        {
+            var setup = new Setup();
+            setup.Sizes.Window = new SizeF(800, 600);
+            setup.Sizes.Image = new SizeF(800, 600);
+            setup.Sizes.ImageSelection = new RectangleF(0, 0, 800, 600);
+            var book = new BookTool(setup) { ImageCoordinates = new RectangleF(100, 100, 400, 300), SpineRadius = 20 };
+            var mode = typeof(BaseTool).GetProperty("ToolMode");
+            var cursor = ViewerCursorType.Arrow;
+            // The shown frame is hit first, then Toolbox.SetToolMode puts it into touch resizing.
+            mode.SetValue(book, ToolModeType.Enabled);
+            Assert.True(book.WantMouse(new PointF(498, 250), ref cursor));
+            mode.SetValue(book, ToolModeType.ActiveResize);
+            Assert.True(book.WantMouse(new PointF(498, 250), ref cursor));
+            book.MouseDown(new PointF(498, 250));
+            book.MouseMoved(new PointF(540, 250));
+
+            // The east edge goes to the pointer and the west edge mirrors it about the spine.
+            Assert.Equal(new RectangleF(60, 100, 480, 300), book.ImageCoordinates);
         }
     }
 }

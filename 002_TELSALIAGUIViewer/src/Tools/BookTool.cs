@@ -271,6 +271,8 @@ namespace TELSALIA.GUI.Viewer.Tools
                     break;
             }
 
+            this.imageCoordinates = this.imageCoordinatesMouseDown;
+            this.SpineRadius = this.spineRadiusMouseDown;
             this.NormalizeCoordinates();
         }
 
