@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace TELSALIA.Logic.TaskWrapper.ImageTransfer
 {
     /// <summary>
-    /// The colour depth of a page: of a file's pages, of a scan, of a filter's output, and
-    /// Color16Bpp, the pages the viewer chain sends.
+    /// The colour depth of a page: of a file's pages, of a scan, of a filter's output, of the
+    /// pages the viewer chain sends.
     /// </summary>
     public enum ColorDepthType
     {
@@ -14,7 +14,6 @@ namespace TELSALIA.Logic.TaskWrapper.ImageTransfer
         CM_COLOR_8_BIT,
         CM_COLOR_24_BIT,
         CM_COLOR_32_BIT,
-        Color16Bpp,
     }
 
     /// <summary>

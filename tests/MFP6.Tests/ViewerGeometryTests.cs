@@ -1,15 +1,18 @@
 using System;
 using System.Drawing;
+using Ctx.Errors;
 using TELSALIA.GUI.Viewer;
 using TELSALIA.GUI.Viewer.ExtensionMethods;
 using TELSALIA.GUI.Viewer.Helpers;
 using TELSALIA.GUI.Viewer.Tools;
+using TELSALIA.Logic.TaskWrapper.ImageTransfer;
 using Xunit;
 
 namespace MFP6.Tests
 {
     // 002's geometry (no WPF): the window <-> image mapping the tools draw and drag with, LineF
-    // for the measure line, and the rectangle rules of the frame tools.
+    // for the measure line, the rectangle rules of the frame tools, and the pages the image tool
+    // takes from the chain.
     public class ViewerGeometryTests
     {
         // An 800x600 window showing the image area at (100, 50) of 400x300: zoom 2.
@@ -111,6 +114,22 @@ namespace MFP6.Tests
 
             // The east edge goes to the pointer and the west edge mirrors it about the spine.
             Assert.Equal(new RectangleF(60, 100, 480, 300), book.ImageCoordinates);
+        }
+
+        [Fact]
+        public void ImageToolTakesTheChainsTwentyFourBitPages()
+        {
+            var setup = new Setup();
+            using (new ImageTool(setup))
+            {
+                var open = setup.ViewerOptions.callbackOptions.callbackOpenPage;
+                var page = new ImageTransferHeader { colorDepth = ColorDepthType.CM_COLOR_24_BIT, width = 4, length = 2 };
+                Assert.Equal(CtxResult.OK.Code, open(page));
+                Assert.Equal(CtxResult.OK.Code, setup.ViewerOptions.callbackOptions.callbackCancelPage());
+
+                page.colorDepth = ColorDepthType.CM_GRAY_8_BIT;
+                Assert.NotEqual(CtxResult.OK.Code, open(page));
+            }
         }
     }
 }

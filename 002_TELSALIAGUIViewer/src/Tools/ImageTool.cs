@@ -209,13 +209,13 @@ namespace TELSALIA.GUI.Viewer.Tools
     }
 
     /// <summary>
-    /// Only Color16Bpp is accepted; any other depth gets a non-OK code and nothing is allocated. On
+    /// Only 24-bit colour (CM_COLOR_24_BIT) is accepted; any other depth gets a non-OK code and nothing is allocated. On
     /// success bitmapTransfer stays locked for writing until ClosePage or CancelPage.
     /// </summary>
     private uint OpenPage(ImageTransferHeader header)
     {
       this.headerTransfer = header;
-      if (header.colorDepth != ColorDepthType.Color16Bpp)
+      if (header.colorDepth != ColorDepthType.CM_COLOR_24_BIT)
       {
         Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Invalid color depth ({0})", (object) header.colorDepth));
         return 16777215U;
