@@ -48,49 +48,49 @@ namespace SmartWorks_MFP6
                 switch (headerArray[i])
                 {
                     case "job_account_item_id1":
-                        if (string.IsNullOrEmpty(exref.accountingAccountIDStr))
+                        if (!string.IsNullOrEmpty(exref.accountingAccountIDStr))
                         {
                             break;
                         }
                         exref.accountingAccountIDStr = dataArray[i];
                         break;
                     case "job_account_item_id2":
-                        if (string.IsNullOrEmpty(exref.accountingDepartmentStr))
+                        if (!string.IsNullOrEmpty(exref.accountingDepartmentStr))
                         {
                             break;
                         }
                         exref.accountingDepartmentStr = dataArray[i];
                         break;
                     case "job_account_item_id3":
-                        if (string.IsNullOrEmpty(exref.accountingProjectNumberStr))
+                        if (!string.IsNullOrEmpty(exref.accountingProjectNumberStr))
                         {
                             break;
                         }
                         exref.accountingProjectNumberStr = dataArray[i];
                         break;
                     case "job_account_item_id4":
-                        if (string.IsNullOrEmpty(exref.accountingOrderNumberStr))
+                        if (!string.IsNullOrEmpty(exref.accountingOrderNumberStr))
                         {
                             break;
                         }
                         exref.accountingOrderNumberStr = dataArray[i];
                         break;
                     case "job_account_item_id5":
-                        if (string.IsNullOrEmpty(exref.accountingCustomerIDStr))
+                        if (!string.IsNullOrEmpty(exref.accountingCustomerIDStr))
                         {
                             break;
                         }
                         exref.accountingCustomerIDStr = dataArray[i];
                         break;
                     case "job_account_item_id6":
-                        if (string.IsNullOrEmpty(exref.accountingJobNumberIDStr))
+                        if (!string.IsNullOrEmpty(exref.accountingJobNumberIDStr))
                         {
                             break;
                         }
                         exref.accountingJobNumberIDStr = dataArray[i];
                         break;
                     case "job_account_item_id7":
-                        if (string.IsNullOrEmpty(exref.accountingCommentStr))
+                        if (!string.IsNullOrEmpty(exref.accountingCommentStr))
                         {
                             break;
                         }
@@ -371,7 +371,8 @@ namespace SmartWorks_MFP6
                 {
                     //Assume a dependable print margin of 0.1" (0.2362204724409449cm)
                     inkWidthInches = inkWidthInches - 0.2362204724409449;
-                    printScale = inkWidthInches / widthInches;
+                    if (retVal)
+                        printScale = inkWidthInches / widthInches;
                     return;
                 }
 
