@@ -213,7 +213,7 @@ namespace SmartWorks_MFP6
             Users theUsers = new Users();
 
             // load all users locally, ignore active directory users
-            app.LoadUsersFromDisk(theUsers, true, false);
+            app.LoadUsersFromDisk(theUsers, false, true);
 
             return theUsers.CheckForAdministrator();
         }
