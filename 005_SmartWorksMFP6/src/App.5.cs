@@ -123,11 +123,13 @@ namespace SmartWorks_MFP6
                         {
                             // Cancelling the folder list ends the whole open without showing a
                             // file dialog.
+                            TimersStart();
                             return false;
                         }
                     }
                     else
                     {
+                        TimersStart();
                         return false;
                     }
 
@@ -191,10 +193,12 @@ namespace SmartWorks_MFP6
                                 if (opresult.HasValue && opresult == true)
                                 {
                                     filename = opdlg.GetSelectedFilePath();
+                                    TimersStart();
                                     return true;
                                 }
                                 else
                                 {
+                                    TimersStart();
                                     return false;
                                 }
 
@@ -256,10 +260,12 @@ namespace SmartWorks_MFP6
                                 if (tifResult.HasValue && tifResult == true)
                                 {
                                     filename = openTifDlg.GetSelectedFilePath();
+                                    TimersStart();
                                     return true;
                                 }
                                 else
                                 {
+                                    TimersStart();
                                     return false;
                                 }
                             }
