@@ -622,6 +622,7 @@ namespace SmartWorks_MFP6
 			{
 				oldPreset = presets.GetPreset(SmartWorks_MFP6.Properties.Resources.PresetPrintString, currentUser, mode);
 
+				currentPreset = new Preset(oldPreset);
 				OverrideCurrentPresetFolderSettings();
 				SetDefaultPreset(mode, SmartWorks_MFP6.Properties.Resources.PresetPrintString);
 			}
