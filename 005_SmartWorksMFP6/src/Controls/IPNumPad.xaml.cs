@@ -97,7 +97,7 @@ namespace SmartWorks_MFP6.Controls
             }
 
             // first entered ip and input 0, reject
-            if ((str.Length == 0) && (b.Content.ToString() == "0"))
+            if ((currIP == 0) && (str.Length == 0) && (b.Content.ToString() == "0"))
             {
                 return;
             }
