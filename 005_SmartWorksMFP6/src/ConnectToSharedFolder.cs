@@ -90,7 +90,7 @@ namespace SmartWorks_MFP6
         }
 
         /// <summary>
-        /// Leaves the connection: ServerFolderSelection lists each folder of the share in a using
+        /// Leaves the connection: ServerFileSelection lists each folder of the share in a using
         /// block while it still browses the share, and releases it with Close on OK or Cancel.
         /// </summary>
         public void Dispose()

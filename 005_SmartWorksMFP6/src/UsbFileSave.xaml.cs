@@ -142,14 +142,16 @@ namespace SmartWorks_MFP6
                     {
                         foreach (FileInfo fi in rgFiles)
                         {
-                            // Extension matching is case-sensitive, so ".JPG" is not listed.
-                            // Without a required extension, only jpg, tif and pdf files are shown.
+                            // A required extension is matched case-sensitively. Without one,
+                            // jpg, jpeg, tif, tiff and pdf files are shown, in any case.
                             if (extensionStr == "")
                             {
-                                if (fi.Extension == ".jpg"
-                                    || fi.Extension == ".tif"
-                                    || fi.Extension == ".pdf"
-                                    || fi.Extension == ".jpg")
+                                string ext = fi.Extension.ToLowerInvariant();
+                                if (ext == ".jpg"
+                                    || ext == ".tif"
+                                    || ext == ".pdf"
+                                    || ext == ".tiff"
+                                    || ext == ".jpeg")
                                 {
                                     this.folderfileList.Items.Add(fi.Name);
                                 }

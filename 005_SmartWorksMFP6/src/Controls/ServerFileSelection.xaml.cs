@@ -132,10 +132,12 @@ namespace SmartWorks_MFP6.Controls
                         {
                             foreach (FileInfo file in Files)
                             {
-                                if (file.Extension == ".jpg" ||
-                                    file.Extension == ".tif" ||
-                                    file.Extension == ".pdf" ||
-                                    file.Extension == ".jpg")
+                                string ext = file.Extension.ToLowerInvariant();
+                                if (ext == ".jpg" ||
+                                    ext == ".tif" ||
+                                    ext == ".pdf" ||
+                                    ext == ".tiff" ||
+                                    ext == ".jpeg")
                                 {
                                     // Only the file name is stored. The full path is rebuilt from
                                     // currentFolderSelection when a file is chosen.
@@ -302,7 +304,7 @@ namespace SmartWorks_MFP6.Controls
                 this.shared.Close();
             }
             catch { }
-            if (this.currentFilePath != null)
+            if (!string.IsNullOrEmpty(this.currentFilePath))
             {
                 this.DialogResult = true;
                 this.Close();
@@ -337,7 +339,7 @@ namespace SmartWorks_MFP6.Controls
                 string file = list.SelectedItem as string;
                 // The full path is stored together with the bare name, so both getters answer
                 // after the dialog closes.
-                this.currentFilePath = this.currentFolderSelection + "\\" + file;
+                this.currentFilePath = file == null ? "" : this.currentFolderSelection + "\\" + file;
                 this.currentFileName = file;
                 this.lastIndex = this.folderfileList.SelectedIndex;
             }

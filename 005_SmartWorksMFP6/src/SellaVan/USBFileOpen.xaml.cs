@@ -102,12 +102,13 @@ namespace SmartWorks_MFP6
                     {
                         foreach (var f in files)
                         {
-                            // An empty extension means the default set of .jpg, .tif and .pdf.
-                            // Matching is case-sensitive, so "A.JPG" is not listed.
+                            // An empty extension means the default set of .jpg, .jpeg, .tif,
+                            // .tiff and .pdf, in any case.
                             if (extensionStr == "")
                             {
-                                if (f.Extension == ".jpg" ||
-                                f.Extension == ".tif" || f.Extension == ".pdf" || f.Extension == ".jpg")
+                                string ext = f.Extension.ToLowerInvariant();
+                                if (ext == ".jpg" || ext == ".jpeg" ||
+                                ext == ".tif" || ext == ".tiff" || ext == ".pdf")
                                 {
                                     this.folderfileList.Items.Add(f.Name);
                                 }
