@@ -43,30 +43,31 @@ namespace SmartWorks_MFP6.Controls
         }
 
         /// <summary>
-        /// Fills folderItem with every non-hidden subfolder, recursing to full depth. The body runs
-        /// through Dispatcher.Invoke because it creates and adds TreeViewItems, which must happen
-        /// on the UI thread.
+        /// Fills folderItem with every non-hidden subfolder, recursing to full depth. TreeViewItems
+        /// are created and added through Dispatcher.Invoke, because that must happen on the UI
+        /// thread.
         /// </summary>
         private void AddAllSubItems(string folder, TreeViewItem folderItem)
         {
-            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
-            {
-                List<string> subFolders = new List<string>();
+            List<string> subFolders = new List<string>();
 
-                if (GetSubFolders(folder, ref subFolders) > 0)
+            if (GetSubFolders(folder, ref subFolders) > 0)
+            {
+                foreach (string subFolder in subFolders)
                 {
-                    foreach (string subFolder in subFolders)
+                    TreeViewItem item = null;
+                    Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        TreeViewItem item = new TreeViewItem();
+                        item = new TreeViewItem();
                         item.Header = subFolder;
                         folderItem.Items.Add(item);
-                        // Child path is the parent path plus "\" plus the folder name, matching
-                        // the joining in GetSelectedPath.
-                        string fName = folder + "\\" + subFolder;
-                        AddAllSubItems(fName, item);
-                    }
+                    }));
+                    // Child path is the parent path plus "\" plus the folder name, matching
+                    // the joining in GetSelectedPath.
+                    string fName = folder + "\\" + subFolder;
+                    AddAllSubItems(fName, item);
                 }
-            }));
+            }
         }
 
         /// <summary>
@@ -92,7 +93,7 @@ namespace SmartWorks_MFP6.Controls
         {
             int count = 0;
 
-            using (shared)
+            try
             {
                 System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(folder);
                 foreach (var sub in dirInfo.GetDirectories())
@@ -105,6 +106,7 @@ namespace SmartWorks_MFP6.Controls
                     }
                 }
             }
+            catch (UnauthorizedAccessException) { }
             return count;
         }
 
