@@ -23,7 +23,7 @@ namespace SmartWorks_MFP6
                 br.X = boundsRect.Right;
                 br.Y = (float)(boundsRect.Bottom - h2);
 
-                bl.X = (float)(boundsRect.X + w1);
+                bl.X = (float)(boundsRect.Right - w1);
                 bl.Y = boundsRect.Bottom;
             }
             else

@@ -99,6 +99,12 @@ namespace MFP6.Tests
                 Assert.Equal(bounds.Y + bounds.Height / 2, r.Y + r.Height / 2, 1);
             }
 
+            // a page skewed the other way is cut to the same size
+            RectangleF clockwise = (RectangleF)CallInternal("DeskewHelper", "FindAutoDeskewRect", bounds, 2.0);
+            RectangleF anticlockwise = (RectangleF)CallInternal("DeskewHelper", "FindAutoDeskewRect", bounds, -2.0);
+            Assert.Equal(clockwise.Width, anticlockwise.Width, 1);
+            Assert.Equal(clockwise.Height, anticlockwise.Height, 1);
+
             // past the diagonal's angle the corners can't be placed on the page's edges
             object[] args = { 0.0, 0.0, 0.0, 0.0, 40.0, 2000.0, 3000.0 };
             Assert.False((bool)CallInternal("DeskewHelper", "FindDeskewRectPoints", args));
