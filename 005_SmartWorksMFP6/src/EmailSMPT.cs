@@ -21,6 +21,18 @@ namespace SmartWorks_MFP6
 
                 success = result.AsyncWaitHandle.WaitOne(10000, true);
 
+                if (success)
+                {
+                    try
+                    {
+                        socket.EndConnect(result);
+                    }
+                    catch (SocketException)
+                    {
+                        success = false;
+                    }
+                }
+
                 socket.Close();
             }
             catch
