@@ -138,6 +138,10 @@ namespace SmartWorks_MFP6
 				// the channel is encrypted.
 				ldapConnection.AuthType = AuthType.Basic;
 				ldapConnection.SessionOptions.SecureSocketLayer = SSL;
+				if (string.IsNullOrEmpty(password))
+				{
+					throw new InvalidOperationException(Properties.Resources.InvalidPasswordString);
+				}
 				ldapConnection.Bind();
 				connectionOk = true;
 
@@ -151,9 +155,8 @@ namespace SmartWorks_MFP6
 				{
 					string[] attributeToReturn = attributeList.ToArray();
 
-					// This search base joins the parts with ';', while the bind DN above joins
-					// them with ','.
-					string distinguishedName1 = userField + "=" + EscapeDnValue(user) + ";" + ouSearch;
+					// This search base joins the parts with ',', as the bind DN above does.
+					string distinguishedName1 = userField + "=" + EscapeDnValue(user) + "," + ouSearch;
 					string searchFilter = "(objectClass=" + userClass + ")";
 
 					SearchRequest search = new SearchRequest(distinguishedName1, searchFilter, SearchScope.Subtree, attributeToReturn);
