@@ -660,7 +660,7 @@ namespace SmartWorks_MFP6
                 // create local windows account if NONE exists; its password is the kiosk's, so it
                 // is kept as set and doesn't expire
                 if (!string.IsNullOrWhiteSpace(passStr))
-                    LocalWindowsUser.CreateLocalWindowsAccount(user.name, passStr, user.name, user.name, true, true);
+                    LocalWindowsUser.CreateLocalWindowsAccount(user.name, passStr, user.name, user.name, false, false);
 
                 user.userAllowedSharing = true;
             }

@@ -52,10 +52,10 @@ namespace SmartWorks_MFP6
 				newInstance.DisplayName = displayName;
 				newInstance.Name = username;
 				newInstance.Description = description;
-				// canChangePwd is assigned to UserCannotChangePassword as given, and pwdExpires to
-				// PasswordNeverExpires.
-				newInstance.UserCannotChangePassword = canChangePwd;
-				newInstance.PasswordNeverExpires = pwdExpires;
+				// The negation of canChangePwd is assigned to UserCannotChangePassword, and the
+				// negation of pwdExpires to PasswordNeverExpires.
+				newInstance.UserCannotChangePassword = !canChangePwd;
+				newInstance.PasswordNeverExpires = !pwdExpires;
 				newInstance.Save();
 			}
 			catch (Exception ex)
