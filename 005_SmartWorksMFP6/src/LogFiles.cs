@@ -375,14 +375,15 @@ namespace SmartWorks_MFP6
                             w.Write(",");
                             if (exportAsList[i].scanFileName != null)
                             {
-                                // Only the file name is quoted. Other fields are written as they
-                                // are, so a comma inside them moves the later columns along.
+                                // The file name, folder, job name and comment are quoted. Other
+                                // fields are written as they are, so a comma inside them moves the
+                                // later columns along.
                                 w.Write("\"" + exportAsList[i].scanFileName + "\"");
                             }
                             w.Write(",");
                             if (exportAsList[i].scanPath != null)
                             {
-                                w.Write(exportAsList[i].scanPath);
+                                w.Write("\"" + exportAsList[i].scanPath + "\"");
                             }
                             w.Write(",");
                             if (exportAsList[i].fileType != null)
@@ -477,7 +478,7 @@ namespace SmartWorks_MFP6
                             w.Write(",");
                             if (exportAsList[i].accountingCommentStr != null)
                             {
-                                w.Write(exportAsList[i].accountingCommentStr);
+                                w.Write("\"" + exportAsList[i].accountingCommentStr + "\"");
                             }
 
                             /***  record number ***/
@@ -490,7 +491,7 @@ namespace SmartWorks_MFP6
                             w.Write(",");
                             if (exportAsList[i].job_name != null)
                             {
-                                w.Write(exportAsList[i].job_name);
+                                w.Write("\"" + exportAsList[i].job_name + "\"");
                             }
 
                             /***  job owner ***/
@@ -974,7 +975,7 @@ namespace SmartWorks_MFP6
 
                 // Written in the sortable form so XmlSerializer can read it back into a DateTime;
                 // the value carries no time zone, so it is read back as local time.
-                String time = info.time.ToString("yyyy-MM-ddTHH:mm:ss");
+                String time = info.time.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                 w.WriteLine(tab + "<time>" + time + "</time>");
                 // The job number written comes from the static jobNumber, not from info.jobnum, so
