@@ -56,6 +56,7 @@ namespace SmartWorks_MFP6
         /// </summary>
         private void OnSlideComplete(object sender, EventArgs e)
         {
+            Presenter2.Content = null;
             Presenter1.Content = lastView;
             Presenter2.Visibility = Visibility.Collapsed;
         }
