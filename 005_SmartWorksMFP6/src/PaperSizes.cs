@@ -643,12 +643,12 @@ namespace SmartWorks_MFP6
         /// </summary>
         public void DeletePaperList()
         {
-            // The count is taken once before removal, while Remove shrinks the list as the loop
-            // advances.
+            // The count is taken once before removal, and the loop runs from the end so that
+            // Remove shrinking the list does not move entries not yet visited.
             var count = paperList.Count();
             if (paperList != null && paperList.Count() != 0)
             {
-                for (int i = 0; i < count; i++)
+                for (int i = count - 1; i >= 0; i--)
                 {
                     if (paperList[i].getPaperName() != "")
                         paperList.Remove(getPaperSizes(i));
@@ -880,8 +880,7 @@ namespace SmartWorks_MFP6
                 case PAPER_SIZE_REF.PAPER_SIZE_CUSTOM6:
                     prNew = PAPER_SIZE_REF.PAPER_SIZE_CUSTOM6;
                     break;
-                // Only portrait to landscape is listed for JIS B, so a landscape JIS B reference
-                // falls to the default of auto size.
+                // JIS B sizes map between portrait and landscape in both directions.
                 case PAPER_SIZE_REF.PAPER_SIZE_JIS_B0:
                     prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B0L;
                     break;
@@ -899,6 +898,24 @@ namespace SmartWorks_MFP6
                     break;
                 case PAPER_SIZE_REF.PAPER_SIZE_JIS_B5:
                     prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B5L;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B0L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B0;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B1L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B1;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B2L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B2;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B3L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B3;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B4L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B4;
+                    break;
+                case PAPER_SIZE_REF.PAPER_SIZE_JIS_B5L:
+                    prNew = PAPER_SIZE_REF.PAPER_SIZE_JIS_B5;
                     break;
             }
             // A rotated size filtered out by the device limits, or a group not loaded, falls back
