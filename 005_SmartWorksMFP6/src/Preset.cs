@@ -240,6 +240,7 @@ namespace SmartWorks_MFP6
             try
             {
                 folderIsNetwork = copyFrom.folderIsNetwork;
+                folderIsTemporary = copyFrom.folderIsTemporary;
                 version = copyFrom.version;
                 PresetName = copyFrom.PresetName;
                 level = copyFrom.level;
@@ -279,6 +280,7 @@ namespace SmartWorks_MFP6
             scanToEmail = copyFrom.scanToEmail;
 
             inputIccProfile = copyFrom.inputIccProfile;
+            outputProfileToEmbed = copyFrom.outputProfileToEmbed;
             embedOutputProfile = copyFrom.embedOutputProfile;
             outputProfile = copyFrom.outputProfile;
 
