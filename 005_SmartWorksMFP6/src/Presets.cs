@@ -249,9 +249,17 @@ namespace SmartWorks_MFP6
 
             XmlSerializer formatter = new XmlSerializer(typeof(List<string>));
 
-            // An empty displayOffUserList writes nothing, so an earlier .off file on disk stays
-            // and is loaded again next time.
-            if (preset.displayOffUserList.Count != 0)
+            // An empty displayOffUserList removes any earlier .off file on disk, so it is not
+            // loaded again next time.
+            if (preset.displayOffUserList.Count == 0)
+            {
+                try
+                {
+                    File.Delete(r);
+                }
+                catch { };
+            }
+            else
             {
                 try
                 {
@@ -297,12 +305,17 @@ namespace SmartWorks_MFP6
             }
 
             formatter = new XmlSerializer(typeof(List<string>));
-            // As with .off, an empty favouriteList leaves any existing .ufav file untouched.
-            if (preset.level == PresetLevel.FACTORY_PRESET && preset.favouriteList.Count != 0)
+            // As with .off, an empty favouriteList removes any existing .ufav file.
+            if (preset.level == PresetLevel.FACTORY_PRESET)
             {
                 r = Path.Combine(folder, folder, preset.PresetName + "_" + preset.type.ToString() + ".ufav");
                 try
                 {
+                    if (preset.favouriteList.Count == 0)
+                    {
+                        File.Delete(r);
+                        return;
+                    }
                     using (FileStream fileStream = File.Open(r, FileMode.Create))
                     {
                         formatter.Serialize(fileStream, preset.favouriteList);
