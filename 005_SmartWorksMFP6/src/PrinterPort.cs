@@ -194,7 +194,7 @@ namespace SmartWorks_MFP6 {
         return searcher.Get()
                      .OfType<ManagementBaseObject>()
                      .Select(port => Regex.Match(port["Caption"].ToString(), @"\((COM\d*)\)"))
-                     .Where(match => match.Groups.Count >= 2)
+                     .Where(match => match.Success)
                      .Select(match => match.Groups[1].Value)
                      .ToList();
       }
