@@ -917,9 +917,9 @@ namespace SmartWorks_MFP6
                             {
                                 user.userCredentialsPasswordSec = SecString.Encrypt(user.userCredentialsPasswordSec);
                             }
-                            // Only users holding an admin secret are saved; the secret is kept
-                            // only if it checks against the user's stored hash, otherwise it is
-                            // cleared and the user is not saved.
+                            // Users without an admin secret are saved as they are; for a user
+                            // holding one, the secret is kept only if it checks against the
+                            // user's stored hash, otherwise it is cleared and the user is not saved.
                             if (!string.IsNullOrWhiteSpace(user.adminSecString))
                             {
                                 Hash h = new Hash();
@@ -946,6 +946,10 @@ namespace SmartWorks_MFP6
                                 {
                                     user.adminSecString = string.Empty;
                                 }
+                            }
+                            else
+                            {
+                                SaveUser(user, false);
                             }
 
 
@@ -1076,13 +1080,6 @@ namespace SmartWorks_MFP6
 
                             }
 
-                            // The default user credentials password was already encrypted above,
-                            // so this encrypts it a second time.
-                            if (!string.IsNullOrWhiteSpace(settings.defaultUserCredentialsPasswordSec))
-                            {
-                                settings.defaultUserCredentialsPasswordSec = SecString.Encrypt(settings.defaultUserCredentialsPasswordSec);
-
-                            }
                             // Settings are replaced and saved before sharing is enabled, since the
                             // sharing flags come from the restored settings.
                             appSettings = settings;
