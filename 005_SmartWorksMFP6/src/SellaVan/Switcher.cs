@@ -85,6 +85,7 @@ namespace SmartWorks_MFP6
         public static void SwichToSystemSettings(MyViews newView)
         {
             ((App)Application.Current).TimersStop();
+            lastPageView = MyPageViews.NO_VIEW;
             switch (newView)
             {
                 case MyViews.VIEW_SYSTEM_SETUP_LANGUAGE:
@@ -289,13 +290,13 @@ namespace SmartWorks_MFP6
         /// <summary>
         /// Any preview is closed first. Only the listed views restart the timers and update the
         /// hardware bar; other values just record lastView. A repeat of the same view is skipped
-        /// unless the previous page was the preview or a FADGI setup screen.
+        /// unless the previous page was not the hardware bar.
         /// </summary>
         public static void Switch(MyViews view)
         {
             ClosePreview();
 
-            if (lastView != view || lastPageView == MyPageViews.PREVIEW_VIEW || lastPageView == MyPageViews.FADGI_SETUP)                // Only switch if going back to previous hardware bar view if we were at preview screen or FADGI scan setup screen
+            if (lastView != view || lastPageView != MyPageViews.HARDWARE_BAR_VIEW)                // Only switch if going back to previous hardware bar view if we were at another page
             {
                 switch (view)
                 {
