@@ -480,7 +480,7 @@ namespace SmartWorks_MFP6.Views
  
         /// <summary>
         /// Shows the checkboxes from the row's cached "read,delete" text. When that text is empty,
-        /// the checkboxes keep whatever state the previous user left.
+        /// both checkboxes are cleared.
         /// </summary>
         private void OnShareUserSelected(object sender, RoutedEventArgs e)
         {
@@ -495,6 +495,9 @@ namespace SmartWorks_MFP6.Views
             // Apply stays hidden until a checkbox is clicked again, so simply selecting a user
             // writes nothing.
             ApplyPermissionsButton.Visibility = Visibility.Collapsed;
+
+            readPermissionCheck.IsChecked = false;
+            deletePermissionCheck.IsChecked = false;
 
              if (ms != null && !String.IsNullOrWhiteSpace(ms.dataTextStr2))
             {
