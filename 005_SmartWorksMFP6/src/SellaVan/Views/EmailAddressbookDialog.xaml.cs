@@ -66,7 +66,7 @@ namespace SmartWorks_MFP6.Views
 
         /// <summary>
         /// Removes the picked entries from the user's own list only; directory addresses come back
-        /// on the next refresh. modified is not set here, unlike on add.
+        /// on the next refresh. modified is set when an entry is removed, as on add.
         /// </summary>
         private void OnDeleteAddressBookEntries(object sender, RoutedEventArgs e)
         {
@@ -86,6 +86,7 @@ namespace SmartWorks_MFP6.Views
                     if (u.emailRecipiantList.Contains(email))
                     {
                         u.emailRecipiantList.Remove(email);
+                        u.modified = true;
                     }
                 }
 
