@@ -565,6 +565,14 @@ namespace SmartWorks_MFP6.Views
                 };
                 outOfMemDialog.ShowDialog();
             }
+            else
+            {
+                app.PrinterTimerStart();
+                if (ms != null)
+                {
+                    ms.selected = false;
+                }
+            }
         }
 
         #endregion
@@ -2298,7 +2306,7 @@ namespace SmartWorks_MFP6.Views
                         ListMenuViewUsersFolders lmv = menu2 as ListMenuViewUsersFolders;
                         UpdateUserFolderList(app.GetCurrentUser(), lmv.scrollerPanel, "select folder", true, false, IsMultiFolderSelected());
                         ListMenuView lmv5 = menu4 as ListMenuView;
-                        UpdateUserFolderList(app.GetCurrentUser(), lmv5.scrollerPanel, "select folder", true, false);
+                        UpdateUserFolderList(app.GetCurrentUser(), lmv5.scrollerPanel, "edit folder", false, true);
                     }
                 }
             }
