@@ -475,7 +475,11 @@ namespace SmartWorks_MFP6.Views
             pApp.TimersStop();
 
             long secs = 15;
-            OnOpenScannerforCals();
+            if (OnOpenScannerforCals() == false)
+            {
+                pApp.TimersStart();
+                return;
+            }
             // The initial 15 is replaced by the value read from the scanner before the keypad
             // shows it.
             secs = Utils_GetScannerSleepMins();
