@@ -369,10 +369,11 @@ namespace SmartWorks_MFP6.Views
                     DefaultExt = ".cab",
                 };
                 
-                // The timers are stopped before the modal file dialog. This method never calls
-                // TimersStart again, unlike OnEngineeringMenu.
+                // The timers are stopped before the modal file dialog and started again after it,
+                // as in OnEngineeringMenu.
                 pApp.TimersStop();
                 result = dlg.ShowDialog();
+                pApp.TimersStart();
                 Filename = dlg.FileName;
 
             }
