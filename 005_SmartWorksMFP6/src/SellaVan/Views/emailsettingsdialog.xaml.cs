@@ -203,6 +203,7 @@ namespace SmartWorks_MFP6.Views
                 pApp.appSettings.DefaultEmailMaxAttachSizeMB = Convert.ToInt32(MaxAttachmentSizeEdit.Text);
 
                 pApp.appSettings.DefaultEmailSubject = DefaultEmailSubjectEdit.Text; 
+                pApp.appSettings.DefaultEmailMessageBlock = DefaultEmailMessageBodyEdit.Text;
 
                 // The user-scope flags are written only when users are active, since their options
                 // are hidden otherwise.
