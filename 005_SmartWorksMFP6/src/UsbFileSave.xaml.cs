@@ -280,14 +280,14 @@ namespace SmartWorks_MFP6
 
         void okButton_Click(object sender, RoutedEventArgs e)
         {
-            // Any non-blank path, typed or picked, closes the dialog at once.
-            if (!string.IsNullOrWhiteSpace(currentFilePath))
+            // Any non-blank file name, typed or picked, closes the dialog at once.
+            if (!string.IsNullOrWhiteSpace(currentFileName))
             {
                 DialogResult = true;
                 Close();
                 return;
             }
-            if (this.lastIndex < this.folderfileList.Items.Count)
+            if (this.lastIndex >= 0 && this.lastIndex < this.folderfileList.Items.Count)
             {
                 currentFilePath = currentFolderSelection + "\\" + folderfileList.Items[lastIndex].ToString();
                 DialogResult = true;
@@ -301,6 +301,10 @@ namespace SmartWorks_MFP6
             if (tree != null)
             {
                 var selectedFileName = tree.SelectedItem as string;
+                if (selectedFileName == null)
+                {
+                    return;
+                }
                 currentFilePath = currentFolderSelection + "\\" + selectedFileName;
                 currentFileName = selectedFileName;
                 // Setting the text raises fileNameEdit_TextChanged, which rebuilds the same path.
