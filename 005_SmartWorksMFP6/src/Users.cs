@@ -218,7 +218,7 @@ namespace SmartWorks_MFP6
 					{
 						User user = new User();
 						user.name = userName;
-						user.pin = pass;
+						user.pin = CreateNewDummyPinforADUser();
 						user.userType = UserType.ActiveDirectoryUserType;
 						user.userLevel = UserLevel.User;
 						if (!string.IsNullOrEmpty(ldap.email))
@@ -289,7 +289,7 @@ namespace SmartWorks_MFP6
 						{
 							User user = new User();
 							user.name = userName;
-							user.pin = pass;
+							user.pin = CreateNewDummyPinforADUser();
 							user.userType = UserType.ActiveDirectoryUserType;
 							user.userLevel = UserLevel.User;
 							using (PrincipalContext principalContext2 = new PrincipalContext(ContextType.Domain, text, userName, pass))
