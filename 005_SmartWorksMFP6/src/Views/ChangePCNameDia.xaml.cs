@@ -35,7 +35,7 @@ namespace SmartWorks_MFP6.Views
 		{
 			App pApp = (App)System.Windows.Application.Current;
 			string name = null;
-            ok = true;
+            ok = false;
 
 			//Not accepting whitespace
 			if (!IsComputerNameValid(PCNameItem.tBox.Text))
