@@ -9,15 +9,20 @@ namespace SmartWorks_MFP6.Views
         public DateTimeDialogxaml() : base()
         {
             this.InitializeComponent();
-            // Only OK gets a handler here, and OK applies the date and time that are picked in
-            // dtMenu before the dialog closes.
+            // OK applies the date and time that are picked in dtMenu before the dialog closes;
+            // Cancel closes the dialog without applying them.
             okStack.okButton.hitButton.Click += new RoutedEventHandler(OnOkButton);
+            okStack.cancelButton.hitButton.Click += new RoutedEventHandler(OnCancelButton);
             okStack.okButton.title.Text = Properties.Resources.OkString;
             okStack.cancelButton.title.Text = Properties.Resources.CancelString;
         }
         void OnOkButton(object sender, RoutedEventArgs e)
         {
             dtMenu.SetSystemTimeDate();
+            Close();
+        }
+        private void OnCancelButton(object sender, RoutedEventArgs e)
+        {
             Close();
         }
 
