@@ -151,6 +151,7 @@ namespace SmartWorks_MFP6.Views
         private void UpdateADToList()
         {
             // The wait window brackets a synchronous directory update on the UI thread.
+            ww = new Controls.WaitWindow();
             ww.Show();
             App theApp = (App)Application.Current;
             theApp.UpdateADEmailDirectory();
