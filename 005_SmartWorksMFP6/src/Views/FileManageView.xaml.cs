@@ -83,8 +83,8 @@ namespace SmartWorks_MFP6.Views
         }
 
         /// <summary>
-        /// Clears the list first and then selects each container; every IsSelected change raises
-        /// fileList_SelectionChanged, which rebuilds selectedfileList from the containers.
+        /// Clears the list first and then selects each item; every selection change raises
+        /// fileList_SelectionChanged, which rebuilds selectedfileList from SelectedItems.
         /// </summary>
         void OnSelectAllFiles(object sender, RoutedEventArgs e)
         {
@@ -95,11 +95,11 @@ namespace SmartWorks_MFP6.Views
             {
                 for (int i = 0; i < fileList.Items.Count; i++)
                 {
-                    // ContainerFromIndex returns null for rows that have no generated container,
-                    // so those rows are skipped and stay unselected.
-                    ListBoxItem lbItem = (ListBoxItem)fileList.ItemContainerGenerator.ContainerFromIndex(i);
-                    if (lbItem != null)
-                        lbItem.IsSelected = true;
+                    // Items are selected through SelectedItems, so rows without a generated
+                    // container are selected as well.
+                    object item = fileList.Items[i];
+                    if (!fileList.SelectedItems.Contains(item))
+                        fileList.SelectedItems.Add(item);
                 }
                 fileList.Focus();
             }
@@ -451,7 +451,7 @@ namespace SmartWorks_MFP6.Views
                     }
 
                     // 3. remove the selected folder but only if it isn't the restrictedscan folder
-                    if (currentFolderSelection != pApp.restrictedScanFolder)
+                    if (currentFolderSelection != pApp.restrictedScanFolder && currentFolderSelection != startPathStr)
                     {
                         try
                         {
@@ -743,7 +743,7 @@ namespace SmartWorks_MFP6.Views
         }
 
         /// <summary>
-        /// The list is rebuilt from the containers rather than from e.AddedItems, so it always
+        /// The list is rebuilt from SelectedItems rather than from e.AddedItems, so it always
         /// matches what is shown as selected.
         /// </summary>
         private void fileList_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -758,12 +758,12 @@ namespace SmartWorks_MFP6.Views
             {
                 for (int i = 0; i < lbox.Items.Count; i++)
                 {
-                    ListBoxItem lbItem = (ListBoxItem)fileList.ItemContainerGenerator.ContainerFromIndex(i);
-                    if (lbItem != null)
+                    object item = lbox.Items.GetItemAt(i);
+                    if (item != null)
                     {
-                        if(lbItem.IsSelected == true)
+                        if(lbox.SelectedItems.Contains(item))
                         {
-                            string filename = lbox.Items.GetItemAt(i).ToString();
+                            string filename = item.ToString();
                             selectedfileList.Add(filename);
                         }
                     }
