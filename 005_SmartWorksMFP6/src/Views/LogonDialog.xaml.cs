@@ -310,7 +310,7 @@ namespace SmartWorks_MFP6.Views
 
 					}).ContinueWith((task) =>
 					{
-						ShowLogonResult(bOK, userTemp, passTemp);
+						ShowLogonResult(task.Exception == null && bOK, userTemp, passTemp);
 
 					});
 				}
