@@ -60,6 +60,11 @@ namespace SmartWorks_MFP6.Views
                 BatchModeCntrl.EnbleSwitch(false);
                 PreviewCntrl.EnbleSwitch(false);
             }
+            else if (SetsModeCntrl.onSwitch.on)
+            {
+                // Sets mode is still on, so preview and batch go back on and stay locked.
+                OnSetsClicked(null, null);
+            }
             else
             {
                 // Turning long scan off unlocks preview and batch and puts them back to the app
