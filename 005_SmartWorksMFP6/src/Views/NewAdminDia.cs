@@ -83,10 +83,9 @@ namespace SmartWorks_MFP6.Views
             string errString = " ";
             App pApp = (App)Application.Current;
 
-            // Snapshot used to roll back if validation fails; its userLevel is a fresh User
-            // default, not the edited user's.
+            // Snapshot used to roll back if validation fails.
             User oldUser = new User();
-            // editUser is null when the name was not found, and this line then throws.
+            oldUser.userLevel = editUser.userLevel;
             oldUser.name = editUser.name;
             oldUser.pin = editUser.pin;
 
