@@ -580,12 +580,13 @@ namespace SmartWorks_MFP6.Views
 		{
 			App pApp = (App)Application.Current;
 
-			// Timers are paused before the folder browser opens. This path does not restart them.
+			// Timers are paused before the folder browser opens and restarted once it closes.
 			pApp.TimersStop();
 
 			System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
 
 			var result = folderDlg.ShowDialog();
+			pApp.TimersStart();
 			if (result == System.Windows.Forms.DialogResult.OK)
 			{
 				homeFolder = folderDlg.SelectedPath;
