@@ -330,11 +330,16 @@ namespace SmartWorks_MFP6.Views
                    ));
                 // Printing runs on a worker and is awaited so the wait window stays up until the
                 // transfer ends.
+                int printResult = 0;
                 Task.Run(async () =>
                 {
-                    await OnPrintAsync(previewData.currentPreset.noOfCopies, previewData.currentPreset.printScale);
+                    printResult = await OnPrintAsync(previewData.currentPreset.noOfCopies, previewData.currentPreset.printScale);
                 }).Wait();
                 ww.Close();
+                if (printResult != 0)
+                {
+                    BaseMessageDialog.ShowDialog(Properties.Resources.ErrorString + "(" + Properties.Resources.PrintingString + ")", false, true);
+                }
             }
 
             bool emailFlag = false;
@@ -489,6 +494,7 @@ namespace SmartWorks_MFP6.Views
             var setsStatus = ww.GetSetsStatus();
             if (setsStatus == PRINT_SETS_STATUS.PRINT_SETS_UNKNOWN)
             {
+                pApp.batchModeActive = true;
                 return true;
             }
             if (setsStatus == PRINT_SETS_STATUS.PRINT_SETS_RESCAN)
@@ -496,7 +502,8 @@ namespace SmartWorks_MFP6.Views
                 multiReScan = true;
                 pApp.SetsRemoveLastScan();
                 pApp.batchModeActive = true;
-                return true;
+                rescan = true;
+                return false;
             }
             if (setsStatus == PRINT_SETS_STATUS.PRINT_SETS_CANCEL)
             {
@@ -1004,6 +1011,7 @@ namespace SmartWorks_MFP6.Views
             viewerFunctions.functionSetFilterOptions(viewerFunctions.handle, ref previewData.filterOptions);
             deskewDegrees = 0.0;
             rotateAngle = 0;
+            lastRotateAngle = 0;
             PreviewViewer.Mirror = false;
             OnResetDeskew(null, null);
             OnDeskewOk(null, null);
@@ -2792,6 +2800,10 @@ namespace SmartWorks_MFP6.Views
                 {
                     if (System.IO.File.Exists(oldFileName))
                     {
+                        if (System.IO.File.Exists(newFileName2) && !string.Equals(oldFileName, newFileName2, StringComparison.OrdinalIgnoreCase))
+                        {
+                            System.IO.File.Delete(newFileName2);
+                        }
                         System.IO.File.Move(oldFileName, newFileName2);
                     }
                 }
@@ -2971,11 +2983,16 @@ namespace SmartWorks_MFP6.Views
 
             ThreadedWaitWindow waitWindow = new ThreadedWaitWindow();
             waitWindow.Start();
+            int printResult = 0;
             Task.Run(async () =>
             {
-                await OnPrintAsync(1, previewData.currentPreset.printScale);
+                printResult = await OnPrintAsync(1, previewData.currentPreset.printScale);
             }).Wait();
             waitWindow.Stop();
+            if (printResult != 0)
+            {
+                BaseMessageDialog.ShowDialog(Properties.Resources.ErrorString + "(" + Properties.Resources.PrintingString + ")", false, true);
+            }
         }
 
         private void OnPrinterMedia(object sender, RoutedEventArgs e)
@@ -3927,7 +3944,11 @@ namespace SmartWorks_MFP6.Views
             // printScale is a factor at this point, so it is logged multiplied back to a
             // percentage.
             log.AddPrintOut(previewData.currentPreset, copies, printScale * 100.0);
-            await managedTask.Transfer(tfo);
+            CtxResult result = await managedTask.Transfer(tfo);
+            if (result.IsError && !ErrorHandler.IgnoreError(result))
+            {
+                return 1;
+            }
             return 0;
         }
 
