@@ -155,11 +155,11 @@ namespace SmartWorks_MFP6.Views
                         errorStr = Properties.Resources.MaintenceOperationFailedString;
                         stop = true;
                     }
-                    // An incomplete test print sets a message but not stop, so that message is
-                    // never shown.
+                    // An incomplete test print is reported as a failure and stops the job.
                     if (detail == (int)PRINTER_MAINTENANCE_INCOMPLETE.PRINTER_MAINTENANCE_TEST_PRINT_INCOMPLETE)
                     {
                         errorStr = Properties.Resources.MaintenceOperationFailedString;
+                        stop = true;
                     }
                     break;
             }
