@@ -153,16 +153,15 @@ namespace SmartWorks_MFP6.Views
                 }
                 else if (!isAdmin)
                 {
-                    // Without admin rights both switches are reset to off and the security switch
-                    // stays disabled.
-                    pApp.appSettings.onlineupdate = ONLINEUPDATE.disabled;
+                    // Without admin rights the image switch is reset to off, the update setting is
+                    // kept and the security switch shows it and stays usable.
                     autoUpdateSwitch.SetSwitch(false);
-                    autoSecurityUpdatesSwitch.SetSwitch(false);
+                    autoSecurityUpdatesSwitch.SetSwitch(IsAutoSecurityUpdatesOn());
 
                     if (autoSecurityUpdatesSwitch != null)
                     {
                         autoSecurityUpdatesSwitch.onSwitchVB.Visibility = Visibility.Visible;
-                        autoSecurityUpdatesSwitch.IsEnabled = false;
+                        autoSecurityUpdatesSwitch.IsEnabled = true;
                     }
                 }
             }
