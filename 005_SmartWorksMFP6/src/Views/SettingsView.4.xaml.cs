@@ -19,8 +19,7 @@ namespace SmartWorks_MFP6.Views
     {
         /// <summary>
         /// Exports every non-admin preset from all four groups into one XML list. Timers are
-        /// stopped for the export and restarted at the end, except on the USB-missing path, which
-        /// returns before the restart.
+        /// stopped for the export and restarted before the method returns.
         /// </summary>
         private void OnExportPresetsSelected(object sender, RoutedEventArgs e)
         {
@@ -62,8 +61,7 @@ namespace SmartWorks_MFP6.Views
 
             }
 
-            // Timers stop here. Every path below except the USB-missing return reaches the restart
-            // at the end.
+            // Timers stop here. Every path below restarts them before returning.
             pApp.TimersStop();
             new WaitWindow();
 
@@ -91,12 +89,13 @@ namespace SmartWorks_MFP6.Views
             {
                 //find first usb memory drive
                 string selectedUsbMemoryDrive = "";
-                // Return here skips the restart at the end of the method, so the timers stay
-                // stopped after this message.
+                // Returning here skips the restart at the end of the method, so the timers are
+                // restarted before this return.
                 if (pApp.CheckForUSBDriveForExportOfData(out selectedUsbMemoryDrive) == false)
                 {
                     MessageDialog MDialog = new MessageDialog(SmartWorks_MFP6.Properties.Resources.PleaseInsertUSBMemoryStickString, false, true);
                     MDialog.ShowDialog();
+                    pApp.TimersStart();
                     return;
                 }
 
@@ -117,8 +116,8 @@ namespace SmartWorks_MFP6.Views
             }
             if (fName != "")
             {
-                // Any I/O or serialization error is swallowed. The user gets no message, and a
-                // partly written file may remain.
+                // Any I/O or serialization error is shown to the user, and a partly written file
+                // may remain.
                 try
                 {
                     // FileMode.Create truncates an existing file of the same name, so a re-export
@@ -132,8 +131,10 @@ namespace SmartWorks_MFP6.Views
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageDialog ErrDialog = new MessageDialog(ex.Message, false, true);
+                    ErrDialog.ShowDialog();
                 }
             }
 
