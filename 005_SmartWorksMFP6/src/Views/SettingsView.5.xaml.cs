@@ -98,7 +98,7 @@ namespace SmartWorks_MFP6.Views
 
         }
         /// <summary>
-        /// Lists user-defined sizes in menu8. Its back button goes to menu2, not menu7.
+        /// Lists user-defined sizes in menu8. Its back button goes to menu7.
         /// </summary>
         private void OnUserScanPaperSizeSelected(object sender, RoutedEventArgs e)
         {
@@ -110,7 +110,7 @@ namespace SmartWorks_MFP6.Views
 
             menu8 = new ListMenuView("PAPER_SIZE");
             (menu8 as ListMenuView).BackButton.Visibility = Visibility.Visible;
-            (menu8 as ListMenuView).BackButton.hitButton.Click += OnBackButtonToMenu2;
+            (menu8 as ListMenuView).BackButton.hitButton.Click += OnBackButtonToMenu7;
             (menu8 as ListMenuView).title.Text = Properties.Resources.PaperSizeString + " (" + Properties.Resources.UserString + ")";
 
             // An empty list still slides in a menu that has only a title and a back button.
