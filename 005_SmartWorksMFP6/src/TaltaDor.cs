@@ -50,36 +50,44 @@ namespace SmartWorks_MFP6
 		public static extern int MfpPrinter_AquireIvecLastInkInfo();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?CheckForSC@@YA_NXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool CheckForSC();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MFPPrinter_BinID@@YA_NHPEA_WH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MFPPrinter_BinID(int binNumber, StringBuilder str, int size);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetTrayMaxMinHeight@@YA_NHPEAN0@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetTrayMaxMinHeight(int trayNumber, out double minHeightInches, out double maxHeightInches);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_UpdateOutputTrayInfo@@YA_NXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_UpdateOutputTrayInfo();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetMediaAllowedToTopTray@@YA_NH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetMediaAllowedToTopTray(int trayNum);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MFPPrinter_GetNumberOfTrays@@YAHXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
 		public static extern int MFPPrinter_GetNumberOfTrays();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MFPPrinter_GetMediaID@@YA_NHPEA_WH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MFPPrinter_GetMediaID(int binNumber, StringBuilder str, int size);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?DeleteAndUpdateLocalIvecData@@YAHPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
 		public static extern int DeleteAndUpdateLocalIvecData([MarshalAs(UnmanagedType.LPWStr)] string lang);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetInfo@@YA_N_NHPEA_WH1H1HAEA_N1H2222@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetInfo(bool tx1300Only, int printerNum, StringBuilder pName, int nameSize, StringBuilder jkey2, int jkey2Size, StringBuilder pPrinterType, int printerTypeSize, out bool hasStatusMonitor, StringBuilder ipAdrress, int ipAdrressSize, out bool isUSB, out bool supportsPhoto, out bool supportsCad, out bool supportsFluorescence);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_ClosePrinterList@@YAXXZ", CallingConvention = CallingConvention.Cdecl)]
 		public static extern void MfpPrinter_ClosePrinterList();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_SearchForPrinter@@YA_NP6AXHHH@ZP6AXH@ZHPEA_W22_N2@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_SearchForPrinter([MarshalAs(UnmanagedType.FunctionPtr)] MFPPrinerDllPrinterStatusChange PrinterStatusCallback, [MarshalAs(UnmanagedType.FunctionPtr)] MFPPrinerDllMonitorErrorCallback MonitorErrorCallback, int periodSecs, [MarshalAs(UnmanagedType.LPWStr)] string pPrinterType, [MarshalAs(UnmanagedType.LPWStr)] string pjkey2, [MarshalAs(UnmanagedType.LPWStr)] string pPrintSpooler, bool isUsB, [MarshalAs(UnmanagedType.LPWStr)] string ipaddress);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetPrinterStatusInfo@@YAXP6AXHHH@ZP6AXH@Z@Z", CallingConvention = CallingConvention.Cdecl)]
@@ -95,27 +103,34 @@ namespace SmartWorks_MFP6
 		public static extern int MFPPrinter_UpdateMediaInfo(bool isUsb, [MarshalAs(UnmanagedType.LPWStr)] string lang);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetMediaWidth@@YA_NHPEAN@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetMediaWidth(int binNumber, out double withthInches);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetRemainingMediaLength@@YA_NHPEAN@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetRemainingMediaLength(int binNumber, out double lengthInInches);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_AquireIvecInkInfo@@YAHXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
 		public static extern int MfpPrinter_AquireIvecInkInfo();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?GetIvecInkInfo@@YA_NHAEA_NPEA_WH01H01H01H01H01H@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool GetIvecInkInfo(int inkNo, out bool inkModelSet, StringBuilder inkModel, int inkModelSize, out bool inkColourSet, StringBuilder inkColour, int inkColourSize, out bool inkIconSet, StringBuilder inkIcon, int inkIconSize, out bool inkCapacitySet, StringBuilder inkCapacity, int inkCapacitySize, out bool inkLevelSet, StringBuilder inkLevel, int inkLevelSize, out bool inkOrderSet, StringBuilder inkOrder, int inkOrderSize);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?SupportsAllIvec@@YA_NXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SupportsAllIvec();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetMediaName@@YA_NHPEA_W0H@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetMediaName(int binNumber, [MarshalAs(UnmanagedType.LPWStr)] string lang, StringBuilder str, int size);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_AquireIvecMaintenanceInfo@@YA_NAEA_N00000000@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_AquireIvecMaintenanceInfo(out bool supportsRegular, out bool supportsDeep, out bool supportsChoke, out bool supportsNozzleCheck, out bool supportsAutoRegistration, out bool supportsimpleAutoRegistration, out bool supportsCalibration, out bool supportsAutoRegistrationDetail, out bool supportsIFAdjust);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_IvecMaintenace@@YA_NHP6A_NHH@Z@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_IvecMaintenace(int targetType, [MarshalAs(UnmanagedType.FunctionPtr)] MFPPrinterMaintenanceCallback callback);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetNoOfValidWindowsDrivers@@YAH_N@Z", CallingConvention = CallingConvention.Cdecl)]
@@ -128,15 +143,19 @@ namespace SmartWorks_MFP6
 		public static extern int MfpPrinter_UpdateAccountingInfo([MarshalAs(UnmanagedType.LPWStr)] string folder, [MarshalAs(UnmanagedType.LPWStr)] string password, int startAtEntry);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_GetMacAddress@@YA_NPEA_WH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_GetMacAddress(StringBuilder str, int size);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_HasStorage@@YA_NXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_HasStorage();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_HasRemoveMediaFunction@@YA_NXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_HasRemoveMediaFunction();
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MfpPrinter_RevovePrinterMedia@@YA_NH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool MfpPrinter_RevovePrinterMedia(int trayNum);
 
 		[DllImport("MFPPrinter2.dll", EntryPoint = "?MFpPrinter_CheckPrintPurposeForMedia@@YAHHH@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
@@ -146,46 +165,56 @@ namespace SmartWorks_MFP6
 		public static extern void MfpPrinter_CloseConnections();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_OpenScanner@@YA_NXZ", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_OpenScanner();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetScannerModel@@YAHXZ", CallingConvention = CallingConvention.Cdecl)]
 		public static extern int Utils_GetScannerModel();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetFirmwareVer@@YA_NAEAH0@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_GetFirmwareVer(out int maj, out int min);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetFPGAVer@@YA_NAEAH@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_GetFPGAVer(out int version);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetModel@@YA_NAEAH@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_GetModel(out int model);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_CloseScanner@@YAXXZ", CallingConvention = CallingConvention.Cdecl)]
 		public static extern void Utils_CloseScanner();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetScannerSleepMins@@YAJXZ", CallingConvention = CallingConvention.Cdecl)]
-		public static extern long Utils_GetScannerSleepMins();
+		public static extern int Utils_GetScannerSleepMins();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_ReadScannerCal@@YA_NXZ", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_ReadScannerCal();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_ReadScannerCalEx@@YA_NXZ", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_ReadScannerCalEx();
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_SaveScannerCalsToDisk@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_SaveScannerCalsToDisk([MarshalAs(UnmanagedType.LPWStr)] string path);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_SaveScannerExCalsToDisk@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_SaveScannerCalsExToDisk([MarshalAs(UnmanagedType.LPWStr)] string path);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_CompareScannerCals@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_CompareScannerCals([MarshalAs(UnmanagedType.LPWStr)] string path);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_CompareScannerCalsEx@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool Utils_CompareScannerCalsEx([MarshalAs(UnmanagedType.LPWStr)] string path);
 
 		[DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetScannerIdentifier@@YAJXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-		public static extern long Utils_GetScannerIdentifier();
+		public static extern int Utils_GetScannerIdentifier();
 		#endregion
 
 		public MFPPrinerDllPrinterStatusChange MonitorStatusReturn;

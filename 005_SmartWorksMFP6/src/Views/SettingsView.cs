@@ -79,28 +79,60 @@ namespace SmartWorks_MFP6.Views
         /// names and would not be found under plain ones.
         /// </summary>
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_CheckSecFile@@YAHPEA_WAEAK1@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_CheckSecFile([MarshalAs(UnmanagedType.LPWStr)] string path, out ulong firmwareCRC, out ulong fpgaCRC);
+        private static extern int Utils_CheckSecFileNative([MarshalAs(UnmanagedType.LPWStr)] string path, out uint firmwareCRC, out uint fpgaCRC);
+
+        public static long Utils_CheckSecFile(string path, out ulong firmwareCRC, out ulong fpgaCRC)
+        {
+            uint firmware;
+            uint fpga;
+            int result = Utils_CheckSecFileNative(path, out firmware, out fpga);
+            firmwareCRC = firmware;
+            fpgaCRC = fpga;
+            return result;
+        }
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_CheckCRCFile@@YAHPEA_WK_N@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_CheckCRCFile([MarshalAs(UnmanagedType.LPWStr)] string path, ulong crc, bool fourByteBoundary);
+        public static extern int Utils_CheckCRCFile([MarshalAs(UnmanagedType.LPWStr)] string path, ulong crc, bool fourByteBoundary);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetRunOnLength@@YAJXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_GetRunOnLength();
+        public static extern int Utils_GetRunOnLength();
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetRunOnLength@@YA_NJ@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetRunOnLength(long runOnLength);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetPaperStage@@YAJXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_GetPaperStage();
+        public static extern int Utils_GetPaperStage();
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetPaperStage@@YA_NJJ@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetPaperStage(long paperStage, long paperEnd);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetStitch600@@YA_NAEAJ00000000000@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern bool Utils_GetStitch600(out long lr1, out long lr2, out long lr3, out long lr4, out long lr5, out long lr6, out long fb1, out long fb2, out long fb3, out long fb4, out long fb5, out long fb6);
+        [return: MarshalAs(UnmanagedType.I1)]
+        private static extern bool Utils_GetStitch600Native(out int lr1, out int lr2, out int lr3, out int lr4, out int lr5, out int lr6, out int fb1, out int fb2, out int fb3, out int fb4, out int fb5, out int fb6);
+
+        public static bool Utils_GetStitch600(out long lr1, out long lr2, out long lr3, out long lr4, out long lr5, out long lr6, out long fb1, out long fb2, out long fb3, out long fb4, out long fb5, out long fb6)
+        {
+            int a1, a2, a3, a4, a5, a6, b1, b2, b3, b4, b5, b6;
+            bool result = Utils_GetStitch600Native(out a1, out a2, out a3, out a4, out a5, out a6, out b1, out b2, out b3, out b4, out b5, out b6);
+            lr1 = a1; lr2 = a2; lr3 = a3; lr4 = a4; lr5 = a5; lr6 = a6;
+            fb1 = b1; fb2 = b2; fb3 = b3; fb4 = b4; fb5 = b5; fb6 = b6;
+            return result;
+        }
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetStitch1200dpi@@YA_NAEAJ00000000000@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern bool Utils_GetStitch1200(out long lr1, out long lr2, out long lr3, out long lr4, out long lr5, out long lr6, out long fb1, out long fb2, out long fb3, out long fb4, out long fb5, out long fb6);
+        [return: MarshalAs(UnmanagedType.I1)]
+        private static extern bool Utils_GetStitch1200Native(out int lr1, out int lr2, out int lr3, out int lr4, out int lr5, out int lr6, out int fb1, out int fb2, out int fb3, out int fb4, out int fb5, out int fb6);
+
+        public static bool Utils_GetStitch1200(out long lr1, out long lr2, out long lr3, out long lr4, out long lr5, out long lr6, out long fb1, out long fb2, out long fb3, out long fb4, out long fb5, out long fb6)
+        {
+            int a1, a2, a3, a4, a5, a6, b1, b2, b3, b4, b5, b6;
+            bool result = Utils_GetStitch1200Native(out a1, out a2, out a3, out a4, out a5, out a6, out b1, out b2, out b3, out b4, out b5, out b6);
+            lr1 = a1; lr2 = a2; lr3 = a3; lr4 = a4; lr5 = a5; lr6 = a6;
+            fb1 = b1; fb2 = b2; fb3 = b3; fb4 = b4; fb5 = b5; fb6 = b6;
+            return result;
+        }
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetNumberOfCameras@@YAHXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         public static extern int Utils_GetNumberOfCameras();
@@ -110,31 +142,37 @@ namespace SmartWorks_MFP6.Views
         /// same twelve at 1200.
         /// </summary>
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetStitch@@YA_NJJJJJJJJJJJJJJJJJJJJJJJJ@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetStitch(long lr600_1, long lr600_2, long lr600_3, long lr600_4, long lr600_5, long lr600_6, long fb600_1, long fb600_2, long fb600_3, long fb600_4, long fb600_5, long fb600_6, long lr1200_1, long lr1200_2, long lr1200_3, long lr1200_4, long lr1200_5, long lr1200_6, long fb1200_1, long fb1200_2, long fb1200_3, long fb1200_4, long fb1200_5, long fb1200_6);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetLoadDelay@@YA_NJ@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetLoadDelay(long loadDelay);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetLoadDelay@@YAJXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_GetLoadDelay();
+        public static extern int Utils_GetLoadDelay();
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetMotorSpeed@@YAJXZ", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern long Utils_GetMotorSpeed();
+        public static extern int Utils_GetMotorSpeed();
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetMotorSpeed@@YA_NJ@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetMotorSpeed(long motorSpeed);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_UpdateScannerCalsromFile@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_UpdateScannerCalsromFile([MarshalAs(UnmanagedType.LPWStr)] string path);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_UpdateScannerCalsEXfromFile@@YA_NPEA_W@Z", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_UpdateScannerCalsEXfromFile([MarshalAs(UnmanagedType.LPWStr)] string path);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_SetScannerSleep@@YA_NJ@Z", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool Utils_SetScannerSleep(long mins);
 
         [DllImport("MFPUtill.dll", EntryPoint = "?Utils_GetScannerSleepMins@@YAJXZ", CallingConvention = CallingConvention.Cdecl)]
-        public static extern long Utils_GetScannerSleepMins();
+        public static extern int Utils_GetScannerSleepMins();
 
         /// <summary>
         /// setupMode selects the first-time setup flow. It shows a Next button and hides items that
