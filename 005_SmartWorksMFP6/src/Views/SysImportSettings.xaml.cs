@@ -199,9 +199,8 @@ namespace SmartWorks_MFP6.Views
                                     {
                                         System.IO.Stream writer = myStream;
                                         // This is set before the file is parsed. If the backup
-                                        // fails to load and the empty catch swallows the error,
-                                        // the wizard still jumps to the settings home screen and
-                                        // skips the users step.
+                                        // fails to load, the catch clears it again so the wizard
+                                        // goes on to the users step.
                                         skipToAllSettings = true;
                                         XmlSerializer serializer = new XmlSerializer(typeof(SaveSettingsEn));
                                         // The .mfpall file holds the user settings and user list
@@ -281,14 +280,15 @@ namespace SmartWorks_MFP6.Views
                                 }
                                 catch
                                 {
+                                    skipToAllSettings = false;
                                 }
                                 break;
                             }
                     }
                 }
             }
-            // Only a backup that began to import leaves the wizard here. Otherwise the chain below
-            // decides the next step.
+            // Only a backup that imported without an error leaves the wizard here. Otherwise the
+            // chain below decides the next step.
             if (skipToAllSettings)
             {
                 Switcher.SwichToSystemSettings(MyViews.VIEW_SETTINGS_HOME);
