@@ -77,6 +77,10 @@ namespace SmartWorks_MFP6.Views
         {
             System.Type t;
             object c = frame.Content;
+            if (c == null)
+            {
+                return null;
+            }
             t = c.GetType();
             if (t.Name.Contains("FixedDocumentSequence"))
             {
