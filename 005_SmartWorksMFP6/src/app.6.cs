@@ -50,7 +50,7 @@ namespace SmartWorks_MFP6
             pList.Add("TM-5205"); driver.Add(driverRoot + "TX-54006\\TX-54006.inf");
             pList.Add("TM-5250"); driver.Add(driverRoot + "TM-53556\\TM-53556.inf");
             pList.Add("TM-5255"); driver.Add(driverRoot + "TM-53556\\TM-53556.inf");
-            pList.Add("TM-5300"); driver.Add(driverRoot + "TX-540006\\TX-540006.inf");
+            pList.Add("TM-5300"); driver.Add(driverRoot + "TX-54006\\TX-54006.inf");
             pList.Add("TM-5305"); driver.Add(driverRoot + "TX-54006\\TX-54006.inf");
             pList.Add("TM-5350"); driver.Add(driverRoot + "TM-53556\\TM-53556.inf");
             pList.Add("TM-5355"); driver.Add(driverRoot + "TM-53556\\TM-53556.inf");
