@@ -55,9 +55,9 @@ namespace GalvoDex
                         try
                         {
                             filePath = filePath.Remove(0, 3);
-                            // The trailing backslash is added only when -d appears before -f: in
-                            // the argument list. If -f: comes first, the folder path is kept
-                            // exactly as given.
+                            // The trailing backslash is added here when -d appears before -f: in
+                            // the argument list. If -f: comes first, it is added once every
+                            // argument has been read.
                             if(cfunction == CloudFunction.DownloadFromCloud && !filePath.EndsWith(@"\"))
                             {
                                 // GetDownloadFolder passes this through Path.GetDirectoryName, so
@@ -231,6 +231,12 @@ namespace GalvoDex
                     {
                         ShowArgsError("Program  Arguments - No File Selected");
                         this.Shutdown(-3);
+                    }
+                    break;
+                case CloudFunction.DownloadFromCloud:
+                    if (!string.IsNullOrEmpty(filePath) && !filePath.EndsWith(@"\"))
+                    {
+                        filePath += @"\";
                     }
                     break;
             }
