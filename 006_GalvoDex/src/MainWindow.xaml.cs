@@ -640,7 +640,7 @@ namespace GalvoDex
             // The saved tokens are given a nominal lifetime of 3600 seconds. The session is only
             // used if a live call succeeds, and the tokens are saved again afterwards.
             var auth = new OAuthSession(savedAccessToken, savedRefreshToken, 3600, "bearer");
-            IBoxConfig config = new BoxConfigBuilder(string.Empty, string.Empty, new Uri("http://boxsdk")).Build();
+            IBoxConfig config = new BoxConfigBuilder(App.BoxClientId, App.BoxSecret, new Uri("http://boxsdk")).Build();
 
             boxClient = new BoxClient(config, auth);
             if (await CheckConnection()) {

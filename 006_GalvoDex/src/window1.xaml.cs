@@ -163,7 +163,7 @@ namespace GalvoDex
                 // The session is created with a lifetime of 3600 seconds, one hour, and the bearer
                 // token type.
                 var session = new OAuthSession(access_token, refresh_token, 3600, "bearer");
-                var config = new BoxConfigBuilder(string.Empty, string.Empty, new Uri("http://boxsdk")).Build();
+                var config = new BoxConfigBuilder(App.BoxClientId, App.BoxSecret, new Uri("http://boxsdk")).Build();
                 boxClient = new BoxClient(config, session);
             }
             catch (Exception e)
