@@ -181,6 +181,11 @@ namespace GarbeLia
 
 
 
+                // The direction may be given after "-f:", so the folder is completed here too.
+                if (cfunction == CloudFunction.DownloadFromCloud && filePath.Length > 0 && !filePath.EndsWith("\\"))
+                {
+                    filePath = filePath + "\\";
+                }
             }
             else
             {
