@@ -455,9 +455,9 @@ namespace GarbeLia
             }
 
             // The root node has no parent in the tree, so picking it does nothing and the folder
-            // stays cleared. The cast assumes SelectedItem is a TreeViewItem and that it is not
-            // null.
-            if (sender is TreeView && ((TreeViewItem)((TreeView)sender).SelectedItem).Parent != null)
+            // stays cleared. An empty selection, or one that is not a TreeViewItem, also does
+            // nothing.
+            if (sender is TreeView && ((TreeView)sender).SelectedItem is TreeViewItem && ((TreeViewItem)((TreeView)sender).SelectedItem).Parent != null)
             {
 
                 TreeViewItem item = (TreeViewItem)((TreeView)sender).SelectedItem;
