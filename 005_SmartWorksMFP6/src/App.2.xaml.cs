@@ -358,15 +358,14 @@ namespace SmartWorks_MFP6
                 int scanDpi = this.GetCurrentScanDpi();
 
                 double widthInches = (double)size.Width / (double)scanDpi;
-                widthInches = (double)size.Width / (double)scanDpi;
 
                 int trayNumber = this.currentPrinterInfo.trayNumber;
                 bool retVal = this.GetCurrentMediaWidthInches(trayNumber, ref inkWidthInches);
-                //WBD_PROV_003 New code to get media type and if SW selects by type
+                // The media type, for when the printer selects media by type
 
                 string printMediaStr = "";
                 this.GetCurrentPrintMediaStr(trayNumber, ref printMediaStr);
-                //WBD_PROV_003 Fit to Roll
+                // Fit to roll
                 if (preset.printFitToRoll)
                 {
                     //Assume a dependable print margin of 0.1" (0.2362204724409449cm)
@@ -377,7 +376,7 @@ namespace SmartWorks_MFP6
                 }
 
                 bool autoRotateActive = true;
-                //WBD_PROV_003 Fit to Roll
+                // Auto-rotate
                 if (preset.printAutoRotate == true && autoRotateActive == true &&
                     size.Height > size.Width)
                 {
