@@ -557,13 +557,13 @@ namespace SmartWorks_MFP6.Views
                 }
 
                 // A modal dialog confirms the update. It has only an OK button.
-                MessageDialog outOfMemDialog = new MessageDialog(Properties.Resources.MediaInfoUpdatedString, true)
+                MessageDialog mediaInfoUpdatedDialog = new MessageDialog(Properties.Resources.MediaInfoUpdatedString, true)
                 {
                     title = { Text = Properties.Resources.MediaInfoUpdatedString },
                     okButton = { title = { Text = Properties.Resources.OkString } },
                     cancelButton = { Visibility = Visibility.Collapsed }
                 };
-                outOfMemDialog.ShowDialog();
+                mediaInfoUpdatedDialog.ShowDialog();
             }
             else
             {
