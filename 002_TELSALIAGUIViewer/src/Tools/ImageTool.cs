@@ -105,7 +105,7 @@ namespace TELSALIA.GUI.Viewer.Tools
         }
         else
         {
-          Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Unable to find ICC file ({0})", (object) str));
+          Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Unable to find ICC file ({0})", str));
           this.Setup.IccSource = "";
         }
       }
@@ -189,7 +189,7 @@ namespace TELSALIA.GUI.Viewer.Tools
       uint code = this.Setup.ViewerOptions.functions.functionSendPage(this.Setup.ViewerOptions.functions.handle, ref pageOptions);
       CtxResult result = new CtxResult(code);
       if (result != CtxResult.OK)
-        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Error during UpdateData ({0}-{1})", (object) result.Module, (object) result.Value));
+        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Error during UpdateData ({0}-{1})", result.Module, result.Value));
       return result == CtxResult.OK;
     }
 
@@ -217,7 +217,7 @@ namespace TELSALIA.GUI.Viewer.Tools
       this.headerTransfer = header;
       if (header.colorDepth != ColorDepthType.CM_COLOR_24_BIT)
       {
-        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Invalid color depth ({0})", (object) header.colorDepth));
+        Log.WriteLine(Log.Level.LOG_ERROR, string.Format("Invalid color depth ({0})", header.colorDepth));
         return 16777215U;
       }
       this.bitmapTransfer.CreateImage(header.width, header.length);
@@ -246,7 +246,7 @@ namespace TELSALIA.GUI.Viewer.Tools
       // warning.
       if (this.currentLine != this.headerTransfer.length)
       {
-        Log.WriteLine(Log.Level.LOG_WARNING, string.Format("Wrong length received ({0} != {1})", (object) this.currentLine, (object) this.headerTransfer.length));
+        Log.WriteLine(Log.Level.LOG_WARNING, string.Format("Wrong length received ({0} != {1})", this.currentLine, this.headerTransfer.length));
         while (this.currentLine < this.headerTransfer.length)
         {
           int left = this.currentLine * this.bitmapTransfer.Data.Stride;
