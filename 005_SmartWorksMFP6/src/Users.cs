@@ -49,12 +49,12 @@ namespace SmartWorks_MFP6
 			{
 				for (int i = 0; i < usersList.Count; i++)
 				{
-					bool flag = true;
+					bool matches = true;
 					if (userName != null && usersList[i].name != userName)
 					{
-						flag = false;
+						matches = false;
 					}
-					if (flag)
+					if (matches)
 					{
 						return usersList[i];
 					}
@@ -95,16 +95,16 @@ namespace SmartWorks_MFP6
 			{
 				for (int i = 0; i < usersList.Count; i++)
 				{
-					bool flag = true;
+					bool matches = true;
 					if (userName != null && usersList[i].name != userName)
 					{
-						flag = false;
+						matches = false;
 					}
-					if (flag && pass != null && usersList[i].pin != pass)
+					if (matches && pass != null && usersList[i].pin != pass)
 					{
-						flag = false;
+						matches = false;
 					}
-					if (flag)
+					if (matches)
 					{
 						return usersList[i];
 					}
@@ -213,8 +213,8 @@ namespace SmartWorks_MFP6
 				ldap.Connect(userName, pass, true);
 				if (ldap.connectionOk)
 				{
-					string text = null;
-					if (!CheckUserLocal(ref userName, ref text, false))
+					string anyPin = null;
+					if (!CheckUserLocal(ref userName, ref anyPin, false))
 					{
 						User user = new User();
 						user.name = userName;
@@ -270,29 +270,29 @@ namespace SmartWorks_MFP6
 		public bool CheckUserActiveDirectory(ref string userName, ref string pass)
 		{
 			App app = (App)Application.Current;
-			string text;
-			if (!app.GetDomainName(out text))
+			string domainName;
+			if (!app.GetDomainName(out domainName))
 			{
 				return false;
 			}
 			bool result;
 			try
 			{
-				bool flag;
-				using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, text))
+				bool valid;
+				using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, domainName))
 				{
-					flag = principalContext.ValidateCredentials(userName, pass);
-					if (flag)
+					valid = principalContext.ValidateCredentials(userName, pass);
+					if (valid)
 					{
-						string text2 = null;
-						if (!CheckUserLocal(ref userName, ref text2, false))
+						string anyPin = null;
+						if (!CheckUserLocal(ref userName, ref anyPin, false))
 						{
 							User user = new User();
 							user.name = userName;
 							user.pin = CreateNewDummyPinforADUser();
 							user.userType = UserType.ActiveDirectoryUserType;
 							user.userLevel = UserLevel.User;
-							using (PrincipalContext principalContext2 = new PrincipalContext(ContextType.Domain, text, userName, pass))
+							using (PrincipalContext principalContext2 = new PrincipalContext(ContextType.Domain, domainName, userName, pass))
 							{
 								UserPrincipal byIdentity = UserPrincipal.FindByIdentity(principalContext2, userName);
 								if (byIdentity != null)
@@ -308,7 +308,7 @@ namespace SmartWorks_MFP6
 										user.useScanFolderInfo = true;
 										user.useNetworkFolder = true;
 										user.userfoldershareType = folderShareType.Windows_share;
-										user.userCredentialsDomain = text;
+										user.userCredentialsDomain = domainName;
 										user.userCredenatialsName = userName;
 										user.userCredentialsPasswordSec = SecString.Encrypt(pass);
 										user.baseNetworkFolder = (user.networkScanFolder = byIdentity.HomeDirectory);
@@ -327,7 +327,7 @@ namespace SmartWorks_MFP6
 							User userInfo = GetUserInfo(userName);
 							if (userInfo != null && userInfo.activeDirectoryUseHomeDirectory)
 							{
-								using (PrincipalContext principalContext3 = new PrincipalContext(ContextType.Domain, text, userName, pass))
+								using (PrincipalContext principalContext3 = new PrincipalContext(ContextType.Domain, domainName, userName, pass))
 								{
 									UserPrincipal byIdentity2 = UserPrincipal.FindByIdentity(principalContext3, userName);
 									if (byIdentity2 != null)
@@ -339,7 +339,7 @@ namespace SmartWorks_MFP6
 							}
 						}
 					}
-					result = flag;
+					result = valid;
 				}
 			}
 			catch (Exception ex)
@@ -352,35 +352,35 @@ namespace SmartWorks_MFP6
 
 		private string CreateNewDummyPinforADUser()
 		{
-			bool flag = false;
-			int num = 1;
-			string text = "AD" + num.ToString();
-			bool flag2 = false;
+			bool found = false;
+			int number = 1;
+			string pin = "AD" + number.ToString();
+			bool pinInUse = false;
 			do
 			{
-				flag2 = false;
-				text = "AD" + num.ToString();
+				pinInUse = false;
+				pin = "AD" + number.ToString();
 				for (int i = 0; i < usersList.Count(); i++)
 				{
-					if (text == usersList[i].pin)
+					if (pin == usersList[i].pin)
 					{
-						num++;
-						flag2 = true;
+						number++;
+						pinInUse = true;
 						break;
 					}
 				}
-				if (!flag2)
+				if (!pinInUse)
 				{
-					flag = true;
+					found = true;
 				}
 			}
-			while (!flag);
-			return text;
+			while (!found);
+			return pin;
 		}
 
 		private bool CheckForLocalAdmin(ref string userName)
 		{
-			bool flag = false;
+			bool found = false;
 			if (userName == null)
 			{
 				return false;
@@ -389,22 +389,22 @@ namespace SmartWorks_MFP6
 			{
 				for (int i = 0; i < usersList.Count; i++)
 				{
-					flag = true;
+					found = true;
 					if (usersList[i].userLevel != UserLevel.Administrator)
 					{
-						flag = false;
+						found = false;
 					}
-					if (flag && userName != null && usersList[i].name != userName)
+					if (found && userName != null && usersList[i].name != userName)
 					{
-						flag = false;
+						found = false;
 					}
-					if (flag)
+					if (found)
 					{
 						break;
 					}
 				}
 			}
-			return flag;
+			return found;
 		}
 
 		public bool CheckUserLocal(ref string userName, ref string pass, bool localOnly = false)
@@ -417,20 +417,20 @@ namespace SmartWorks_MFP6
 			{
 				for (int i = 0; i < usersList.Count; i++)
 				{
-					bool flag = true;
+					bool matches = true;
 					if (userName != null && usersList[i].name != userName)
 					{
-						flag = false;
+						matches = false;
 					}
-					if (flag && pass != null && usersList[i].pin != pass)
+					if (matches && pass != null && usersList[i].pin != pass)
 					{
-						flag = false;
+						matches = false;
 					}
 					if (localOnly && usersList[i].userType != UserType.LocalUserType)
 					{
-						flag = false;
+						matches = false;
 					}
-					if (flag)
+					if (matches)
 					{
 						return true;
 					}
