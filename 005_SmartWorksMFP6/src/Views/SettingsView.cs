@@ -17,14 +17,14 @@ namespace SmartWorks_MFP6.Views
         /// right-hand menus that slide in.
         /// </summary>
         private ListMenuView menu1 = (ListMenuView)null;
-        private UserControl menu2 = (UserControl)null;
-        private UserControl menu3 = (UserControl)null;
-        private UserControl menu4 = (UserControl)null;
-        private UserControl menu5 = (UserControl)null;
-        private UserControl menu6 = (UserControl)null;
-        private UserControl menu7 = (UserControl)null;
-        private UserControl menu8 = (UserControl)null;
-        private UserControl menu9 = (UserControl)null;
+        private UserControl menu2 = null;
+        private UserControl menu3 = null;
+        private UserControl menu4 = null;
+        private UserControl menu5 = null;
+        private UserControl menu6 = null;
+        private UserControl menu7 = null;
+        private UserControl menu8 = null;
+        private UserControl menu9 = null;
         private SettingsViewData settingsViewData = (SettingsViewData)null;
         private EventHandler storyBoardComplete = (EventHandler)null;
         private ChangeLanguageEventDelegate changeLanguageEvent = (ChangeLanguageEventDelegate)null;
@@ -195,8 +195,8 @@ namespace SmartWorks_MFP6.Views
             this.settingsViewData = new SettingsViewData();
             // Both brushes must be set before Init, which presumably uses them for bound on/off
             // colours.
-            this.settingsViewData.on = (System.Windows.Media.SolidColorBrush)this.FindResource((object)"ItemSelectedColour");
-            this.settingsViewData.off = (System.Windows.Media.SolidColorBrush)this.FindResource((object)"ItemUnSelectedColour");
+            this.settingsViewData.on = (System.Windows.Media.SolidColorBrush)this.FindResource("ItemSelectedColour");
+            this.settingsViewData.off = (System.Windows.Media.SolidColorBrush)this.FindResource("ItemUnSelectedColour");
             this.settingsViewData.Init(true);
             if (inSetupMode)
             {
@@ -206,18 +206,18 @@ namespace SmartWorks_MFP6.Views
             }
             else if (this.pApp.appSettings.UsersActive && this.pApp.currentUser.userLevel == UserLevel.Administrator)
             {
-                this.BackButton.contentControl1.Content = (object)"LOGOFF_BIG";
+                this.BackButton.contentControl1.Content = "LOGOFF_BIG";
                 this.BackButton.hitButton.Click += new RoutedEventHandler(this.Admin_ExitButton_Click);
-                this.HelpButton.contentControl1.Content = (object)"HELP_SMALL";
+                this.HelpButton.contentControl1.Content = "HELP_SMALL";
                 this.HelpButton.hitButton.Click += new RoutedEventHandler(this.OnHelpButton);
-                this.AboutButton.contentControl1.Content = (object)"ABOUT_SMALL";
+                this.AboutButton.contentControl1.Content = "ABOUT_SMALL";
                 this.AboutButton.hitButton.Click += new RoutedEventHandler(this.OnInfoButton);
             }
             else
             {
                 this.HelpButton.Visibility = Visibility.Collapsed;
                 this.AboutButton.Visibility = Visibility.Collapsed;
-                this.BackButton.contentControl1.Content = (object)"HOME";
+                this.BackButton.contentControl1.Content = "HOME";
                 this.BackButton.hitButton.Click += new RoutedEventHandler(this.HomeButton_Click);
             }
             this.menu1 = new ListMenuView("SETTINGS");
@@ -225,10 +225,10 @@ namespace SmartWorks_MFP6.Views
             // Each settings area below is always shown to other levels. A PowerUser sees it only
             // when the matching allow...ForPowerUsers setting is true.
             UserLevel currentUserLevel = this.pApp.GetCurrentUserLevel(inSetupMode);
-            bool flag1 = true;
+            bool showProgramPreferences = true;
             if (currentUserLevel == UserLevel.PowerUser)
-                flag1 = this.pApp.appSettings.allowProgramPreferencesForPowerUsers;
-            if (flag1)
+                showProgramPreferences = this.pApp.appSettings.allowProgramPreferencesForPowerUsers;
+            if (showProgramPreferences)
             {
                 MenuSelection menuSelection1 = new MenuSelection();
                 this.BindTextBlock(menuSelection1.title, "progPrefsString");
@@ -237,24 +237,24 @@ namespace SmartWorks_MFP6.Views
                 // they were added.
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnProgramPreferences);
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection1);
+                this.menu1.scrollerPanel.Children.Add(menuSelection1);
             }
-            bool flag2 = true;
+            bool showPrinterSettings = true;
             if (currentUserLevel == UserLevel.PowerUser)
-                flag2 = this.pApp.appSettings.allowPrinterSettingsForPowerUsers;
+                showPrinterSettings = this.pApp.appSettings.allowPrinterSettingsForPowerUsers;
             // Printer settings are never offered in setup mode, whatever the user level.
-            if (flag2 && !inSetupMode)
+            if (showPrinterSettings && !inSetupMode)
             {
                 MenuSelection menuSelection2 = new MenuSelection();
                 this.BindTextBlock(menuSelection2.title, "printerSettingString");
                 menuSelection2.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection2.hitButton.Click += new RoutedEventHandler(this.OnPrinterSettings);
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection2);
+                this.menu1.scrollerPanel.Children.Add(menuSelection2);
             }
-            bool flag3 = true;
+            bool showScannerSettings = true;
             if (currentUserLevel == UserLevel.PowerUser)
-                flag3 = this.pApp.appSettings.allowScannerSettingsForPowerUsers;
-            if (flag3)
+                showScannerSettings = this.pApp.appSettings.allowScannerSettingsForPowerUsers;
+            if (showScannerSettings)
             {
                 MenuSelection menuSelection3 = new MenuSelection();
                 this.BindTextBlock(menuSelection3.title, "scannerSettingString");
@@ -264,37 +264,37 @@ namespace SmartWorks_MFP6.Views
                 // the entry is always visible.
                 if (!inSetupMode)
                 {
-                    this.BindUserControlVisability((UserControl)menuSelection3, "ScannerSettingVis");
+                    this.BindUserControlVisability(menuSelection3, "ScannerSettingVis");
                 }
                 else
                 {
                     menuSelection3.Visibility = Visibility.Visible;
                 }
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection3);
+                this.menu1.scrollerPanel.Children.Add(menuSelection3);
             }
-            bool flag4 = true;
+            bool showFileSettings = true;
             if (currentUserLevel == UserLevel.PowerUser)
-                flag4 = this.pApp.appSettings.allowFileSettingsForPowerUsers;
-            if (flag4)
+                showFileSettings = this.pApp.appSettings.allowFileSettingsForPowerUsers;
+            if (showFileSettings)
             {
                 MenuSelection menuSelection4 = new MenuSelection();
                 this.BindTextBlock(menuSelection4.title, "fileSettingsStr");
                 menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnFileSettings);
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection4);
+                this.menu1.scrollerPanel.Children.Add(menuSelection4);
             }
-            bool flag5 = true;
+            bool showPresetSettings = true;
             if (currentUserLevel == UserLevel.PowerUser)
-                flag5 = this.pApp.appSettings.allowPresetSettingsForPowerUsers;
+                showPresetSettings = this.pApp.appSettings.allowPresetSettingsForPowerUsers;
             // Presets are hidden in setup mode as well.
-            if (flag5 && !inSetupMode)
+            if (showPresetSettings && !inSetupMode)
             {
                 MenuSelection menuSelection5 = new MenuSelection();
                 this.BindTextBlock(menuSelection5.title, "presetStr");
                 // Here the area handler is attached before OnStackItemSelected, so it runs first.
                 menuSelection5.hitButton.Click += new RoutedEventHandler(this.OnPresetsButton);
                 menuSelection5.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection5);
+                this.menu1.scrollerPanel.Children.Add(menuSelection5);
             }
             // The administration entry is added only for network admins. No allow-for-PowerUsers
             // setting applies to it.
@@ -304,12 +304,12 @@ namespace SmartWorks_MFP6.Views
                 this.BindTextBlock(menuSelection6.title, "systemAdminString");
                 menuSelection6.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection6.hitButton.Click += new RoutedEventHandler(this.OnSystemAdmin);
-                this.menu1.scrollerPanel.Children.Add((UIElement)menuSelection6);
+                this.menu1.scrollerPanel.Children.Add(menuSelection6);
             }
             // A blank view fills the right pane until an area is picked. It is both the slider's
             // initial and first menu.
-            this.menu2 = (UserControl)new BlankMenuView();
-            this.LHSMenu.Child = (UIElement)this.menu1;
+            this.menu2 = new BlankMenuView();
+            this.LHSMenu.Child = this.menu1;
             this.menuSlide.Init(this.menu2);
             this.menuSlide.SetFirstMenu(this.menu2);
             this.changeLanguageEvent = new ChangeLanguageEventDelegate(this.OnChangeLanguage);
@@ -369,13 +369,13 @@ namespace SmartWorks_MFP6.Views
                         // On failure the right-hand pane is replaced with a blank menu, so nothing
                         // from an earlier admin session stays visible. The method then returns
                         // before any admin items are built.
-                        this.menu2 = (UserControl)new BlankMenuView();
+                        this.menu2 = new BlankMenuView();
                         this.SlideLeft(this.menu2);
                         return;
                     }
                 }
             }
-            this.menu2 = (UserControl)new ListMenuView("SETTINGS");
+            this.menu2 = new ListMenuView("SETTINGS");
             ListMenuView menu2 = this.menu2 as ListMenuView;
             menu2.title.Text = Properties.Resources.SystemAdministrationString;
             menu2.MenuButton.Visibility = Visibility.Visible;
@@ -388,12 +388,12 @@ namespace SmartWorks_MFP6.Views
                 menuSelectionSwitch.SetSwitch(noUsersAdminPasswordOn);
                 menuSelectionSwitch.SetTitleText(Properties.Resources.PasswordProtectAdminString + ": ", this.MaxSwitchTextSize, true, true);
                 menuSelectionSwitch.hitButton.Click += new RoutedEventHandler(this.OnAdminPasswordProtectSwitch);
-                menu2.scrollerPanel.Children.Add((UIElement)menuSelectionSwitch);
+                menu2.scrollerPanel.Children.Add(menuSelectionSwitch);
                 MenuSelection menuSelection1 = new MenuSelection();
                 menuSelection1.title.Text = Properties.Resources.PrivilegesSting;
                 menuSelection1.OnwardArrow.Visibility = Visibility.Visible;
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnNoUsersPrivileges);
-                menu2.scrollerPanel.Children.Add((UIElement)menuSelection1);
+                menu2.scrollerPanel.Children.Add(menuSelection1);
             }
             // The level is read again here, not cached, and the setup-mode flag is passed so that
             // setup runs get the level they expect. Only network admins get accounts, file,
@@ -409,7 +409,7 @@ namespace SmartWorks_MFP6.Views
                     menuSelection2.OnwardArrow.Visibility = Visibility.Visible;
                     menuSelection2.hitButton.Click += new RoutedEventHandler(this.OnUsersButton);
                     menuSelection2.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
-                    menu2.scrollerPanel.Children.Add((UIElement)menuSelection2);
+                    menu2.scrollerPanel.Children.Add(menuSelection2);
                 }
                 // File management, shared folders and system settings appear only on the embedded
                 // system.
@@ -422,21 +422,21 @@ namespace SmartWorks_MFP6.Views
                         menuSelection3.OnwardArrow.Visibility = Visibility.Visible;
                         menuSelection3.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                         menuSelection3.hitButton.Click += new RoutedEventHandler(this.OnFileManagement);
-                        menu2.scrollerPanel.Children.Add((UIElement)menuSelection3);
+                        menu2.scrollerPanel.Children.Add(menuSelection3);
                     }
                     MenuSelection menuSelection4 = new MenuSelection();
                     menuSelection4.title.Text = Properties.Resources.SharedFoldersString;
                     menuSelection4.OnwardArrow.Visibility = Visibility.Visible;
                     menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                     menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnSharedFolders);
-                    menu2.scrollerPanel.Children.Add((UIElement)menuSelection4);
+                    menu2.scrollerPanel.Children.Add(menuSelection4);
                 }
                 MenuSelection menuSelection5 = new MenuSelection();
                 this.BindTextBlock(menuSelection5.title, "emailSettingsString");
                 menuSelection5.OnwardArrow.Visibility = Visibility.Visible;
                 menuSelection5.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection5.hitButton.Click += new RoutedEventHandler(this.OnEmailSettings);
-                menu2.scrollerPanel.Children.Add((UIElement)menuSelection5);
+                menu2.scrollerPanel.Children.Add(menuSelection5);
             }
             MenuSelection menuSelection7 = new MenuSelection();
             this.BindTextBlock(menuSelection7.title2, "accountingOn");
@@ -444,12 +444,12 @@ namespace SmartWorks_MFP6.Views
             menuSelection7.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
             menuSelection7.hitButton.Click += new RoutedEventHandler(this.OnAccountingSelected);
             menuSelection7.OnwardArrow.Visibility = Visibility.Visible;
-            menu2.scrollerPanel.Children.Add((UIElement)menuSelection7);
+            menu2.scrollerPanel.Children.Add(menuSelection7);
             MenuSelectionSwitch menuSelectionSwitch1 = new MenuSelectionSwitch();
             menuSelectionSwitch1.SetTitleText(Properties.Resources.PrinterHelpString+": ", this.MaxSwitchTextSize, true, true);
             menuSelectionSwitch1.hitButton.Click += new RoutedEventHandler(this.OnAllowPrinterHelp);
             menuSelectionSwitch1.SetSwitch(this.pApp.appSettings.allowPrinterHelp);
-            menu2.scrollerPanel.Children.Add((UIElement)menuSelectionSwitch1);
+            menu2.scrollerPanel.Children.Add(menuSelectionSwitch1);
             // Scanner calibration is offered only outside setup and only after a scanner has been
             // used. An empty or whitespace name hides the entry.
             if (!inSetupMode && !string.IsNullOrWhiteSpace(this.pApp.appSettings.lastUsedScanner))
@@ -459,7 +459,7 @@ namespace SmartWorks_MFP6.Views
                 menuSelection1.title.Text = Properties.Resources.ScannerSettingsString;
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnViewScannerCals);
-                menu2.scrollerPanel.Children.Add((UIElement)menuSelection1);
+                menu2.scrollerPanel.Children.Add(menuSelection1);
             }
             if (this.pApp.IsEmbeddedSystem())
             {
@@ -468,7 +468,7 @@ namespace SmartWorks_MFP6.Views
                 menuSelection1.OnwardArrow.Visibility = Visibility.Visible;
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnSystemSettings);
-                menu2.scrollerPanel.Children.Add((UIElement)menuSelection1);
+                menu2.scrollerPanel.Children.Add(menuSelection1);
             }
             // The admin list becomes the base menu of the slider, so later sub-menus slide over it
             // and going back returns to it.
@@ -495,7 +495,7 @@ namespace SmartWorks_MFP6.Views
         /// </summary>
         private void OnSharedFolders(object sender, RoutedEventArgs e)
         {
-            this.menu3 = (UserControl)new ListMenuView("SETTINGS");
+            this.menu3 = new ListMenuView("SETTINGS");
             ListMenuView menu3 = this.menu3 as ListMenuView;
             menu3.title.Text = Properties.Resources.SharedFoldersString;
             menu3.BackButton.Visibility = Visibility.Visible;
@@ -511,12 +511,12 @@ namespace SmartWorks_MFP6.Views
                 // sharingAllowedVis are created, so they start with the right visibility.
                 this.settingsViewData.SetAllowSharing(this.pApp.appSettings.sharingAllowed, false);
                 menuSelectionSwitch1.hitButton.Click += new RoutedEventHandler(this.OnSharingAllowed);
-                menu3.scrollerPanel.Children.Add((UIElement)menuSelectionSwitch1);
+                menu3.scrollerPanel.Children.Add(menuSelectionSwitch1);
                 this.makeSystemDiscoverySwitch = new MenuSelectionSwitch();
                 this.makeSystemDiscoverySwitch.title.Text = Properties.Resources.EnableSystemDiscoveryString+": ";
                 // Discovery, managing folders and allowed users are hidden while sharing is off.
                 // The current-sharers list stays visible.
-                this.BindUserControlVisability((UserControl)this.makeSystemDiscoverySwitch, "sharingAllowedVis");
+                this.BindUserControlVisability(this.makeSystemDiscoverySwitch, "sharingAllowedVis");
                 if (pApp.appSettings.sharingDiscovery)
                 {
                     makeSystemDiscoverySwitch.SetSwitch(true);
@@ -526,24 +526,24 @@ namespace SmartWorks_MFP6.Views
                     makeSystemDiscoverySwitch.SetSwitch(false);
                 }
                 this.makeSystemDiscoverySwitch.hitButton.Click += new RoutedEventHandler(this.OnSystemDiscoverySwitch);
-                menu3.scrollerPanel.Children.Add((UIElement)this.makeSystemDiscoverySwitch);
+                menu3.scrollerPanel.Children.Add(this.makeSystemDiscoverySwitch);
                 MenuSelection menuSelection1 = new MenuSelection();
-                this.BindUserControlVisability((UserControl)menuSelection1, "sharingAllowedVis");
+                this.BindUserControlVisability(menuSelection1, "sharingAllowedVis");
                 menuSelection1.title.Text = Properties.Resources.ManageSharedFoldersString;
                 menuSelection1.OnwardArrow.Visibility = Visibility.Visible;
                 menuSelection1.hitButton.Click += new RoutedEventHandler(this.OnEditSharedFolders);
-                menu3.scrollerPanel.Children.Add((UIElement)menuSelection1);
+                menu3.scrollerPanel.Children.Add(menuSelection1);
                 MenuSelection menuSelection2 = new MenuSelection();
-                this.BindUserControlVisability((UserControl)menuSelection2, "sharingAllowedVis");
+                this.BindUserControlVisability(menuSelection2, "sharingAllowedVis");
                 menuSelection2.title.Text = Properties.Resources.UsersAllowedtoShareFoldersString;
                 menuSelection2.OnwardArrow.Visibility = Visibility.Visible;
                 menuSelection2.hitButton.Click += new RoutedEventHandler(this.OnAllowedUsersforFolderSharing);
-                menu3.scrollerPanel.Children.Add((UIElement)menuSelection2);
+                menu3.scrollerPanel.Children.Add(menuSelection2);
                 MenuSelection menuSelection4 = new MenuSelection();
                 menuSelection4.title.Text = Properties.Resources.UsersCurentlySharingFoldersString;
                 menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnStackItemSelected);
                 menuSelection4.hitButton.Click += new RoutedEventHandler(this.OnUserSharingItem);
-                menu3.scrollerPanel.Children.Add((UIElement)menuSelection4);
+                menu3.scrollerPanel.Children.Add(menuSelection4);
             }
             // The web file access switch is shown in every case and reflects the saved
             // server-enabled setting.
@@ -551,7 +551,7 @@ namespace SmartWorks_MFP6.Views
             this.httpFileAccessSwitch.title.Text =Properties.Resources.HttpFileAccessString+": ";
             this.httpFileAccessSwitch.SetSwitch(this.pApp.appSettings.ApachiServerEnabled);
             this.httpFileAccessSwitch.hitButton.Click += new RoutedEventHandler(this.OnHttpFileAccessSwitch);
-            menu3.scrollerPanel.Children.Add((UIElement)this.httpFileAccessSwitch);
+            menu3.scrollerPanel.Children.Add(this.httpFileAccessSwitch);
             this.SlideLeft(this.menu3);
         }
     }
