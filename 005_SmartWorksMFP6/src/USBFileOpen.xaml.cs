@@ -17,6 +17,16 @@ namespace SmartWorks_MFP6
         string usbStickPath;
         TreeViewItem topItem = new TreeViewItem();
         string extensionStr = "";
+
+        /// <summary>
+        /// The files the kiosk's open and save lists show when no extension is asked for: .jpg,
+        /// .jpeg, .tif, .tiff and .pdf, in any case.
+        /// </summary>
+        internal static bool HasDefaultExtension(FileInfo file)
+        {
+            string ext = file.Extension.ToLowerInvariant();
+            return ext == ".jpg" || ext == ".jpeg" || ext == ".tif" || ext == ".tiff" || ext == ".pdf";
+        }
         List<TreeViewItem> hasBeenExpandedList = new List<TreeViewItem>();
         string currentFolderSelection;
         string currentFilePath;
@@ -106,9 +116,7 @@ namespace SmartWorks_MFP6
                             // .tiff and .pdf, in any case.
                             if (extensionStr == "")
                             {
-                                string ext = f.Extension.ToLowerInvariant();
-                                if (ext == ".jpg" || ext == ".jpeg" ||
-                                ext == ".tif" || ext == ".tiff" || ext == ".pdf")
+                                if (HasDefaultExtension(f))
                                 {
                                     this.folderfileList.Items.Add(f.Name);
                                 }

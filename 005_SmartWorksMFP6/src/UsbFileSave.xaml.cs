@@ -146,12 +146,7 @@ namespace SmartWorks_MFP6
                             // jpg, jpeg, tif, tiff and pdf files are shown, in any case.
                             if (extensionStr == "")
                             {
-                                string ext = fi.Extension.ToLowerInvariant();
-                                if (ext == ".jpg"
-                                    || ext == ".tif"
-                                    || ext == ".pdf"
-                                    || ext == ".tiff"
-                                    || ext == ".jpeg")
+                                if (USBFileOpen.HasDefaultExtension(fi))
                                 {
                                     this.folderfileList.Items.Add(fi.Name);
                                 }

@@ -132,12 +132,7 @@ namespace SmartWorks_MFP6.Controls
                         {
                             foreach (FileInfo file in Files)
                             {
-                                string ext = file.Extension.ToLowerInvariant();
-                                if (ext == ".jpg" ||
-                                    ext == ".tif" ||
-                                    ext == ".pdf" ||
-                                    ext == ".tiff" ||
-                                    ext == ".jpeg")
+                                if (USBFileOpen.HasDefaultExtension(file))
                                 {
                                     // Only the file name is stored. The full path is rebuilt from
                                     // currentFolderSelection when a file is chosen.
