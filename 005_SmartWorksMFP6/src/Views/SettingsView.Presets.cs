@@ -133,8 +133,7 @@ namespace SmartWorks_MFP6.Views
                 }
                 catch (Exception ex)
                 {
-                    MessageDialog ErrDialog = new MessageDialog(ex.Message, false, true);
-                    ErrDialog.ShowDialog();
+                    BaseMessageDialog.ShowDialog(ex.Message, false, true);
                 }
             }
 
