@@ -447,7 +447,7 @@ namespace SmartWorks_MFP6
             try
             {
                 User userinfo = users.GetUserInfo(adminName);
-                if (userinfo != null)
+                if (userinfo != null && userinfo.userLevel == UserLevel.Administrator)
                 {
                     byte[] realPass = rsa.Decrypt(adpass, RSAEncryptionPadding.Pkcs1);
                     if (realPass != null)
@@ -624,7 +624,7 @@ namespace SmartWorks_MFP6
                                     // user must pass user name but not the key or salt to use to encrypt data hence this needs 
                                     // to be loaded from the old struct as these are use to encrypt presets
                                     user.userSecDesSecString = currentUser.userSecDesSecString;
-                                    user.adminSecString = currentUser.userSecDesSecString;
+                                    user.adminSecString = currentUser.adminSecString;
 
                                     // Remove user from user list since it is a hashset and current user info may not work
                                     // after changes
