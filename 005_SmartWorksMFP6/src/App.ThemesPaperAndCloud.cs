@@ -107,9 +107,9 @@ namespace SmartWorks_MFP6
                 try
                 {
 
-                    // File.OpenWrite does not truncate an existing file. Any exception, including
+                    // File.Create truncates an existing file. Any exception, including
                     // a failure during the write, turns into "".
-                    FileStream fs = File.OpenWrite(retXmlfile);
+                    FileStream fs = File.Create(retXmlfile);
 
                     var dataAsBytes = System.Text.Encoding.UTF8.GetBytes(data);
 
@@ -150,7 +150,7 @@ namespace SmartWorks_MFP6
 					{
 						if (folderName == null || pathSt == folderName)
 						{
-							if (GetfolderInfoFromId(pathSt).isNetworkFolder == true)
+							if (GetfolderInfoFromId(pathSt)?.isNetworkFolder == true)
 								bIsNet = true;
 						}
 					}
@@ -172,7 +172,7 @@ namespace SmartWorks_MFP6
 	                // still falls through to the drive type check below.
 	                if (IsFolderStringAnID(currentPreset.scanFolder))
 	                {
-		                if (GetfolderInfoFromId(currentPreset.scanFolder).isNetworkFolder == true)
+		                if (GetfolderInfoFromId(currentPreset.scanFolder)?.isNetworkFolder == true)
 			                return true;
 	                }
 	                else if (appSettings.UsersActive == true)
@@ -260,7 +260,7 @@ namespace SmartWorks_MFP6
 				                continue;
 			                if (IsFolderStringAnID(pathSt))
 			                {
-				                if (GetfolderInfoFromId(pathSt).isNetworkFolder == true)
+				                if (GetfolderInfoFromId(pathSt)?.isNetworkFolder == true)
 									bIsNet = true;
 			                }
 		                }
@@ -279,7 +279,7 @@ namespace SmartWorks_MFP6
 							// the drive type.
 							if (IsFolderStringAnID(currentPreset.scanFolder))
 							{
-								if (GetfolderInfoFromId(currentPreset.scanFolder).isNetworkFolder == true)
+								if (GetfolderInfoFromId(currentPreset.scanFolder)?.isNetworkFolder == true)
 									return true;
 							}
 							else if (appSettings.UsersActive == true)
@@ -442,8 +442,8 @@ namespace SmartWorks_MFP6
 	        {
 		        if (File.Exists(filename))
 		        {
-			        // The file name is given as a relative URI.
-			        Application.Current.MainWindow!.Background = new ImageBrush(new BitmapImage(new Uri(filename, UriKind.Relative)));
+			        // The file on disk is given by its full path.
+			        Application.Current.MainWindow!.Background = new ImageBrush(new BitmapImage(new Uri(Path.GetFullPath(filename))));
 			        doSolidBackground = true;
 		        }		        
 	        }

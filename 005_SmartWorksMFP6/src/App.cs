@@ -596,7 +596,7 @@ namespace SmartWorks_MFP6
 
             XmlSerializer serializer = new XmlSerializer(typeof(FadgiScannerInfo));
 
-            using (var writer = File.OpenWrite(lastUsedScannerInfo))
+            using (var writer = File.Create(lastUsedScannerInfo))
                 serializer.Serialize(writer, fadgiScannerInfo);
 
         }
@@ -1266,7 +1266,7 @@ namespace SmartWorks_MFP6
             if (IsFolderStringAnID(currentPreset.scanFolder) == true)
             {
                 // our user temp folders are always network folders.....
-                if (GetfolderInfoFromId(currentPreset.scanFolder).isNetworkFolder)
+                if (GetfolderInfoFromId(currentPreset.scanFolder)?.isNetworkFolder == true)
                 {
                     return GetScanFilePath(0);
                 }
