@@ -15,6 +15,7 @@ namespace SmartWorks_MFP6.Controls
 
         public void Start()
         {
+            ManualResetEvent shown = new ManualResetEvent(false);
             StatusThread = new Thread(new ThreadStart(() =>
             {
                 try
@@ -22,6 +23,7 @@ namespace SmartWorks_MFP6.Controls
                     Popup = new WaitWindow();
                     Popup.SetTitleMessage(Properties.Resources.PleaseWaitString);
                     Popup.Show();
+                    shown.Set();
 
                     // Shutting down this thread's dispatcher ends Dispatcher.Run, which lets the
                     // thread exit.
@@ -33,7 +35,7 @@ namespace SmartWorks_MFP6.Controls
                     };
                     System.Windows.Threading.Dispatcher.Run();
                 }
-                catch { }
+                catch { shown.Set(); }
             }));
 
             // WPF windows require an STA thread.
@@ -42,10 +44,13 @@ namespace SmartWorks_MFP6.Controls
             StatusThread.Priority = ThreadPriority.Normal;
 
             StatusThread.Start();
+
+            // Stop can be called at once: it needs the window made.
+            shown.WaitOne();
         }
 
         /// <summary>
-        /// Does nothing while Popup is null, for example before the worker thread has created it.
+        /// Start returns once the window is shown, so Popup is null here only when it could not be made.
         /// The window belongs to the worker thread, so Close is posted to its dispatcher.
         /// </summary>
         public void Stop()
