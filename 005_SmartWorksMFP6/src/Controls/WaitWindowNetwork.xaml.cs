@@ -318,11 +318,11 @@ namespace SmartWorks_MFP6.Controls
                     }
                     else
                     {
-                        if (filelist.Contains(name))
+                        if (filelist.Contains(Path.GetFileName(name)))
                         {
                             int count = 1;
                             folderName = pApp.GetScanFilePath(count);
-                            while (filelist.Contains(folderName))
+                            while (filelist.Contains(Path.GetFileName(folderName)))
                             {
                                 count++;
                                 folderName = pApp.GetScanFilePath(count);
@@ -380,8 +380,8 @@ namespace SmartWorks_MFP6.Controls
                     }
                     else
                     {
-                        // With overwrite, the existing file is first renamed to this fixed name so
-                        // it can be deleted after the upload succeeds.
+                        // With overwrite, the existing file of the upload's name is first renamed
+                        // to this fixed name so it can be deleted after the upload succeeds.
                         fileName = "Smartworks_MFP6.temp";
                     }
 
@@ -391,7 +391,7 @@ namespace SmartWorks_MFP6.Controls
                         {
                             //rename file first. Then upload the file remove the renamed file if success or rename is fail
                             //delete original file - rename input file
-                            ftp.RenameFile(pApp.GetActualFileName(), fileName);
+                            ftp.RenameFile(ftp.FTPSite + ftp.CurrentDirectory + Path.GetFileName(tempLastScan), fileName);
                         }
 
                         ftp.KeepAlive = false;
