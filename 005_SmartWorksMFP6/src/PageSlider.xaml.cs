@@ -87,7 +87,9 @@ namespace SmartWorks_MFP6
             newPresenter.Visibility = Visibility.Visible;
             newPresenter.Content = newPage;
 
-            SlideLeft_Completed(null, null);
+            // The old host slides out and the new one in; SlideLeftNew's Completed swaps the hosts.
+            slideLeft.Begin(currentPresenter);
+            (this.Resources["SlideLeftNew"] as Storyboard).Begin(newPresenter);
         }
 
         public void SlideRight(object newPage)
@@ -110,9 +112,10 @@ namespace SmartWorks_MFP6
             newPresenter.Visibility = Visibility.Visible;
             newPresenter.Content = newPage;
 
-            // A right slide ends with the same completion step, so the hosts swap just as they do
-            // for a left slide.
-            SlideLeft_Completed(null, null);
+            // A right slide ends with the same completion step (SlideRightNew's Completed), so the
+            // hosts swap just as they do for a left slide.
+            slideRight.Begin(currentPresenter);
+            (this.Resources["SlideRightNew"] as Storyboard).Begin(newPresenter);
         }
     }
 }
