@@ -8,8 +8,8 @@ namespace SmartWorks_MFP6.Views
         User editUser;
 
         /// <summary>
-        /// When false, an edit re-logs in as the edited admin; when true, an edit leaves the
-        /// current user alone.
+        /// When true, the new or edited admin becomes the current user; when false, the current
+        /// user is left alone.
         /// </summary>
         bool setAsCurrentUser = true;
         /// <summary>
@@ -111,7 +111,7 @@ namespace SmartWorks_MFP6.Views
             pApp.SaveUser(editUser, true);
             // Reloaded so the in-memory list matches the files after the delete and save.
             pApp.LoadUsers();
-            if(!setAsCurrentUser)
+            if(setAsCurrentUser)
                 pApp.SetCurrentUser(editUser.name, editUser.pin, false);
             DialogResult = true;
             Close();
