@@ -8,14 +8,19 @@ namespace SmartWorks_MFP6.Views
         public NumDialog()
         {
             InitializeComponent();
-            // Only OK is wired here, so the cancel button closes nothing from this class and
-            // DialogResult stays unset unless the window is closed some other way.
             okCancelStack.okButton.hitButton.Click += OnOkButton;
+            okCancelStack.cancelButton.hitButton.Click += OnCancelButton;
         }
 
         void OnOkButton(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
+            Close();
+        }
+
+        void OnCancelButton(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
             Close();
         }
     }
