@@ -547,8 +547,8 @@ namespace SmartWorks_MFP6.Views
 		{
 			if (currentPreset.longScanJpqQuality != comp)
 			{
-				currentPreset.longScanJpqQuality = comp;
 				ChangePresetToCustom();
+				currentPreset.longScanJpqQuality = comp;
 			}
 		}
 		public string longFileCompression
