@@ -2849,9 +2849,13 @@ namespace SmartWorks_MFP6
 							float printWidthN = (right - left) * previewDpi / pageWidth;
 							float printHeightN = (bottom - top) * previewDpi / pageWidth;
 
-							// Uses the viewer window left by an earlier Scan. When no window is
-							// open, ww is null here.
+							// The image in memory is measured through a viewer window of its own,
+							// as Scan does.
+							ww = new WaitWithViewerWindow();
+							ww.Show();
+							await ww.Viewer.Attach(managedTask);
 							RectangleF fullImageRect = new RectangleF(PointF.Empty, ww.Viewer.GetImageSizeFromMemory());
+							ww.Close();
 
 							if ((printTop + printHeightN) > fullImageRect.Height)
 							{
@@ -2955,13 +2959,12 @@ namespace SmartWorks_MFP6
 					{
 						double printScale = preset.printScale;
 						int rotation = 0;
-						// Unlike the per-set modes, these modes read file info and set up the
-						// printer before the existence check. A missing file still goes through
-						// both steps.
-						GetFileRotationScale(preset, fileList[i], out rotation, out printScale);
-						app.InitPrinterForPrint(pi, preset, preset.noOfCopies);
+						// As in the per-set modes, a missing file is skipped before its file
+						// info is read.
 						if (System.IO.File.Exists(fileList[i]))
 						{
+							GetFileRotationScale(preset, fileList[i], out rotation, out printScale);
+							app.InitPrinterForPrint(pi, preset, preset.noOfCopies);
 							FileFormatType ft = app.GetGSFileType(preset.scanFileType);
 							logFiles.AddPrintOut(preset, preset.noOfCopies, printScale * 100.0);
 							Task.Run(async () =>
@@ -2976,10 +2979,10 @@ namespace SmartWorks_MFP6
 					{
 						double printScale = preset.printScale;
 						int rotation = 0;
-						GetFileRotationScale(preset, fileList[fileList.Count - (i + 1)], out rotation, out printScale);
-						app.InitPrinterForPrint(pi, preset, preset.noOfCopies);
 						if (System.IO.File.Exists(fileList[fileList.Count - (i + 1)]))
 						{
+							GetFileRotationScale(preset, fileList[fileList.Count - (i + 1)], out rotation, out printScale);
+							app.InitPrinterForPrint(pi, preset, preset.noOfCopies);
 							FileFormatType ft = app.GetGSFileType(preset.scanFileType);
 							logFiles.AddPrintOut(preset, preset.noOfCopies, printScale * 100.0);
 							Task.Run(async () =>
