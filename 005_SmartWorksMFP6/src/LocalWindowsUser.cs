@@ -107,8 +107,8 @@ namespace SmartWorks_MFP6
 		}
 
 		/// <summary>
-		/// Returns an empty list on a domain-joined machine, because the accounts are only listed
-		/// when the domain lookup throws.
+		/// Lists the accounts of this computer; on a domain-joined machine only its local accounts,
+		/// not the domain's.
 		/// </summary>
 		internal static List<string> GetLocalUserList()
 		{
@@ -128,15 +128,12 @@ namespace SmartWorks_MFP6
 
 			List<string> resList = new List<string>();
 
-			if (bNotDomain)
+			SelectQuery oQ = new SelectQuery("Win32_UserAccount", bNotDomain ? "" : "LocalAccount = True");
+			ManagementObjectSearcher oS = new ManagementObjectSearcher(oQ);
+			ManagementObjectCollection oC = oS.Get();
+			foreach (ManagementObject oM in oC)
 			{
-				SelectQuery oQ = new SelectQuery("Win32_UserAccount");
-				ManagementObjectSearcher oS = new ManagementObjectSearcher(oQ);
-				ManagementObjectCollection oC = oS.Get();
-				foreach (ManagementObject oM in oC)
-				{
-					resList.Add(oM["Name"].ToString());
-				}
+				resList.Add(oM["Name"].ToString());
 			}
 
 			return resList;
