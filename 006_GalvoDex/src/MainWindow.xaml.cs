@@ -315,6 +315,10 @@ namespace GalvoDex
                                 // The new name keeps the extension of the Box file. For example,
                                 // renaming "report.pdf" to "final" gives "final.pdf".
                                 string localFilePathName = System.IO.Path.Combine(downloadFolderName, newFileName + System.IO.Path.GetExtension(downloadFileName));
+                                // An older file of the new name is replaced.
+                                if (File.Exists(localFilePathName)) {
+                                    File.Delete(localFilePathName);
+                                }
                                 System.IO.File.Move(downLoadFilePathName, localFilePathName);
                             }
                         }
@@ -724,18 +728,22 @@ namespace GalvoDex
 
         internal async Task<List<IdStruct>> GetFileList(string folderIdStr) {
             List<IdStruct> idPathList = new List<IdStruct>();
-            var items = await boxClient.FoldersManager.GetFolderItemsAsync(folderIdStr, 500, autoPaginate: false);
-            int n = items.Entries.Count;
-            for (int i = 0; i < n; i++) {
-                var item = items.Entries[i];
-                // Only entries of type "file" from the first 500 items are listed. A file is
-                // identified in the UI by its name alone.
-                if (item.Type == "file") {
-                    IdStruct ids = new IdStruct();
-                    ids.id = item.Id;
-                    ids.path = item.Name;
-                    idPathList.Add(ids);
+            try {
+                var items = await boxClient.FoldersManager.GetFolderItemsAsync(folderIdStr, 500, autoPaginate: false);
+                int n = items.Entries.Count;
+                for (int i = 0; i < n; i++) {
+                    var item = items.Entries[i];
+                    // Only entries of type "file" from the first 500 items are listed. A file is
+                    // identified in the UI by its name alone.
+                    if (item.Type == "file") {
+                        IdStruct ids = new IdStruct();
+                        ids.id = item.Id;
+                        ids.path = item.Name;
+                        idPathList.Add(ids);
+                    }
                 }
+            } catch (Exception e) {
+                MessageBox.Show(e.Message);
             }
             return idPathList;
         }

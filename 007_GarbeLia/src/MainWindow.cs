@@ -310,11 +310,14 @@ namespace GarbeLia
                     {
                         String rename = pApp.GetRenameFileName();
                         // The rename keeps the original extension. For example, "report.pdf" with
-                        // the rename "q3" becomes "q3.pdf". File.Move throws if that target
-                        // already exists, and the catch below reports it as a failed download.
+                        // the rename "q3" becomes "q3.pdf". An older file of that name is replaced.
                         if ((!String.IsNullOrWhiteSpace(rename)) && (File.Exists(downLoadFilePathName)))
                         {
                             String newFileName = Path.Combine(downloadFolderName, rename + Path.GetExtension(downloadFileName));
+                            if (File.Exists(newFileName))
+                            {
+                                File.Delete(newFileName);
+                            }
                             File.Move(downLoadFilePathName, newFileName);
                         }
                     }
