@@ -1573,6 +1573,10 @@ namespace SmartWorks_MFP6
             {
                 return false;
             }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
 

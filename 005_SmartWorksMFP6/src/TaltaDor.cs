@@ -288,10 +288,11 @@ namespace SmartWorks_MFP6
 			if (Utils_OpenScanner())
 			{
 				int model = Utils_GetScannerModel();
-				// Only these four models get calibration handling. Other models return early and
-				// skip Utils_CloseScanner.
+				// Only these four models get calibration handling. Other models close the scanner
+				// and return early.
 				if (model != SCANNNER_MODEL_T25 && model != SCANNNER_MODEL_T36 && model != SCANNER_MODEL_SUMIRE_24 && model != SCANNER_MODEL_SUMIRE_36)
 				{
+					Utils_CloseScanner();
 					return;
 				}
 				Utils_ReadScannerCalEx();
@@ -2876,8 +2877,9 @@ namespace SmartWorks_MFP6
 
 					tfo.sourceOptions.source = TransferSourceType.MEMORY;
 					tfo.sourceOptions.memoryOptions.Area = printRect;
-					// After the crop, the memory transfer finishes the multi-page document.
-					tfo.transferType = TransferType.MULTI_TRANSFER_COMPLETE;
+					// After the crop, the memory transfer adds the page, and finishes the
+					// multi-page document only for the last page.
+					tfo.transferType = removeLastPage ? TransferType.MULTI_TRANSFER_COMPLETE : TransferType.MULTI_TRANSFER_CONTINUE;
 					tfo.filterOptions.fitOptions.length = imageHeight;
 					tfo.filterOptions.fitOptions.width = imageWidth;
 					tfo.filterOptions.disableDetections = true;
@@ -3401,8 +3403,8 @@ namespace SmartWorks_MFP6
 			{
 				bool found = false;
 				// A tray number above the reported count, or a failed lookup, falls back to tray
-				// 0, and that is stored back in info. trayIndex keeps the old number for the later
-				// width, bin and purpose calls.
+				// 0, and that is stored back in info and used for the later width, bin and
+				// purpose calls.
 				if (info.trayNumber <= mediaTrays)
 				{
 					found = MFPPrinter_GetMediaID(info.trayNumber, mediaStrId, strSize);
@@ -3411,6 +3413,7 @@ namespace SmartWorks_MFP6
 				{
 					found = MFPPrinter_GetMediaID(0, mediaStrId, strSize);
 					info.trayNumber = 0;
+					trayIndex = 0;
 				}
 			}
 			else

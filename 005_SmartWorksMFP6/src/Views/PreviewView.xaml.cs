@@ -2158,7 +2158,6 @@ namespace SmartWorks_MFP6.Views
             var ms2 = new MenuSelectionBackControl();
             ms2.title.Text = SmartWorks_MFP6.Properties.Resources.RotationString;
             ms2.hitButton.Click += OnBackToMenu2;
-            ms2.hitButton.Click += OnResetDeskew;
             ms2.hitButton.Click += OnLeaveRotate;
             lmv.scrollerPanel.Children.Add(ms2);
 
